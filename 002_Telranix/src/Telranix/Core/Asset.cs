@@ -1,0 +1,7 @@
+namespace Telranix.Core
+{
+    public class Asset
+    {
+        protected const string UriRoot = "http://assets.example/";
+    }
+}

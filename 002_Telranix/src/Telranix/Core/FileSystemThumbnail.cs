@@ -1,0 +1,64 @@
+#region
+
+using System;
+using System.IO;
+using System.Text;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using Telranix.Core.Helpers;
+
+#endregion
+
+namespace Telranix.Core
+{
+    /// <summary>
+    /// Base for thumbnail sources; GetThumbnailAsync delivers its result through the callback, and
+    /// subclasses differ in whether they do so synchronously.
+    /// </summary>
+    public abstract class FileSystemThumbnail
+    {
+        protected const string UriRoot = "http://content.example/";
+
+        public abstract ImageSource GetThumbnail(int longEdge);
+
+        public abstract void GetThumbnailAsync(int longEdge, Action<ImageSource> callback);
+
+        protected Uri LocalUri(Uri onlineUri)
+        {
+            // Online addresses under UriRoot map to the same relative path below the application's
+            // data folder; other addresses are kept whole.
+            string file = onlineUri.ToString().Replace(UriRoot, "");
+            string uri = AppDomain.CurrentDomain.BaseDirectory + "AldeTro/Data/" + file;
+            return new Uri(uri, UriKind.RelativeOrAbsolute);
+        }
+
+        protected BitmapImage RetrieveImage(Uri onlineUri)
+        {
+            // Images are looked up in the packaged data archive first; any failure there falls
+            // through to the local file and then to the online address.
+            try
+            {
+                var file = onlineUri.ToString().Replace(UriRoot, "");
+                var zip = ZipHelper.GetInstance(ZipHelper.DataFileName);
+                if (zip != null)
+                {
+                    var content = zip.GetBytes(file);
+                    if (content != null)
+                        return (BitmapImage)BitmapHelper.GetImageFromBytes(content);
+                }
+            }
+            catch (Exception)
+            {
+            }
+
+            var localUri = LocalUri(onlineUri);
+            if (File.Exists(localUri.LocalPath))
+                return new BitmapImage(localUri);
+
+            // The online address is the last resort, used when neither the archive nor the local
+            // copy has the image.
+            return new BitmapImage(onlineUri);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace Telranix.AldeTro.Data
+{
+    /// <summary>
+    /// Zone Collection.
+    /// </summary>
+    public class DbZoneCollection : List<DbZone>
+    {
+    }
+}

@@ -1,0 +1,19 @@
+using Telranix.DesignSurface;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Telranix.AldeTro.DesignSurface.Models
+{
+	public class GroupDocumentNode : ContainerDocumentNode
+	{
+		public GroupDocumentNode()
+		{
+		}
+
+		internal override UIElement ApplyProperties(UIElement element)
+		{
+			UIElement result = base.ApplyProperties(element);
+			return result;
+		}
+	}
+}
