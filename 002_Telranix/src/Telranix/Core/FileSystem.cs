@@ -1,8 +1,59 @@
+using System;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using System.Windows.Media;
+using System.Windows.Threading;
 
 namespace Telranix.Core
 {
+    public class FileSystem : DispatcherObject, IFileSystem
+    {
+        public string Name { get; set; }
+        public ImageSource Icon { get; set; }
+
+        // Forward slash, as all path component are URI encoded before being sent to the server by a WebClient.
+        // http://msdn.microsoft.com/en-us/library/aa645540(VS.71).aspx
+        public static readonly char DirectorySeparator ='/';
+        public static readonly string ParentFolder = "..";
+        public static readonly string VolumeSeparator = "://";
+
+        public virtual void GetFileSystemEntriesAsync(string path,
+            Regex searchPattern, SearchFlags searchFlags, object userState,
+            FileSystemResultEventHandler<FileSystemEntryCollection> callback)
+        {
+            callback(this, new FileSystemResultEventArgs<FileSystemEntryCollection>(null, false, userState) { Result = new FileSystemEntryCollection() });
+        }
+
+        public virtual FileSystemResult<FileSystemEntryCollection> GetFileSystemEntries(string path)
+        {
+            throw new InvalidOperationException("Async only");
+        }
+
+        /// <summary>
+        /// A file system without files reports every path as not found, with a null result.
+        /// </summary>
+        public virtual void GetFileAsync<T>(string path, object userState, FileSystemResultEventHandler<T> callback) where T : Asset
+        {
+            callback(this, new FileSystemResultEventArgs<T>(new System.IO.FileNotFoundException(path), false, userState));
+        }
+
+        public virtual FileSystemResult<T> GetFile<T>(string path) where T : Asset
+        {
+            return new FileSystemResult<T>(new System.IO.FileNotFoundException(path));
+        }
+    }
+
+    /// <summary>
+    /// The operations of a file system that FileManager reaches through its groups.
+    /// </summary>
+    public interface IFileSystem
+    {
+        void GetFileSystemEntriesAsync(string path, Regex searchPattern, SearchFlags searchFlags, object userState, FileSystemResultEventHandler<FileSystemEntryCollection> callback);
+        FileSystemResult<FileSystemEntryCollection> GetFileSystemEntries(string path);
+        void GetFileAsync<T>(string path, object userState, FileSystemResultEventHandler<T> callback) where T : Asset;
+        FileSystemResult<T> GetFile<T>(string path) where T : Asset;
+    }
+
     public class FileSystemEntry
     {
         private string _name;

@@ -4,6 +4,7 @@ namespace Telranix.Core
     public enum SearchFlags
     {
         Default = 0,
+        None = Default,
 
         IgnoreParent = 1,
 
@@ -17,6 +18,25 @@ namespace Telranix.Core
         /// </summary>
         IgnoreFiles = 26,
 
-        IgnoreEmptyDirectories = 32
+        IgnoreEmptyDirectories = 32,
+
+        // Names the browser and data parts use for the same filters: a files-only listing ignores
+        // directories, a directories-only listing ignores files. Directories and empty directories
+        // are listed by default, so their Include names set nothing.
+        Files = IgnoreDirectories,
+        OnlyFiles = IgnoreDirectories,
+        Directories = IgnoreFiles,
+        OnlyDirectories = IgnoreFiles,
+        IncludeDirectories = Default,
+        IncludeEmptyDirectories = Default,
+        AllowEmpty = IgnoreEmptyDirectories,
+
+        OnlyTopLevelDirectories = 64,
+        RecursiveSearch = 128,
+        RecurseSubDirectories = RecursiveSearch,
+        RelativePath = 256,
+        SortOrder = 512,
+        SubDirectoriesFirst = 1024,
+        ExcludedIgnored = 2048
     }
 }

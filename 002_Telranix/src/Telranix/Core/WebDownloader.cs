@@ -74,10 +74,11 @@ namespace Telranix.Core
         void _client_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
             Token t = e.UserState as Token;
-            Action<DownloadResult<object>> callback = t.Callback as Action<DownloadResult<object>>;
+            // DownloadFileAsync hands in an Action<DownloadResult<string>>.
+            Action<DownloadResult<string>> callback = t.Callback as Action<DownloadResult<string>>;
             if (callback != null)
             { 
-                callback(new DownloadResult<object>(t.FileName, e.Error));
+                callback(new DownloadResult<string>(t.FileName, e.Error));
             }
         }
 
