@@ -91,7 +91,7 @@ namespace Telranix.Controls
 		}
 
 		/// <summary>
-		/// Builds a 16 by 16 icon from the icons-16 image folder in the SLMicroApp.Controls
+		/// Builds a 16 by 16 icon from the icons-16 image folder in the Telranix.Controls
 		/// assembly; relativeFile is the file name inside that folder.
 		/// </summary>
 		private Image MakeIcon(string relativeFile)
@@ -100,7 +100,7 @@ namespace Telranix.Controls
 			{
 				Width = 16d,
 				Height = 16d,
-				Source = new BitmapImage(new Uri("/SLMicroApp.Controls;component/Images/icons-16/" + relativeFile, UriKind.Relative))
+				Source = new BitmapImage(new Uri("/Telranix.Controls;component/Images/icons-16/" + relativeFile, UriKind.Relative))
 			};
 		}
 

@@ -38,6 +38,13 @@ namespace Telranix.Tools
 			// shown.
 			this.DataContext = this;
 		}
+		/// <summary>
+		/// A dialog with no promotion link and no feature-limited text, whose Try stays offered.
+		/// </summary>
+		public SerializationDialog(string appName, Guid guid, string keyName, string buyUrl, string continueUrl, string helpUrl)
+			: this(appName, guid, keyName, buyUrl, continueUrl, helpUrl, null, null, true)
+		{
+		}
 		public int DaysLeft { get; set; }
 		public string AppName { get; set; }
 		public Guid Guid { get; set; }

@@ -80,7 +80,7 @@ namespace Telranix.Tools
                     bool registered = !hasError2 && sni.InstallMode == SnapImport.InstallMode.Registered;
                     if (expired)
                     {
-                        serialResult = sni.ExpireMode == SnapImport.ExpireMode.None ? SerialResult.FeatureLimited : SerialResult.Trial;
+                        serialResult = sni.ExpireMode == SnapImport.ExpireMode.None ? SerialResult.TrialFeatureLimited : SerialResult.TrialDurationLimited;
                     }
                     else if (registered)
                     {
@@ -139,7 +139,7 @@ namespace Telranix.Tools
             bool registered = !hasError && sni.InstallMode == SnapImport.InstallMode.Registered;
             if (expired)
             {
-                serialResult = sni.ExpireMode == SnapImport.ExpireMode.None ? SerialResult.FeatureLimited : SerialResult.Trial;
+                serialResult = sni.ExpireMode == SnapImport.ExpireMode.None ? SerialResult.TrialFeatureLimited : SerialResult.TrialDurationLimited;
             }
             else if (registered)
             {
@@ -252,7 +252,7 @@ namespace Telranix.Tools
                     bool registered2 = sni.SNError == 0 && sni.SNState == SnapImport.SNState.Valid && sni.InstallMode == SnapImport.InstallMode.Registered;
                     if (expired)
                     {
-                        serialResult = sni.ExpireMode == SnapImport.ExpireMode.None ? SerialResult.FeatureLimited : SerialResult.Trial;
+                        serialResult = sni.ExpireMode == SnapImport.ExpireMode.None ? SerialResult.TrialFeatureLimited : SerialResult.TrialDurationLimited;
                     }
                     else if (registered2)
                     {

@@ -191,5 +191,23 @@ namespace Telranix.Tools {
                 return ResourceManager.GetString("YouNeedASerialNumber", resourceCulture);
             }
         }
+        
+        internal static string ActivateProduct {
+            get {
+                return ResourceManager.GetString("ActivateProduct", resourceCulture);
+            }
+        }
+        
+        internal static string ConfirmQuit {
+            get {
+                return ResourceManager.GetString("ConfirmQuit", resourceCulture);
+            }
+        }
+        
+        internal static string FeatureLimited {
+            get {
+                return ResourceManager.GetString("FeatureLimited", resourceCulture);
+            }
+        }
     }
 }
