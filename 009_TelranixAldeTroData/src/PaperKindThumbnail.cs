@@ -4,7 +4,6 @@ using System.Windows.Media;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shapes;
-using BeldeLor.Shared.Contracts.Web;
 using Telranix.Core;
 using Telranix.AldeTro.Data.Papers;
 using _3DTools;
@@ -28,12 +27,23 @@ namespace Telranix.AldeTro.Data
             _landscape = landscape;
         }
 
+        internal PaperKindThumbnail(DbPaperKind paperKind, bool landscape)
+        {
+            _template = paperKind;
+            _landscape = landscape;
+        }
+
         /// <summary>
         /// Computes and returns the thumbnail.
         /// </summary>
         public override ImageSource GetThumbnail(int longEdge)
         {
             return null;
+        }
+
+        public override void GetThumbnailAsync(int longEdge, Action<ImageSource> callback)
+        {
+            callback(GetThumbnail(longEdge));
         }
 
         /// <summary>

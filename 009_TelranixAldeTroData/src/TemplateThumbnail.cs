@@ -36,9 +36,20 @@ namespace Telranix.AldeTro.Data
             _uri = uri;
         }
 
+        internal TemplateThumbnail(DbTemplate template, Uri uri)
+        {
+            _template = template;
+            _uri = uri;
+        }
+
         public override ImageSource GetThumbnail(int longEdge)
         {
             return RetrieveImage(_uri);
+        }
+
+        public override void GetThumbnailAsync(int longEdge, Action<ImageSource> callback)
+        {
+            callback(GetThumbnail(longEdge));
         }
 
         public Visual GetVisual()
@@ -244,10 +255,10 @@ namespace Telranix.AldeTro.Data
 
             try
             {
-                // Removing the template host prefix turns the URI into the entry path inside the
-                // data archive. Any failure here leaves bytes null, and the code then falls back
-                // to other sources.
-                string path = _uri.ToString().Replace("http://templates.example/", "");
+                // Removing the content host prefix, as RetrieveImage does, turns the URI into the
+                // entry path inside the data archive. Any failure here leaves bytes null, and the
+                // code then falls back to other sources.
+                string path = _uri.ToString().Replace(UriRoot, "");
                 bytes = ZipHelper.GetInstance(ZipHelper.DataFileName).GetBytes(path);
             }
             catch (Exception) { }
@@ -264,7 +275,7 @@ namespace Telranix.AldeTro.Data
                 }
                 else
                 {
-                    String localUri = _uri.ToString().Replace("http://templates.example/", "");
+                    String localUri = _uri.ToString().Replace(UriRoot, "");
                     String localPath = AppDomain.CurrentDomain.BaseDirectory + "AldeTro/Data/" + localUri;
 
                     if (File.Exists(localPath))

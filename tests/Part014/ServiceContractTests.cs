@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
@@ -6,7 +7,7 @@ using Xunit;
 
 namespace BRAVATRO.Tests
 {
-    public class ServiceContractTests
+    public class Part014ServiceContractTests
     {
         static T RoundTrip<T>(T value)
         {
@@ -30,6 +31,24 @@ namespace BRAVATRO.Tests
             Assert.Equal("Studio", read.Name);
             Assert.True(read.IsOnline);
             Assert.Equal(new[] { "FR", "DE" }, read.Countries.ToArray());
+        }
+        [Fact]
+        public void PaperKindPageTravelsWithItsPagingFigures()
+        {
+            var kind = new PaperKindDTO { Id = 5, Name = "Card", Zones = new List<ZoneDTO> { new ZoneDTO { Id = 1, Side = "BothSides" } } };
+
+            var page = RoundTrip(new StorageCollection<PaperKindDTO>(20, 10, 25, new[] { kind }));
+
+            Assert.Equal(2, page.Page);
+            Assert.Equal(10, page.PerPage);
+            Assert.Equal(2, page.Pages);
+            Assert.Equal("BothSides", page.Items.Single().Zones.Single().Side);
+
+            // A start between page boundaries doubles the page size.
+            var offPage = new StorageCollection<PaperKindDTO>(15, 10, 25, new PaperKindDTO[0]);
+            Assert.Equal(0, offPage.Page);
+            Assert.Equal(20, offPage.PerPage);
+            Assert.Equal(1, offPage.Pages);
         }
     }
 }

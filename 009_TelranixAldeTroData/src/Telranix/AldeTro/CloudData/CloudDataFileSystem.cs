@@ -25,7 +25,8 @@ namespace Telranix.AldeTro.CloudData {
         private static readonly ImageSource PaperKindIcon = new BitmapImage(new Uri("/Telranix.AldeTro.Data;component/Images/icons-16/blueprint.png", UriKind.Relative));
         private static readonly ImageSource TemplateIcon = new BitmapImage(new Uri("/Telranix.AldeTro.Data;component/Images/icons-16/document-text-image.png", UriKind.Relative));
 
-        private const string _containerUrl = "http://storage.example/aldetro/querycache/1/1";
+        // The storage server (storage.example) is reached through a setting that points at this machine.
+        private static string _containerUrl { get { return Settings.Default.CloudContainerUrl; } }
 
         // C'est crade, mais bon
         private const string _imageFolder = "images";
@@ -37,7 +38,7 @@ namespace Telranix.AldeTro.CloudData {
         //C'Est encore plus crade
         private const string _localFolder = "data";
 
-        private const string UriRoot = "http://storage.example/aldetro/shared/";
+        private static string UriRoot { get { return Settings.Default.CloudSharedUrl; } }
         private const string Templates = "templates";
         private const string BlankTemplates = "paperkinds";
         private const string Images = "images";

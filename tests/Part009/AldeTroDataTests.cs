@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SqlServerCe;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Telranix.AldeTro.Data;
+using Telranix.Core;
+using Xunit;
+
+namespace BRAVATRO.Tests
+{
+    public class Part009DataTests
+    {
+        static void Execute(SqlCeConnection connection, string sql, SqlCeParameter[] parameters = null)
+        {
+            using (var command = connection.CreateCommand())
+            {
+                command.CommandText = sql;
+                if (parameters != null) command.Parameters.AddRange(parameters);
+                command.ExecuteNonQuery();
+            }
+        }
+
+        /// <summary>
+        /// Inserts a row the way the data objects are written: parameters and values paired by position.
+        /// </summary>
+        static void Insert(SqlCeConnection connection, string table, SqlCeParameter[] parameters, object[] values)
+        {
+            Assert.Equal(parameters.Length, values.Length);
+            for (int i = 0; i < values.Length; i++) parameters[i].Value = values[i];
+            var names = parameters.Select(p => p.ParameterName).ToList();
+            Execute(connection, "INSERT INTO " + table + " (" + string.Join(", ", names.Select(n => n.Substring(1))) +
+                ") VALUES (" + string.Join(", ", names) + ")", parameters);
+        }
+
+        [Fact]
+        public void TemplateStoredThroughItsParametersReadsBackFromTheShippedSchema()
+        {
+            var file = Path.Combine(Path.GetTempPath(), "part009-" + Guid.NewGuid().ToString("N") + ".sdf");
+            var connectionString = "Data Source=" + file;
+            try
+            {
+                using (var engine = new SqlCeEngine(connectionString)) engine.CreateDatabase();
+                using (var connection = new SqlCeConnection(connectionString))
+                {
+                    connection.Open();
+                    string schema;
+                    using (var reader = new StreamReader(typeof(DbTemplate).Assembly.GetManifestResourceStream("Data.sql")))
+                        schema = reader.ReadToEnd();
+                    foreach (var statement in schema.Split(';').Where(s => s.Trim().Length > 0))
+                        Execute(connection, statement);
+
+                    var template = new DbTemplate
+                    {
+                        PaperKindId = 3, Guid = Guid.NewGuid(), FileName = "card", Extension = ".pptx", IsLandscape = true,
+                        Version = new Version(1, 2), CreationTime = new DateTime(2020, 1, 2), TouchCount = 4,
+                        TouchTime = new DateTime(2021, 3, 4), IsHidden = false,
+                    };
+                    Insert(connection, "Templates", template.GetParameters(true), template.GetValues(true));
+
+                    using (var command = connection.CreateCommand())
+                    {
+                        command.CommandText = "SELECT PaperKindId, FileName, Version, TouchCount, TouchTime, IsLandscape FROM Templates";
+                        using (var reader = command.ExecuteReader())
+                        {
+                            Assert.True(reader.Read());
+                            Assert.Equal(3, reader.GetInt32(0));
+                            Assert.Equal("card", reader.GetString(1));
+                            Assert.Equal("1.2", reader.GetString(2));
+                            Assert.Equal(4, reader.GetInt32(3));
+                            Assert.Equal(new DateTime(2021, 3, 4), Convert.ToDateTime(reader.GetValue(4)));
+                            Assert.True(reader.GetBoolean(5));
+                        }
+                    }
+                }
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        class Item : IDataLoader
+        {
+            public Action Work;
+            public void Load(object o) { Work(); }
+        }
+
+        [Fact]
+        public void AsyncLoaderRunsItemsInOrderSurvivesAFailureAndDropsClearedItems()
+        {
+            var loader = new AsyncLoader();
+            var ran = new List<int>();
+            var gate = new ManualResetEvent(false);
+            var started = new ManualResetEvent(false);
+            var done = new ManualResetEvent(false);
+
+            loader.AddWorkItem(new Item { Work = () => { started.Set(); gate.WaitOne(); throw new InvalidOperationException(); } });
+            Assert.True(started.WaitOne(5000));
+            loader.AddWorkItem(new Item { Work = () => ran.Add(1) });
+            loader.ClearWorkItem();
+            loader.AddWorkItem(new Item { Work = () => ran.Add(2) });
+            loader.AddWorkItem(new Item { Work = () => { ran.Add(3); done.Set(); } });
+            gate.Set();
+
+            Assert.True(done.WaitOne(5000));
+            Assert.Equal(new[] { 2, 3 }, ran);
+        }
+    }
+}
