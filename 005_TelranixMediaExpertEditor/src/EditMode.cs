@@ -9,6 +9,7 @@ namespace Telranix.MediaExpert.Editor
         /// Any other mode.
         /// </summary>
         Other = 0,
+        Undefined = Other,
         /// <summary>
         /// An element is being drawn.
         /// </summary>

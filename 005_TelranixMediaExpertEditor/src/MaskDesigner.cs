@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Media;
 using Telranix.MediaExpert.Editor.Controls;
 using Telranix.MediaExpert.Editor.Helpers;
-using Telranix.MediaExpert.Editor.Imaging;
 using Telranix.MediaExpert.Editor.Properties;
 using Telranix.MediaExpert.Editor.PropertySystem;
 using Telranix.MediaExpert.Editor.Tools;

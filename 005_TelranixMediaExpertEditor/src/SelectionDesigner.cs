@@ -6,7 +6,6 @@ using System.Windows.Shapes;
 using GeometryHelper = Telranix.MediaExpert.Editor.Helpers.GeometryHelper;
 using Telranix.MediaExpert.Editor.Controls;
 using Telranix.MediaExpert.Editor.Helpers;
-using Telranix.MediaExpert.Editor.Imaging;
 using Telranix.MediaExpert.Editor.Properties;
 using Telranix.MediaExpert.Editor.PropertySystem;
 using Telranix.MediaExpert.Editor.Tools;

@@ -18,6 +18,10 @@ namespace Telranix.MediaExpert.Editor
         /// <summary>
         /// Stops the tree search.
         /// </summary>
-        Stop = 2
+        Stop = 2,
+        /// <summary>
+        /// Continue to the next node, skipping the current node's children.
+        /// </summary>
+        SkipThisBranch = 3
     }
 }

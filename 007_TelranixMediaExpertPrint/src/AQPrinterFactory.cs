@@ -15,7 +15,6 @@ using System.Windows.Threading;
 using Telranix.MediaExpert.Editor.FileTypes;
 using Telranix.MediaExpert.Print.Controls;
 using System.Windows.Media.Effects;
-using Telranix.MediaExpert.Editor.Document;
 
 namespace Telranix.MediaExpert.Print
 {

@@ -1,4 +1,3 @@
-using Telranix.MediaExpert.Editor.ViewModel;
 
 namespace Telranix.MediaExpert.Viewer
 {

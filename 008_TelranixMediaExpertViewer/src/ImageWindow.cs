@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media.Effects;
-using Telranix.MediaExpert.Editor.Editor;
 using System.Windows.Media.Imaging;
 using System.Windows.Media.Animation;
 

@@ -8,6 +8,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using Telranix.MediaExpert.Print;
+using Telranix.MediaExpert.Editor.Helpers;
 
 namespace Telranix.MediaExpert.Viewer
 {

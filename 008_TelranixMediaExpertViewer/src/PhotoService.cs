@@ -8,7 +8,7 @@ using System.Windows.Threading;
 
 using Telranix.MediaExpert.Editor.FileTypes;
 using System;
-using Telranix.MediaExpert.Editor.ViewModel;
+using Telranix.MediaExpert.Editor.Helpers;
 using Telranix.MediaExpert.Print;
 
 namespace Telranix.MediaExpert.Viewer

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using Telranix.MediaExpert.Editor;
+using Telranix.MediaExpert.Print;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -32,7 +33,7 @@ namespace Telranix.MediaExpert.Viewer
         private Point _mouseDownPos;
         private bool _dragging = false;
         private BitmapImage _imageBackground;
-        private Telranix.MediaExpert.Viewer.ConfigurationHelper _config;
+        private ConfigurationHelper _config;
         private bool _changeSliderFromCustom = false;
         private bool _changeSliderAuto = false;
         private Point _sliderZoomAnchor = new Point();

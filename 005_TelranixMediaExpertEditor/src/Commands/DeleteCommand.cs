@@ -5,7 +5,6 @@ namespace Telranix.MediaExpert.Editor.Commands {
     using System.Windows.Media.Effects;
     using Telranix.MediaExpert.Editor.Controls;
     using Telranix.MediaExpert.Editor.Effects;
-    using Telranix.MediaExpert.Editor.Features;
     using Telranix.MediaExpert.Editor.Helpers;
     using Properties;
 

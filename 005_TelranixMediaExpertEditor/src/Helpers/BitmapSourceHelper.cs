@@ -249,7 +249,7 @@ namespace Telranix.MediaExpert.Editor.Helpers
         /// and sets the thread flag for the duration. Both are restored in the finally block, even
         /// on the early null return.
         /// </summary>
-        public static BitmapSource Rasterize(FrameworkElement element, Geometry geometry = null, double dpiX = 96.0, double dpiY = 96.0, Brush background = null)
+        public static BitmapSource Rasterize(this FrameworkElement element, Geometry geometry = null, double dpiX = 96.0, double dpiY = 96.0, Brush background = null)
         {
             if (element == null)
             {

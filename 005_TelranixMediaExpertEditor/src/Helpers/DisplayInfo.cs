@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Media;
 
-namespace Telranix.MediaExpert.Editor.Helpers
+namespace Telranix.MediaExpert.Editor
 {
     /// <summary>
     /// Attached properties that give any dependency object a display name, description and

@@ -382,7 +382,7 @@ namespace Telranix.MediaExpert.Editor.Helpers
         /// <param name="rootElement"></param>
         /// <param name="formatText"></param>
         /// <returns></returns>
-        public static String GetNextElementName(RootElement rootElement, String formatText)
+        public static String GetNextElementName(this RootElement rootElement, String formatText)
         {
             if (rootElement == null) throw new ArgumentNullException("rootElement");
             return GetNextName(rootElement.ForEachChildElement, formatText);
@@ -679,7 +679,7 @@ namespace Telranix.MediaExpert.Editor.Helpers
         /// </summary>
         /// <param name="decorator"></param>
         /// <param name="deleteEmptyDecorators"></param>
-        public static void RemoveDecorator(DecoratorBase decorator, bool deleteEmptyDecorators = true)
+        public static void RemoveDecorator(this DecoratorBase decorator, bool deleteEmptyDecorators = true)
         {
             if (decorator == null) return;
 

@@ -92,7 +92,7 @@ namespace Telranix.MediaExpert.Editor.Helpers
         /// Find visual parent of this type.
         /// </summary>
         /// <param name="element"></param>
-        public static T FindVisualParent<T>(FrameworkElement element) where T : FrameworkElement
+        public static T FindVisualParent<T>(this FrameworkElement element) where T : FrameworkElement
         {
             // The search starts from the parent, so the element itself never matches.
             DependencyObject parent = element;

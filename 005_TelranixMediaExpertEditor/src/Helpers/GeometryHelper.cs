@@ -116,7 +116,7 @@ namespace Telranix.MediaExpert.Editor.Helpers
                     t = t.Clone();
 
                     FrameworkElementHelper.EnsureArrangeInfinity(elem.Output);
-                    t.Transform = elem.Output.TransformToVisual(parent);
+                    t.Transform = (Transform) elem.Output.TransformToVisual(parent);
                     geometries.Add((Geometry) t.GetFlattenedPathGeometry());
                 }
             }

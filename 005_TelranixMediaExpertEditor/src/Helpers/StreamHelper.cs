@@ -17,7 +17,7 @@ namespace Telranix.MediaExpert.Editor.Helpers
             return ms;
         }
 
-        public static void CopyStream(Stream inputStream, Stream outputStream)
+        public static void CopyStream(this Stream inputStream, Stream outputStream)
         {
             // The buffer holds at most 4096 bytes, smaller for short inputs; Length requires a
             // seekable input stream.

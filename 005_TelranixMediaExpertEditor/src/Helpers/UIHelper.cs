@@ -12,7 +12,7 @@ namespace Telranix.MediaExpert.Editor.Helpers
         /// <summary>
         /// Walks up from the hit element to the first item container and returns its item.
         /// </summary>
-        public static object GetItemFromPointInItemsControl(ItemsControl parent, Point p)
+        public static object GetItemFromPointInItemsControl(this ItemsControl parent, Point p)
         {
             UIElement current = parent.InputHitTest(p) as UIElement;
             while (current != null)
@@ -173,7 +173,7 @@ namespace Telranix.MediaExpert.Editor.Helpers
             return GetVisualParentOfType<T>(parent, childName, endObject);
         }
 
-        public static bool IsLocatedInVisualParent<T>(T d, IEnumerable<string> childCtrlNames, T endObject)
+        public static bool IsLocatedInVisualParent<T>(this T d, IEnumerable<string> childCtrlNames, T endObject)
             where T : DependencyObject
         {
             // IsNullOrEmpty here is an extension method on the name sequence.

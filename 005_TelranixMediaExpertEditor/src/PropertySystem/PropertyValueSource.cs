@@ -22,6 +22,7 @@ namespace Telranix.MediaExpert.Editor.PropertySystem
         /// The value as defined by the object itself. For most implementations,
         /// this means the value is the one returned by a property getter.
         /// </summary>
-        Object
+        Object,
+        Local = Object
     }
 }

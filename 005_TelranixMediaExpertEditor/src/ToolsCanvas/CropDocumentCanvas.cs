@@ -8,7 +8,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 
 using Telranix.MediaExpert.Editor.Controls;
-using Telranix.MediaExpert.Editor.Controls.Artboard;
 using Telranix.MediaExpert.Editor.Helpers;
 
 namespace Telranix.MediaExpert.Editor.ToolsCanvas

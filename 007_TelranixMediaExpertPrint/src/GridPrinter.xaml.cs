@@ -540,7 +540,7 @@ namespace Telranix.MediaExpert.Print
 
             // QueueStatus.None means no status flags are set, which is shown as the Ready text.
             // Otherwise the flag names are shown.
-            PrinterStatus.Text = _factory.CurrentPrinter.Printer.QueueStatus != QueueStatus.None ? (_factory.CurrentPrinter.Printer.QueueStatus).ToString(): Properties.Resources.Ready;
+            PrinterStatus.Text = _factory.CurrentPrinter.Printer.QueueStatus != PrintQueueStatus.None ? (_factory.CurrentPrinter.Printer.QueueStatus).ToString(): Properties.Resources.Ready;
         }
 
         private void CmbPageSizeSelectionChanged(object sender, SelectionChangedEventArgs e)
