@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using Telranix.DesignSurface;
-using Telranix.AldeTro.DesignSurface.Adorners;
 namespace Telranix.AldeTro.DesignSurface {
     /// <summary>
     /// Defines a common interrface for specific sceneElement subpart selection

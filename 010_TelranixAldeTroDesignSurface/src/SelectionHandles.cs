@@ -3,8 +3,6 @@ using Telranix.DesignSurface;
 using Telranix.AldeTro.DesignSurface.ViewModels;
 using System.Windows.Media.Imaging;
 using System.Windows;
-using Telranix.AldeTro.DesignSurface.Adorners;
-using Telranix.AldeTro.DesignSurface.Views;
 namespace Telranix.AldeTro.DesignSurface
 {
     /// <summary>

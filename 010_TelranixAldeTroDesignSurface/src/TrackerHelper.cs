@@ -1,5 +1,4 @@
 using Telranix.DesignSurface;
-using Telranix.AldeTro.DesignSurface.Common;
 using Telranix.AldeTro.DesignSurface.ViewModels;
 using System;
 using System.Collections.Generic;

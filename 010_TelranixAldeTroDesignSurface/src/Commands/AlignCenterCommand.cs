@@ -4,7 +4,6 @@ using Telranix.Core.Data;
 using Telranix.Documents;
 using Telranix.DesignSurface;
 using Telranix.DesignSurface.Commands;
-using Telranix.DesignSurface.Controls;
 using Telranix.Documents.Undo;
 
 using Telranix.AldeTro.DesignSurface.ViewModels;

@@ -3,7 +3,6 @@ using Telranix.AldeTro.DesignSurface.Controls;
 using Telranix.AldeTro.DesignSurface.ViewModels;
 using Telranix.DesignSurface;
 using Telranix.Documents;
-using Telranix.Documents.Printing;
 using System.Printing;
 using System;
 using System.Windows.Xps;

@@ -6,7 +6,6 @@ using Telranix.DesignSurface;
 using Telranix.DesignSurface.Commands;
 using Telranix.AldeTro.DesignSurface.ViewModels;
 using Telranix.Documents.Undo;
-using Telranix.DesignSurface.Controls;
 using Telranix.AldeTro.DesignSurface.Models;
 using System.Windows.Media.Effects;
 using System.Windows.Media;

@@ -3,15 +3,9 @@ using System.Windows.Controls;
 using Telranix.Core;
 using Telranix.DesignSurface;
 using Telranix.DesignSurface.Commands;
-using Telranix.DesignSurface.UI;
-using Telranix.DesignSurface.Views;
 using Telranix.Documents;
 using Telranix.Documents.Undo;
-using Telranix.AldeTro.DesignSurface.Views;
 using Telranix.AldeTro.DesignSurface.ViewModels;
-using Telranix.AldeTro.DesignSurface.Data;
-using Telranix.AldeTro.DesignSurface.Commands.Alignment;
-using Telranix.DesignSurface.Data.Serialization;
 
 namespace Telranix.AldeTro.DesignSurface.Commands
 {

@@ -1,11 +1,8 @@
 using System;
 using Telranix.DesignSurface;
 using Telranix.DesignSurface.Commands;
-using Telranix.DesignSurface.Data.Serialization;
 using Telranix.AldeTro.DesignSurface;
-using Telranix.AldeTro.DesignSurface.Data;
 using Telranix.AldeTro.DesignSurface.ViewModels;
-using Telranix.AldeTro.DesignSurface.Views;
 using System.Windows;
 using System.Windows.Shapes;
 using System.Windows.Xps.Packaging;

@@ -6,12 +6,7 @@ using System.Windows.Controls;
 using Telranix.Core;
 using Telranix.DesignSurface;
 using Telranix.DesignSurface.Commands;
-using Telranix.DesignSurface.UI;
-using Telranix.DesignSurface.Views;
-using Telranix.AldeTro.DesignSurface.Views;
 using Telranix.AldeTro.DesignSurface.ViewModels;
-using Telranix.AldeTro.DesignSurface.Data;
-using Telranix.DesignSurface.Data.Serialization;
 
 namespace Telranix.AldeTro.DesignSurface.Commands
 {

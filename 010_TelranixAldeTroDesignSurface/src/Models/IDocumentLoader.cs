@@ -1,14 +1,9 @@
 using System.Windows;
 using System.Windows.Shapes;
-using Telranix.AldeTro.Library.Controls;
 using System.Windows.Controls;
-using Telranix.AldeTro.DesignSurface.Library;
-using Telranix.AldeTro.DesignSurface.Services;
 using Telranix.DesignSurface;
 using Telranix.AldeTro.DesignSurface.ViewModels;
 using Telranix.Documents;
-using Telranix.AldeTro.DesignSurface.Controls.Tools;
-using Telranix.Documents.Metafiles;
 namespace Telranix.AldeTro.DesignSurface.Models {
     /// <summary>
     /// Each method fills a caller-supplied receiver control with content from a url, path or xaml

@@ -2,7 +2,6 @@ using System.Windows;
 using Telranix.Core;
 using Telranix.DesignSurface;
 using Telranix.Documents;
-using Telranix.Documents.Printing;
 using Telranix.Documents.Undo;
 using Telranix.AldeTro.DesignSurface.Models;
 

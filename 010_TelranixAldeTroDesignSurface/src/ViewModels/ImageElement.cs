@@ -7,14 +7,8 @@ using System.Windows.Media.Imaging;
 using Telranix.Controls;
 using Telranix.Core;
 using Telranix.DesignSurface;
-using Telranix.DesignSurface.ViewModels;
-using Telranix.DesignSurface.Views;
 using Telranix.AldeTro.DesignSurface.Models;
 using Telranix.Documents;
-using Telranix.Documents.Rendering;
-using Telranix.AldeTro.DesignSurface.ModelExporters;
-using Telranix.AldeTro.DesignSurface.Rendering;
-using Telranix.AldeTro.DesignSurface.Views;
 
 namespace Telranix.AldeTro.DesignSurface.ViewModels {
   /// <summary>

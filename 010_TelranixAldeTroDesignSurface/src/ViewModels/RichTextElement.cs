@@ -5,10 +5,8 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Markup;
 using System.Windows.Media;
-using Telranix.DesignSurface.Codecs;
 using Telranix.AldeTro.DesignSurface.Models;
 using Telranix.DesignSurface;
-using Telranix.DesignSurface.Model;
 
 namespace Telranix.AldeTro.DesignSurface.ViewModels
 {

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Telranix.AldeTro.DesignSurface.ViewModels;
-using Telranix.AldeTro.DesignSurface.Views;
 
 namespace Telranix.AldeTro.DesignSurface.Tools.Behaviors
 {

@@ -1,7 +1,5 @@
 using Telranix.AldeTro.DesignSurface.ViewModels;
 using System.Windows;
-using Telranix.AldeTro.DesignSurface.Views;
-using Telranix.AldeTro.DesignSurface.Adorners;
 
 namespace Telranix.AldeTro.DesignSurface.Tools.Behaviors
 {

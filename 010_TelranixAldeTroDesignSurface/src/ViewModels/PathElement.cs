@@ -1,0 +1,45 @@
+using System.Windows.Media;
+using Telranix.AldeTro.DesignSurface.Models;
+
+namespace Telranix.AldeTro.DesignSurface.ViewModels
+{
+    /// <summary>
+    /// The element of a path node: it draws the node's geometry as it is.
+    /// </summary>
+    public class PathElement : ShapeElement
+    {
+        public PathElement()
+        {
+            Stretch = Stretch.None;
+        }
+
+        protected PathDocumentNode PathDocumentNode
+        {
+            get { return DocumentNode as PathDocumentNode; }
+        }
+
+        public PathGeometry PathGeometry
+        {
+            get { return PathDocumentNode.PathGeometry; }
+            set
+            {
+                PathDocumentNode.PathGeometry = value;
+                OnPropertyChanged("PathGeometry");
+                ResetRenderedGeometry();
+            }
+        }
+
+        /// <summary>
+        /// Gets half the drawn stroke, the margin the outline reaches beyond the geometry.
+        /// </summary>
+        public double HalfStrokeThickness
+        {
+            get { return GetStrokeThickness() / 2; }
+        }
+
+        protected override Geometry DefiningGeometry
+        {
+            get { return PathGeometry; }
+        }
+    }
+}
