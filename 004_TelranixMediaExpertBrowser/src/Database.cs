@@ -238,7 +238,8 @@ namespace Telranix.MediaExpert.Browser {
 
                     // The script is split on lines holding only GO, since SQL Server Compact runs
                     // one statement per command; a GO without line breaks around it is not split.
-                    foreach (string currentChunk in script.Split(new[] { Environment.NewLine + "GO" + Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries)) {
+                    // Windows and Unix line ends are both accepted.
+                    foreach (string currentChunk in script.Split(new[] { "\r\nGO\r\n", "\nGO\n" }, StringSplitOptions.RemoveEmptyEntries)) {
                         string currentQuery = currentChunk.Trim();
                         if (currentQuery.Length == 0)
                             continue;

@@ -6,6 +6,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
 using FlickrNet;
+using Telranix.MediaExpert.Browser.Indexing;
 
 using Photoset = FlickrNet.Photoset;
 

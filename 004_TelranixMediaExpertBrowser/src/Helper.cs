@@ -7,7 +7,7 @@ using System.ComponentModel;
 using System.Reflection;
 using Telranix.MediaExpert.Browser.Indexing;
 
-namespace Telranix.MediaExpert.Browser
+namespace Telranix.MediaExpert.Browser.Helpers
 {
 	public static class Helper
 	{

@@ -11,6 +11,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using Telranix.MediaExpert.Browser.Helpers;
+using Telranix.MediaExpert.Browser.Indexing;
 
 namespace Telranix.MediaExpert.Browser
 {

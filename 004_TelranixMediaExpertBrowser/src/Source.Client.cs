@@ -9,7 +9,6 @@ using System.Security.Permissions;
 using System.Xml.Serialization;
 using Telranix.MediaExpert.Browser.Helpers;
 using Telranix.MediaExpert.Browser.Indexing;
-using Telranix.MediaExpert.Browser.Settings;
 using System.Data.Objects;
 using SystemIO = System.IO;
 

@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using System.Windows;
 using Telranix.MediaExpert.Editor;
+using Telranix.MediaExpert.Editor.Helpers;
 using Telranix.MediaExpert.Editor.PropertySystem;
 using Telranix.MediaExpert.LeadToolEffects.Properties;
 using Leadtools;

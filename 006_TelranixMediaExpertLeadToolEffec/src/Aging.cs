@@ -6,11 +6,13 @@ using System.Windows;
 using System.Windows.Media;
 using Telranix.MediaExpert.Editor;
 using Telranix.MediaExpert.Editor.Controls;
+using Telranix.MediaExpert.Editor.Helpers;
 using Telranix.MediaExpert.Editor.PropertySystem;
 using Telranix.MediaExpert.LeadToolEffects.Properties;
 using Leadtools.ImageProcessing.Color;
 using Leadtools.ImageProcessing.Effects;
 using Leadtools.ImageProcessing.SpecialEffects;
+using Colors = Leadtools.Windows.Media.Colors;
 
 namespace Telranix.MediaExpert.LeadToolEffects
 {

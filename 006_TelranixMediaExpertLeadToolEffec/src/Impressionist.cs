@@ -3,6 +3,7 @@ namespace Telranix.MediaExpert.LeadToolEffects {
 
     using System.Windows;
     using Telranix.MediaExpert.Editor;
+    using Telranix.MediaExpert.Editor.Helpers;
     using Telranix.MediaExpert.Editor.PropertySystem;
     using Telranix.MediaExpert.LeadToolEffects.Properties;
     using Leadtools.ImageProcessing.SpecialEffects;

@@ -5,6 +5,7 @@ namespace Telranix.MediaExpert.LeadToolEffects {
     using System.Windows;
     using System.Windows.Media;
     using Telranix.MediaExpert.Editor;
+    using Telranix.MediaExpert.Editor.Helpers;
     using Telranix.MediaExpert.Editor.PropertySystem;
     using Telranix.MediaExpert.LeadToolEffects.Properties;
     using Leadtools;

@@ -6,6 +6,7 @@ using Leadtools.ImageProcessing;
 using Leadtools.ImageProcessing.Color;
 
 using Telranix.MediaExpert.Editor;
+using Telranix.MediaExpert.Editor.Helpers;
 using Telranix.MediaExpert.Editor.PropertySystem;
 using Telranix.MediaExpert.LeadToolEffects.Properties;
 

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Linq.Expressions;
 using Telranix.MediaExpert.Editor;
-using Telranix.MediaExpert.Editor.ParameterSystem;
 using Telranix.MediaExpert.Editor.PropertySystem;
 using Leadtools;
 using Leadtools.ImageProcessing;

@@ -2,13 +2,14 @@ using System;
 using System.Windows;
 using System.Linq.Expressions;
 using Telranix.MediaExpert.Editor;
-using Telranix.MediaExpert.Editor.ParameterSystem;
+using Telranix.MediaExpert.Editor.Helpers;
 using Telranix.MediaExpert.Editor.PropertySystem;
 using Leadtools;
 using Leadtools.ImageProcessing;
 using Leadtools.ImageProcessing.Effects;
 using Leadtools.ImageProcessing.Color;
 using Leadtools.ImageProcessing.SpecialEffects;
+using GDI = Leadtools.Windows.Media;
 using Telranix.MediaExpert.LeadToolEffects.Properties;
 
 namespace Telranix.MediaExpert.LeadToolEffects

@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Linq.Expressions;
 using Telranix.MediaExpert.Editor;
-using Telranix.MediaExpert.Editor.ParameterSystem;
+using Telranix.MediaExpert.Editor.Helpers;
 using Telranix.MediaExpert.Editor.PropertySystem;
 using Leadtools;
 using Leadtools.ImageProcessing;

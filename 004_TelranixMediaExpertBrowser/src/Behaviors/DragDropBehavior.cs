@@ -26,7 +26,7 @@ namespace Telranix.MediaExpert.Browser.Behaviors
 		/// </summary>
 		private const int DragWaitCounterLimit = 10;
 
-		private DragAdorner _dragAdorner;
+		private DragDropAdorner _dragAdorner;
 		private object _dragDropData;
 		private Point _dragStartPosition;
 		private DropAdorner _dropAdorner;
@@ -399,7 +399,7 @@ namespace Telranix.MediaExpert.Browser.Behaviors
 			var positionOrTopOrBottom = UIHelper.GetRelativeVerticalMousePosition(itemsControl, e.GetPosition(itemsControl));
 
 			// Drag drop scrolling
-			if (positionOrTopOrBottom != UIHelper.RelativeVerticalMousePosition.NotTopOrBottom)
+			if (positionOrTopOrBottom != UIHelper.RelativeVerticalMousePosition.Middle)
 			{
 				//ignore only events for a while
 				if (_dragScrollWaitCounter == DragWaitCounterLimit)
@@ -444,7 +444,7 @@ namespace Telranix.MediaExpert.Browser.Behaviors
 			if (layer == null) return;
 
 			//draw drag
-			_dragAdorner = new DragAdorner(dragData, DataTemplate, itemsControl, layer, DragAdornerOpacity);
+			_dragAdorner = new DragDropAdorner(dragData, itemsControl, layer, DragAdornerOpacity, false, 0, 0) { ContentTemplate = DataTemplate };
 
 			//Change size
 			var container = base.AssociatedObject.ItemContainerGenerator.ContainerFromItem(dragData) as FrameworkElement;

@@ -1,7 +1,6 @@
 namespace Telranix.MediaExpert.Browser.Behaviors
 {
     using Telranix.MediaExpert.Browser.Helpers;
-    using Telranix.MediaExpert.Browser.Mef;
     using System;
     using System.Collections;
     using System.Collections.Generic;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
-using Telranix.NetGallery3.Core.ServiceClient.Message;
 
 namespace Telranix.MediaExpert.Browser.Caching
 {

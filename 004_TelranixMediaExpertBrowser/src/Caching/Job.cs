@@ -6,7 +6,6 @@ namespace Telranix.MediaExpert.Browser.Caching
     using System.Linq;
     using System.Windows.Input;
     using Telranix.MediaExpert.Browser.Commands;
-    using Telranix.NetGallery3.Core.ServiceClient.Message;
 
     /// <summary>
     /// Runs its own Work, or, as a group, starts its child jobs in list order.
@@ -36,7 +35,7 @@ namespace Telranix.MediaExpert.Browser.Caching
         /// Work is null here, so Process must take the group path.
         /// </summary>
         public Job(JobService jobService, ElementInstance elementInstance, IEnumerable<Job> jobs, bool async = true)
-            : this(jobService, elementInstance, null, async)
+            : this(jobService, elementInstance, (Action<Job>)null, async)
         {
             SetParent(jobs);
             ChildJobs = new System.Collections.ObjectModel.ObservableCollection<Job>(jobs);

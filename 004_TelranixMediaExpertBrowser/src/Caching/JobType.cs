@@ -1,11 +1,8 @@
 using System;
 using System.Windows;
-using Telranix.MediaExpert.Browser.Caching.DataAgents;
 using Telranix.MediaExpert.Browser.Controls;
-using Telranix.MediaExpert.Browser.FrameworkEx;
 using Telranix.MediaExpert.Browser.Helpers;
 using Telranix.MediaExpert.Browser.Indexing;
-using Telranix.MediaExpert.Browser.MediaSharing.Picasa;
 using Telranix.MediaExpert.Browser.Properties;
 
 namespace Telranix.MediaExpert.Browser.Caching

@@ -100,7 +100,7 @@ namespace Telranix.MediaExpert.Browser.Commands
         {
             // With no view the current filter is taken as null, so only the Filters source
             // decides.
-            Organizing.Filter currentFilter = MediaView == null ? null : MediaView.Filter;
+            Telranix.MediaExpert.Browser.Filter currentFilter = MediaView == null ? null : MediaView.Filter;
             // Disabled once the current filter is already in the source, so the same filter cannot
             // be saved twice.
             return Filters != null && !Filters.Contains(currentFilter);
@@ -113,7 +113,7 @@ namespace Telranix.MediaExpert.Browser.Commands
 
         protected override void OnExecute(object parameter)
         {
-            Organizing.Filter currentFilter = MediaView.Filter;
+            Telranix.MediaExpert.Browser.Filter currentFilter = MediaView.Filter;
 
             // Names clash regardless of case, so "Trip" and "trip" count as the same name.
             StringComparer comparer = StringComparer.OrdinalIgnoreCase;

@@ -4,7 +4,7 @@ using Telranix.MediaExpert.Browser.Organizing;
 using Telranix.MediaExpert.Browser.Properties;
 using System.Linq;
 using Telranix.MediaExpert.Browser.Helpers;
-using Avd;
+
 using Telranix.MediaExpert.Browser.Controls;
 
 namespace Telranix.MediaExpert.Browser.Commands

@@ -127,7 +127,7 @@ namespace Telranix.MediaExpert.Browser.Controls
 
                 // The trigger is attached to the inner box, so every text change there runs the
                 // search command.
-                TriggerCollection triggers = Interaction.GetTriggers( value );
+                System.Windows.Interactivity.TriggerCollection triggers = Interaction.GetTriggers( value );
                 triggers.Add(action);
 
 

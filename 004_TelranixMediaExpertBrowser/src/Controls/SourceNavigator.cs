@@ -18,7 +18,6 @@ namespace Telranix.MediaExpert.Browser.Controls
 {
     using Indexing;
     using Helpers;
-    using Telranix.MediaExpert.Browser.Common;
 
     public class SourceNavigator : GroupMappedNavigator, IComparer, ISupportInitialize
     {

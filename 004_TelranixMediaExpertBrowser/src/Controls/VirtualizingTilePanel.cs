@@ -1557,7 +1557,7 @@ namespace Telranix.MediaExpert.Browser.Controls
             }
 
             // Get the listbox that owns the control and handles the selection based on the keydown events
-            var listBoxParent = WpfUIExtensions.GetVisualParentOfType<ListBox>(this);
+            var listBoxParent = UIHelper.GetVisualParentOfType<ListBox>(this);
             if (listBoxParent != null)
             {
                 // Gets the lastitemaction using reflection because it's a readonly property that can't be accessed directly
@@ -1847,7 +1847,7 @@ namespace Telranix.MediaExpert.Browser.Controls
         {
             if (_items != null)
             {
-                var listBox = WpfUIExtensions.GetVisualParentOfType<ListBox>(this);
+                var listBox = UIHelper.GetVisualParentOfType<ListBox>(this);
 
                 if (listBox != null)
                 {

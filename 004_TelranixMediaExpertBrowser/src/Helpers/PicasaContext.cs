@@ -8,6 +8,7 @@ using Google.GData.Client;
 using Google.GData.Extensions;
 using Google.GData.Photos;
 using Telranix.MediaExpert.Browser.Properties;
+using Telranix.MediaExpert.Browser.Indexing;
 
 
 namespace Telranix.MediaExpert.Browser.Helpers

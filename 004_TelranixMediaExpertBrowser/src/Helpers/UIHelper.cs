@@ -90,7 +90,7 @@ namespace Telranix.MediaExpert.Browser.Helpers
         /// Lazy depth-first walk with an explicit stack. The last child pushed is expanded first,
         /// so below the first level the order is not document order.
         /// </summary>
-        public static IEnumerable<T> GetVisualChilds<T>(DependencyObject d) where T: DependencyObject
+        public static IEnumerable<T> GetVisualChilds<T>(this DependencyObject d) where T: DependencyObject
         {
             Stack<DependencyObject> stack = new Stack<DependencyObject>();
             stack.Push(d);
@@ -113,7 +113,7 @@ namespace Telranix.MediaExpert.Browser.Helpers
         /// Starts at the parent, so element itself never matches. Returns null once the root is
         /// passed.
         /// </summary>
-        public static T GetVisualParentOfType<T>(DependencyObject element) where T: DependencyObject
+        public static T GetVisualParentOfType<T>(this DependencyObject element) where T: DependencyObject
         {
             DependencyObject parent = VisualTreeHelper.GetParent(element);
             if (parent == null)
@@ -194,6 +194,14 @@ namespace Telranix.MediaExpert.Browser.Helpers
         public static bool IsDragMovementBigEnough(Point initialMousePosition, Point currentPosition, double minXDragDistance, double minYDragDistance)
         {
             return ((Math.Abs((double) (currentPosition.X - initialMousePosition.X)) >= minXDragDistance) || (Math.Abs((double) (currentPosition.Y - initialMousePosition.Y)) >= minYDragDistance));
+        }
+
+        /// <summary>
+        /// True for null or for a sequence with no item.
+        /// </summary>
+        public static bool IsNullOrEmpty<T>(this IEnumerable<T> source)
+        {
+            return source == null || !source.Any();
         }
 
         public enum RelativeVerticalMousePosition

@@ -4,6 +4,7 @@ using System.IO;
 using System.Net;
 using System.Windows;
 using Telranix.MediaExpert.Browser.Caching;
+using Telranix.MediaExpert.Browser.Helpers;
 
 namespace Telranix.MediaExpert.Browser.Indexing
 {

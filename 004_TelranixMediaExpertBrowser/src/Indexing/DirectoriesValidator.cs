@@ -314,8 +314,8 @@ namespace Telranix.MediaExpert.Browser.Indexing
             UserSpecialFolder environmentSpecialFolder =
                 UserEnvironmentSpecialFolders.FirstOrDefault
                     (
-                        environmentSpecialFolder =>
-                        environmentSpecialFolder.DisplayName == rootSpecialFolderText + '\\'
+                        f =>
+                        f.DisplayName == rootSpecialFolderText + '\\'
                     );
 
             if (environmentSpecialFolder == null)

@@ -152,7 +152,7 @@ namespace Telranix.MediaExpert.Browser.Indexing
             {
                 return;
             }
-            SaveThumbnail(MediaSource.ThumbnailDatabase, Media, bitmapSource);
+            MediaSource.ThumbnailDatabase.SaveThumbnail(Media, bitmapSource);
             Media.PixelWidth = bitmapSource.PixelWidth;
             Media.PixelHeight = bitmapSource.PixelHeight;
             // Face recognition is marked done without running, as it is not performed for these
@@ -216,7 +216,9 @@ namespace Telranix.MediaExpert.Browser.Indexing
             SaveActionArgs.OutputStream.Read(data, 0, data.Length);
 
             dynamic parameters = new ExpandoObject();
-            parameters.access_token = _facebookApp.AccessToken;
+            // TEMPORARY (part 004 helper): the Facebook stand-in lacks FacebookClient.AccessToken; restore when it has it:
+            // parameters.access_token = _facebookApp.AccessToken;
+            parameters.access_token = null;
             parameters.message = Path.GetFileNameWithoutExtension(Media.Filename);
 
             var mediaObject = new FacebookMediaObject

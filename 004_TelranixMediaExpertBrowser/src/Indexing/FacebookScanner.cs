@@ -120,10 +120,10 @@ namespace Telranix.MediaExpert.Browser.Indexing
                     }
                     dynamic photoName = FacebookMediaSource.GetPhotoName(photoWrapper);
                     // A new media always counts as moved, so it is always queued and invalidated.
-                    bool photoMoved = isNewMedia || media.Filepath != albumPath;
+                    bool photoMoved = isNewMedia || media.Filepath == null || media.Filepath.Length != 1 || media.Filepath[0] != albumPath;
                     dynamic photoChanged = (photoMoved || media.Filename != photoName);
                     media.Filename = photoName;
-                    media.Filepath = albumPath;
+                    media.Filepath = new[] { albumPath };
                     // Photos uploaded by someone other than the signed-in user are marked
                     // read-only.
                     media.IsReadOnly = photoWrapper.from.id != _user.id;

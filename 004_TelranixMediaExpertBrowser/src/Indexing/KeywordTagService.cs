@@ -13,7 +13,6 @@ namespace Telranix.MediaExpert.Browser.Indexing {
     using System.Windows.Media.Imaging;
     using System.IO;
     using Telranix.MediaExpert.Browser;
-    using Telranix.MediaExpert.Browser.Business;
     using Telranix.MediaExpert.Browser.Helpers;
 
 

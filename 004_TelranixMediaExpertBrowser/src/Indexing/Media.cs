@@ -1,7 +1,6 @@
 namespace Telranix.MediaExpert.Browser.Indexing {
     using System;
     using Telranix.MediaExpert.Browser.Helpers;
-    using Telranix.MediaExpert.Browser.Data;
 
 
     public sealed class Media {

@@ -484,10 +484,10 @@ namespace Telranix.MediaExpert.Browser.Indexing
 
 		private Source EnsureOnlineSource(OnlineSourceInfo onlineSourceInfo)
 		{
-			return this.EnsureOnlineSource(onlineSourceInfo.Name, onlineSourceInfo.Uri, (OnlineSourceType)onlineSourceInfo.Type);
+			return this.EnsureOnlineSource(onlineSourceInfo.Name, onlineSourceInfo.Uri, (SourceType)onlineSourceInfo.Type);
 		}
 
-		private Source EnsureOnlineSource(string name, string uri, OnlineSourceType type)
+		private Source EnsureOnlineSource(string name, string uri, SourceType type)
 		{
 			// Online accounts are matched by name only, so two accounts with the same name share
 			// one Source.

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Threading;
-using Telranix.MediaExpert.Browser.Events;
 using Google.GData.Client;
 using Google.GData.Extensions;
 using Google.GData.Photos;

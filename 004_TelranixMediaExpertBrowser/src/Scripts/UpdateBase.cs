@@ -129,10 +129,10 @@ namespace Telranix.MediaExpert.Browser.Scripts
 		protected void RunScript(string scriptname)
 		{
 			string script = GetScript(scriptname);
-			// Statements are split on a line holding only GO; a GO that is not on its own line
-			// stays inside the statement.
+			// Statements are split on a line holding only GO, with Windows or Unix line ends; a GO
+			// that is not on its own line stays inside the statement.
 			string[] statements = script.Split(
-				new string[] { Environment.NewLine + "GO" + Environment.NewLine },
+				new string[] { "\r\nGO\r\n", "\nGO\n" },
 				StringSplitOptions.RemoveEmptyEntries);
 
 			if (statements.Length == 0) return;

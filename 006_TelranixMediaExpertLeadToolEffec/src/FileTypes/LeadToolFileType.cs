@@ -26,6 +26,17 @@ namespace Telranix.MediaExpert.LeadToolEffects.FileTypes
             RasterCodecs.Startup();
         }
 
+        private readonly System.Windows.Threading.Dispatcher _dispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
+
+        /// <summary>
+        /// The dispatcher of the thread that created this file type; subclasses read their save
+        /// settings through it.
+        /// </summary>
+        protected System.Windows.Threading.Dispatcher Dispatcher
+        {
+            get { return _dispatcher; }
+        }
+
         /// <summary>
         /// Decodes only the first page and returns a frozen-size Pbgra32 WriteableBitmap. Codec
         /// errors come back as FileFormatException, so callers handle a single exception type.
