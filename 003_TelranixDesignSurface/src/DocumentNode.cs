@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows.Markup;
 
@@ -35,6 +36,21 @@ namespace Telranix.DesignSurface
         public bool ShouldSerializeChildren()
         {
             return _children.Count > 0;
+        }
+
+        /// <summary>
+        /// Gets the children, their children and so on, depth first.
+        /// </summary>
+        public IEnumerable<DocumentNode> GetDescendants()
+        {
+            foreach (DocumentNode child in _children)
+            {
+                yield return child;
+                foreach (DocumentNode descendant in child.GetDescendants())
+                {
+                    yield return descendant;
+                }
+            }
         }
 
         /// <summary>

@@ -76,6 +76,20 @@ namespace Telranix.DesignSurface
             return new List<SceneElement>();
         }
 
+        /// <summary>
+        /// The visuals a hit test found, filled by MyHitTestResult.
+        /// </summary>
+        protected readonly List<DependencyObject> hitResultsList = new List<DependencyObject>();
+
+        /// <summary>
+        /// Collects every visual hit into hitResultsList and goes on to the next.
+        /// </summary>
+        protected HitTestResultBehavior MyHitTestResult(HitTestResult result)
+        {
+            this.hitResultsList.Add(result.VisualHit);
+            return HitTestResultBehavior.Continue;
+        }
+
         public IList<SceneElement> GetElementsAtPoint(Point point)
         {
             return this.PerformHitTest(new PointHitTestParameters(point), null, false, false);

@@ -16,7 +16,11 @@ namespace Telranix.DesignSurface.Tools
         TopEdge = 2,
         RightEdge = 4,
         BottomEdge = 8,
-        All = LeftEdge | TopEdge | RightEdge | BottomEdge
+        All = LeftEdge | TopEdge | RightEdge | BottomEdge,
+        Left = LeftEdge,
+        Top = TopEdge,
+        Right = RightEdge,
+        Bottom = BottomEdge
     }
 
     /// <summary>
@@ -90,6 +94,16 @@ namespace Telranix.DesignSurface.Tools
         {
             _behaviors.Add(behavior);
             behavior.Attach();
+        }
+
+        /// <summary>
+        /// Pushes a behavior and hands it the press that made its parent push it, so it starts as
+        /// if the press had been its own.
+        /// </summary>
+        public bool PushBehavior(ToolBehavior behavior, Point buttonDownPosition)
+        {
+            this.PushBehavior(behavior);
+            return behavior.OnButtonDown(buttonDownPosition);
         }
 
         /// <summary>

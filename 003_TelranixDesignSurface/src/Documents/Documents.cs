@@ -52,14 +52,16 @@ namespace Telranix.Documents
     {
         IDocumentView ActiveView { get; set; }
 
-        event EventHandler<ViewChangedEventArgs> ActiveViewChanging;
+        event ViewChangedEventHandler ActiveViewChanging;
 
-        event EventHandler<ViewChangedEventArgs> ActiveViewChanged;
+        event ViewChangedEventHandler ActiveViewChanged;
 
         void OpenView(IDocumentView view);
 
         void CloseView(IDocumentView view, bool closeDocument);
     }
+
+    public delegate void ViewChangedEventHandler(object sender, ViewChangedEventArgs e);
 
     public class ViewChangedEventArgs : EventArgs
     {
@@ -140,9 +142,9 @@ namespace Telranix.Documents
             }
         }
 
-        public event EventHandler<ViewChangedEventArgs> ActiveViewChanging;
+        public event ViewChangedEventHandler ActiveViewChanging;
 
-        public event EventHandler<ViewChangedEventArgs> ActiveViewChanged;
+        public event ViewChangedEventHandler ActiveViewChanged;
 
         public void OpenView(IDocumentView view)
         {

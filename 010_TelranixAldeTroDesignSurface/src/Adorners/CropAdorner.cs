@@ -8,10 +8,7 @@ using System.ComponentModel;
 using Telranix.AldeTro.DesignSurface.Views;
 using Telranix.AldeTro.DesignSurface.ViewModels;
 using TextBox = System.Windows.Controls.TextBox;
-using Telranix.AldeTro.DesignSurface.Tools.ElementContainers;
-using Telranix.AldeTro.Library.Views.DesignSurface;
 using Telranix.AldeTro.DesignSurface.Tools.Behaviors;
-using Telranix.AldeTro.DesignSurface.Utilities;
 
 namespace Telranix.AldeTro.DesignSurface.Adorners {
     /// <summary>

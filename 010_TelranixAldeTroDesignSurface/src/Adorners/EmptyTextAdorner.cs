@@ -9,6 +9,7 @@ using Telranix.Controls;
 using Telranix.AldeTro.DesignSurface.ViewModels;
 using Telranix.AldeTro.DesignSurface.Views;
 using System.ComponentModel;
+using Telranix.DesignSurface;
 
 namespace Telranix.AldeTro.DesignSurface.Adorners
 {

@@ -83,8 +83,8 @@ namespace Telranix.AldeTro.DesignSurface.Commands
             // Expects a PrintPreviewViewModel. These reads sit outside the try, so a different
             // view model fails here.
             Telranix.AldeTro.DesignSurface.ViewModels.PrintSettings printSettings = (SceneViewModel as PrintPreviewViewModel).PrintSettings;
-            Telranix.Documents.Document doc = (SceneViewModel as PrintPreviewViewModel).Document;
-            string jobName = ((Telranix.Documents.Document)doc).Caption;
+            Telranix.Documents.IDocument doc = (SceneViewModel as PrintPreviewViewModel).Document;
+            string jobName = doc.Caption;
 
             // Any exception from building or showing the dialog is swallowed, and the dialog
             // result is not used.

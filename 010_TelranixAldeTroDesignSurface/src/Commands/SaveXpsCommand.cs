@@ -47,7 +47,7 @@ namespace Telranix.AldeTro.DesignSurface.Commands
                     // or opened.
                     if (error != null)
                     {
-                        if (System.Windows.MessageBox.Show(StringTable.PrintCommand_MissingFiles, AutomationConversion.RemoveAccessKeyMarker(SerializerTable.TextLabel_Warning), MessageBoxButton.OK, MessageBoxImage.Warning) == MessageBoxResult.OK)
+                        if (System.Windows.MessageBox.Show(StringTable.PrintCommand_MissingFiles, caption, MessageBoxButton.OK, MessageBoxImage.Warning) == MessageBoxResult.OK)
                         {
                             return;
                         }
@@ -68,7 +68,7 @@ namespace Telranix.AldeTro.DesignSurface.Commands
                         {
                             // GetTempFileName returns a unique name, and the .xps extension lets
                             // the shell pick an XPS viewer.
-                            path = Path.GetTempFileName().Replace(".tmp", ".xps");
+                            path = System.IO.Path.GetTempFileName().Replace(".tmp", ".xps");
                         }
 
                         // A null path means the dialog was cancelled, so nothing is written or

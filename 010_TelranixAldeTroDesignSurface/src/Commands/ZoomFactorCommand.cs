@@ -1,6 +1,6 @@
 using System;
 using System.Windows;
-using Telranix.Controls.ZoomViewer;
+using static Telranix.Controls.ZoomViewer;
 using Telranix.DesignSurface;
 using Telranix.DesignSurface.Commands;
 using Telranix.AldeTro.DesignSurface.ViewModels;

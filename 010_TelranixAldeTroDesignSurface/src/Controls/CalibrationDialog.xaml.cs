@@ -1,5 +1,4 @@
 using Telranix.Documents;
-using Telranix.AldeTro.DesignSurface.IO;
 using Telranix.AldeTro.DesignSurface.ViewModels;
 
 using System;

@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Media;
 using Telranix.AldeTro.DesignSurface.Models;
 
@@ -6,7 +7,7 @@ namespace Telranix.AldeTro.DesignSurface.ViewModels
     /// <summary>
     /// The element of a path node: it draws the node's geometry as it is.
     /// </summary>
-    public class PathElement : ShapeElement
+    public class PathElement : ShapeElement, IPathElement
     {
         public PathElement()
         {
@@ -35,6 +36,11 @@ namespace Telranix.AldeTro.DesignSurface.ViewModels
         public double HalfStrokeThickness
         {
             get { return GetStrokeThickness() / 2; }
+        }
+
+        public PathTransformHelper TryCreateTransformHelper(Size startSize)
+        {
+            return PathGeometry == null ? null : new PathTransformHelper(this, startSize);
         }
 
         protected override Geometry DefiningGeometry

@@ -53,6 +53,8 @@ namespace Telranix.AldeTro.DesignSurface.ViewModels
             _commands.Add("DistributeTop", new DistributeTopCommand(this));
             _commands.Add("DistributeHorizontalCenters", new DistributeHorizontalCentersCommand(this));
             _commands.Add("RotateLeft", new RotateLeftCommand(this));
+            _commands.Add("ConvertToPath", new ConvertToPathCommand(this));
+            _commands.Add("SaveXps", new SaveXpsCommand(this, true));
             if (CommandService != null)
             {
                 foreach (KeyValuePair<string, ICommand> command in _commands)
@@ -101,6 +103,16 @@ namespace Telranix.AldeTro.DesignSurface.ViewModels
         /// Gets the tracker (the shared bounds and handles) of the selected elements.
         /// </summary>
         public TrackerHelper TrackerHelper { get; private set; }
+
+        public new PrintDocument Document
+        {
+            get { return base.Document as PrintDocument; }
+        }
+
+        /// <summary>
+        /// Gets the points and segments of paths selected for editing with the pen.
+        /// </summary>
+        public PathPartSelectionSet PathPartSelectionSet { get; } = new PathPartSelectionSet();
 
         protected override void OnSelectionChanged()
         {

@@ -1,4 +1,5 @@
 using System.Windows;
+using System.Windows.Media;
 using Telranix.AldeTro.DesignSurface.Tools.Behaviors.Tasks;
 using Telranix.DesignSurface.Tools;
 using Telranix.Documents.Undo;

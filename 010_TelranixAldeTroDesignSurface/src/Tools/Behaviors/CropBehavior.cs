@@ -6,10 +6,9 @@ using System.Windows.Input;
 using System.Diagnostics;
 using Telranix.DesignSurface;
 using Telranix.DesignSurface.Tools;
-using Telranix.DesignSurface.Utilities;
 using Telranix.AldeTro.DesignSurface.ViewModels;
 using Telranix.AldeTro.DesignSurface.Views;
-using Telranix.Controls.ZoomViewer;
+using static Telranix.Controls.ZoomViewer;
 
 namespace Telranix.AldeTro.DesignSurface.Tools.Behaviors
 {
@@ -578,8 +577,8 @@ namespace Telranix.AldeTro.DesignSurface.Tools.Behaviors
             CompositeTransform currentTransform = new CompositeTransform(_initialBrushTransform as TransformGroup);
 
               // Now, we need to do this all in our initial brush space
-            currentTransform.UpdateCenter(new Point(newTransform.CenterX, newTransform.CenterY));
-            currentTransform.ApplyScale(scale, new Point(currentTransform.CenterX, currentTransform.CenterY), _currentCenter);
+            TransformHelper.UpdateCenter(currentTransform, new Point(newTransform.CenterX, newTransform.CenterY));
+            TransformHelper.ApplyScale(currentTransform, scale, new Point(currentTransform.CenterX, currentTransform.CenterY), _currentCenter);
 
             EditTransaction.AddUndoUnit(new PropertyDictionaryChangeUndoUnit(ActiveSceneViewModel, EditingElement.DocumentNode, "BrushRelativeTransform", EditingElement.BrushRelativeTransform.CloneCurrentValue(), currentTransform.TransformGroup.CloneCurrentValue()));
         }

@@ -23,8 +23,9 @@ namespace Telranix.AldeTro.DesignSurface.Tools.Behaviors {
     }
 
     protected void ClearFeedback() {
-      // ActiveView is null when there is no view, or when the view is not a PrintView.
-      if (ActiveView != null) {
+      // ActiveView is null when there is no view, or when the view is not a PrintView; the
+      // adorner is null before a zone is loaded and once the view has dropped its zone.
+      if (ActiveView != null && ActiveView.FeedbackAdorner != null) {
         ActiveView.FeedbackAdorner.Clear();
       }
     }

@@ -60,7 +60,7 @@ namespace Telranix.AldeTro.DesignSurface.Tools.Behaviors
 				EnsureEditTransaction(StringTable.UndoUnit_Pencil);
 				PathElement pathElement = CreatePathElement();
 				Rect bounds = pathGeometry.Bounds;
-				double halfStrokeThickness = pathElement.GetHalfStrokeThickness();
+				double halfStrokeThickness = pathElement.HalfStrokeThickness;
 				pathGeometry.Transform = new TranslateTransform
 				{
 					X = halfStrokeThickness - bounds.X,

@@ -47,7 +47,7 @@ namespace Telranix.AldeTro.DesignSurface.Tools.Behaviors.Tasks
 			// Built from the rounded origin so the translation compensates for the origin actually
 			// stored, not the unrounded point.
 			Point newOriginInWorldCoordinates = new Point( bounds.Left + renderTransformOrigin.X * bounds.Width, bounds.Top + renderTransformOrigin.Y * bounds.Height );
-			transform.UpdateForNewOrigin( currentOriginInElementCoordinates, newOriginInWorldCoordinates );
+			TransformHelper.UpdateForNewOrigin( transform, currentOriginInElementCoordinates, newOriginInWorldCoordinates );
 			transform.TranslateX = RoundingHelper.RoundLength( transform.TranslateX );
 			transform.TranslateY = RoundingHelper.RoundLength( transform.TranslateY );
 			// Each value is assigned only when it differs from the current one.

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Collections.Generic;
 using Telranix.DesignSurface;
 using Telranix.DesignSurface.Tools;
-using Telranix.DesignSurface.ViewModels;
 using Telranix.AldeTro.DesignSurface.ViewModels;
 
 namespace Telranix.AldeTro.DesignSurface.Tools.Behaviors.Tasks {
