@@ -15,7 +15,10 @@ namespace Facebook
     {
         public FacebookClient(string accessToken)
         {
+            AccessToken = accessToken;
         }
+
+        public string AccessToken { get; set; }
 
         private static FacebookApiException NotSignedIn()
         {

@@ -113,6 +113,8 @@ namespace FlickrNet
         public SizeCollection PhotosGetSizes(string photoId) { throw NotSignedIn(); }
         public Collection<PhotoInfoTag> TagsGetListPhoto(string photoId) { throw NotSignedIn(); }
         public void PhotosDelete(string photoId) { throw NotSignedIn(); }
+        public void PhotosetsDelete(string photosetId) { throw NotSignedIn(); }
+        public Person PeopleGetInfo(string userId) { throw NotSignedIn(); }
         public void PhotosSetMeta(string photoId, string title, string description) { throw NotSignedIn(); }
         public void PhotosSetDates(string photoId, DateTime dateTaken, DateGranularity granularity) { throw NotSignedIn(); }
         public void PhotosSetTags(string photoId, string[] tags) { throw NotSignedIn(); }
@@ -126,5 +128,10 @@ namespace FlickrNet
         }
 
         public string ReplacePicture(Stream stream, string fileName, string photoId) { throw NotSignedIn(); }
+    }
+
+    public class Person
+    {
+        public bool IsPro { get; set; }
     }
 }

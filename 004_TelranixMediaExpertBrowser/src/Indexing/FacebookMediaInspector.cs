@@ -216,9 +216,7 @@ namespace Telranix.MediaExpert.Browser.Indexing
             SaveActionArgs.OutputStream.Read(data, 0, data.Length);
 
             dynamic parameters = new ExpandoObject();
-            // TEMPORARY (part 004 helper): the Facebook stand-in lacks FacebookClient.AccessToken; restore when it has it:
-            // parameters.access_token = _facebookApp.AccessToken;
-            parameters.access_token = null;
+            parameters.access_token = _facebookApp.AccessToken;
             parameters.message = Path.GetFileNameWithoutExtension(Media.Filename);
 
             var mediaObject = new FacebookMediaObject

@@ -261,8 +261,7 @@ if(albumExists)
 		}
 		try
 		{
-			// TEMPORARY (part 004 helper): the FlickrNet stand-in lacks Flickr.PhotosetsDelete; restore this call when it has it:
-			// connection.Api.PhotosetsDelete(photoset.PhotosetId);
+			connection.Api.PhotosetsDelete(photoset.PhotosetId);
 			string photoSetPath = connection.User.UserName + '\\' + folderpath;
 			// Only media whose single path segment equals "user\folder" are removed. Each is
 			// queued so the inspectors process the removal.
@@ -407,9 +406,7 @@ if(albumExists)
 		{
 			FlickrMediaSource.Connection connection = this.GetConnection();
 			// Makes a Flickr call on every read and requires a Pro account.
-			// TEMPORARY (part 004 helper): the FlickrNet stand-in lacks Flickr.PeopleGetInfo; restore when it has it:
-			// return connection.IsReady && connection.Api.PeopleGetInfo(connection.User.UserId).IsPro;
-			return false;
+			return connection.IsReady && connection.Api.PeopleGetInfo(connection.User.UserId).IsPro;
 }
 }
 
