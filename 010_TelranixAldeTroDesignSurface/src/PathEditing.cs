@@ -102,25 +102,56 @@ namespace Telranix.AldeTro.DesignSurface
     }
 
     /// <summary>
-    /// The path of an element as the path editor sees it.
+    /// The path of an element as the path editor sees it: a copy in single segments that the
+    /// editor changes between BeginEditing and EndEditing, when it goes back to the element.
     /// </summary>
-    public class PathEditorTarget
+    public abstract class PathEditorTarget
     {
-        public PathEditorTarget(PrintViewModel viewModel, Base2DElement element)
+        protected PathEditorTarget(PrintViewModel viewModel)
         {
             ViewModel = viewModel;
-            _element = element;
         }
-
-        private readonly Base2DElement _element;
 
         public PrintViewModel ViewModel { get; private set; }
 
         public PathGeometry PathGeometry { get; set; }
 
-        public virtual Base2DElement EditingElement { get { return _element; } }
+        public bool IsEditing { get; private set; }
 
-        public virtual PathType PathType { get { return PathType.ScenePath; } }
+        public abstract Base2DElement EditingElement { get; }
+
+        public abstract PathType PathType { get; }
+
+        /// <summary>Reloads PathGeometry from the element.</summary>
+        public abstract void UpdateCachedPath();
+
+        /// <summary>Ends any edit and takes the path out of the scene.</summary>
+        public abstract void RemovePath();
+
+        public void BeginEditing()
+        {
+            if (IsEditing)
+                return;
+            IsEditing = true;
+            BeginEditingInternal();
+        }
+
+        /// <summary>Writes the edited path back; pathJustCreated is true for a path the pen has just drawn.</summary>
+        public void EndEditing(bool pathJustCreated)
+        {
+            if (!IsEditing)
+                return;
+            IsEditing = false;
+            EndEditingInternal(pathJustCreated);
+        }
+
+        protected virtual void BeginEditingInternal()
+        {
+        }
+
+        protected virtual void EndEditingInternal(bool pathJustCreated)
+        {
+        }
     }
 
     /// <summary>

@@ -1,9 +1,69 @@
+using System;
 using System.Windows;
+using System.Windows.Threading;
+using BRAVATRO.Shell.Controls;
+using BRAVATRO.Shell.Interop;
+using SnapImport;
 
 namespace BRAVATRO.Shell
 {
-    /// <summary>The program's start: holds the shared commands and services that the windows find by key.</summary>
+    /// <summary>The program's start: holds the shared commands and services that the windows find by key
+    /// (App.xaml), reads the licence state, starts the tray service and opens <see cref="MainWindow"/>.</summary>
     public partial class App : Application
     {
+        public string ApplicationName { get { return "BRAVATRO"; } }
+
+        public string ApplicationLongName { get { return "BRAVATRO Photo Studio"; } }
+
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            base.OnStartup(e);
+            ShutdownMode = ShutdownMode.OnExplicitShutdown;
+
+            // Unregistered, the program runs as a trial: the serial-number dialog offers to register or to go
+            // on with the trial, whose features then count their uses (TrialFeatures).
+            bool? isRegistered = ReadIsRegistered();
+            TrialFeatures.IsTrial = isRegistered != true;
+            if (isRegistered == false)
+            {
+                if (new SerialNumberDialog().ShowDialog() != true)
+                {
+                    Shutdown();
+                    return;
+                }
+
+                TrialFeatures.IsTrial = ReadIsRegistered() != true;
+            }
+
+            DispatcherUnhandledException += HandleDispatcherUnhandledException;
+            TrayService.Start();
+            var window = new MainWindow { Title = ApplicationLongName };
+            MainWindow = window;
+            ShutdownMode = ShutdownMode.OnMainWindowClose;
+            window.Show();
+        }
+
+        private static void HandleDispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
+        {
+            BRAVATRO.Shell.MainWindow.WriteExceptionToLog(e.Exception);
+        }
+
+        /// <summary>The licence state kept by the serial manager; null when its library is not installed.</summary>
+        private static bool? ReadIsRegistered()
+        {
+            try
+            {
+                SNInfo sni = SnapMapping.GetSNI();
+                return sni.SNError == 0 && sni.SNState == SNState.Valid && sni.InstallMode == InstallMode.Registered;
+            }
+            catch (DllNotFoundException)
+            {
+                return null;
+            }
+            catch (EntryPointNotFoundException)
+            {
+                return null;
+            }
+        }
     }
 }

@@ -634,7 +634,7 @@ namespace BRAVATRO.Shell {
             if ((currentProjectItem != null) && ProjectItemCollection.Current.Contains(currentProjectItem)) {
                 if (!ToolboxControl.CancelCurrentToolbox(true) || !DecoratorPane.CancelCurrentPane(true)) { return; }
                 if (EditorContext.Current.RenderingInfo.IsDocumentDirty) {
-                    ValueChangedEventHandler<bool> handler = null;
+                    EventHandler handler = null;
                     handler = delegate {
                         EditorContext.Current.RenderingInfo.IsDocumentDirtyChanged -= handler;
                         ProjectStudioProjectItem.SaveFullBitmapSource(ProjectStudioCommandLineFilename);

@@ -114,6 +114,9 @@ namespace Telranix.AldeTro.DesignSurface.Models
             set;
         }
 
+        /// <summary>The name the element goes by; pieces of a released compound path keep it.</summary>
+        public string Caption { get; set; }
+
 		private double _Opacity;
 		[DefaultValue(1.0)]
 		public double Opacity

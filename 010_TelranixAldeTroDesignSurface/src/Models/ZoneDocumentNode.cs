@@ -31,8 +31,6 @@ namespace Telranix.AldeTro.DesignSurface.Models
             IsEnabled = true;
         }
 
-        public string Caption { get; set; }
-
         public bool IsBackSide { get; set; }
 
         public bool IsEnabled { get; set; }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
@@ -282,8 +283,16 @@ namespace Telranix.AldeTro.DesignSurface.Tools
             IPathElement pathElement = element as IPathElement;
             if (pathElement == null || pathElement.PathGeometry == null || pathType != PathType.ScenePath)
                 return null;
-            return new PathEditorTarget(element.ViewModel as PrintViewModel, element) { PathGeometry = pathElement.PathGeometry };
+            // One target lives as long as its element, so later calls only refresh its copy.
+            ScenePathEditorTarget target;
+            if (_pathEditorTargets.TryGetValue(element, out target))
+                target.UpdateCachedPath();
+            else
+                _pathEditorTargets.Add(element, target = new ScenePathEditorTarget(element));
+            return target;
         }
+
+        private static readonly ConditionalWeakTable<Base2DElement, ScenePathEditorTarget> _pathEditorTargets = new ConditionalWeakTable<Base2DElement, ScenePathEditorTarget>();
 
         private class PenCreateBehavior : PathCreateBehavior
         {

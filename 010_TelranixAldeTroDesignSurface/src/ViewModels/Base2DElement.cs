@@ -40,6 +40,36 @@ namespace Telranix.AldeTro.DesignSurface.ViewModels
             }
         }
 
+        public virtual string Caption
+        {
+            get { return Base2DDocumentNode.Caption; }
+            set
+            {
+                if (Base2DDocumentNode.Caption != value)
+                {
+                    Base2DDocumentNode.Caption = value;
+                    OnPropertyChanged("Caption");
+                }
+            }
+        }
+
+        /// <summary>
+        /// The path the element draws, for elements that have one (IPathElement); null otherwise.
+        /// </summary>
+        public virtual PathGeometry PathGeometry
+        {
+            get { return null; }
+            set { }
+        }
+
+        /// <summary>
+        /// Half the drawn stroke, the margin a path keeps inside the element's frame.
+        /// </summary>
+        public virtual double HalfStrokeThickness
+        {
+            get { return 0; }
+        }
+
         public double BlurRadius
         {
             get { return Base2DDocumentNode.BlurRadius; }

@@ -19,7 +19,7 @@ namespace Telranix.AldeTro.DesignSurface.ViewModels
             get { return DocumentNode as PathDocumentNode; }
         }
 
-        public PathGeometry PathGeometry
+        public override PathGeometry PathGeometry
         {
             get { return PathDocumentNode.PathGeometry; }
             set
@@ -33,7 +33,7 @@ namespace Telranix.AldeTro.DesignSurface.ViewModels
         /// <summary>
         /// Gets half the drawn stroke, the margin the outline reaches beyond the geometry.
         /// </summary>
-        public double HalfStrokeThickness
+        public override double HalfStrokeThickness
         {
             get { return GetStrokeThickness() / 2; }
         }

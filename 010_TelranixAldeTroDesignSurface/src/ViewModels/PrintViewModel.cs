@@ -54,6 +54,8 @@ namespace Telranix.AldeTro.DesignSurface.ViewModels
             _commands.Add("DistributeHorizontalCenters", new DistributeHorizontalCentersCommand(this));
             _commands.Add("RotateLeft", new RotateLeftCommand(this));
             _commands.Add("ConvertToPath", new ConvertToPathCommand(this));
+            _commands.Add("MakeCompoundPath", new MakeCompoundPathCommand(this));
+            _commands.Add("ReleaseCompoundPath", new ReleaseCompoundPathCommand(this));
             _commands.Add("SaveXps", new SaveXpsCommand(this, true));
             if (CommandService != null)
             {

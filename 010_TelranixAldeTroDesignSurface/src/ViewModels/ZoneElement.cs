@@ -33,7 +33,7 @@ namespace Telranix.AldeTro.DesignSurface.ViewModels
             get { return true; }
         }
 
-        public string Caption
+        public override string Caption
         {
             get { return ZoneDocumentNode.Caption; }
         }

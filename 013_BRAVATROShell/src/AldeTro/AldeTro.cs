@@ -15,9 +15,9 @@ using Telranix.Core;
 using Telranix.Documents;
 using Telranix.Documents.Commands;
 using Telranix.MediaExpert.Browser;
-using Telranix.MediaExpert.Browser.Utilities;
 using Telranix.MediaExpert.Browser.Caching;
 using Telranix.MediaExpert.Editor.Commands;
+using RelayCommand = Telranix.Core.RelayCommand;
 using Telranix.MediaExpert.Print;
 using Telranix.AldeTro.Data;
 using Telranix.AldeTro.Data.Papers;
@@ -26,14 +26,16 @@ using Telranix.AldeTro.DesignSurface.Models;
 using Telranix.AldeTro.DesignSurface.Views;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Events;
-using Microsoft.Practices.ServiceLocation;
-using Microsoft.Practices.Unity;
+using CommonServiceLocator;
+using Unity;
+using Unity.Lifetime;
+using Unity.ServiceLocation;
 using BRAVATRO.Shell.Browser;
 using BRAVATRO.Shell.AldeTro.Models;
 using BRAVATRO.Shell.AldeTro.ViewModels;
 using BRAVATRO.Shell.AldeTro.Views;
 using BRAVATRO.Shell.Properties;
-using MessageBox = BRAVATRO.Shell.AldeTro.MessageDialog;
+using MessageBox = BRAVATRO.Shell.MessageDialog;
 
 namespace BRAVATRO.Shell.AldeTro
 {

@@ -5,6 +5,7 @@ using System.Windows.Controls.Primitives;
 using Telranix.MediaExpert.Browser;
 using Telranix.MediaExpert.Browser.Commands;
 using Telranix.MediaExpert.Browser.Controls;
+using Telranix.MediaExpert.Browser.Helpers;
 using Telranix.MediaExpert.Browser.Indexing;
 using System.ComponentModel;
 using BRAVATRO.Shell.Properties;

@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media.Imaging;
+using Telranix.MediaExpert.Browser;
 using Telranix.MediaExpert.Browser.Indexing;
 using Telranix.MediaExpert.Editor;
 using Telranix.MediaExpert.Editor.FileTypes;

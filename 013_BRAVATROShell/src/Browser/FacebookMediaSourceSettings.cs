@@ -190,14 +190,14 @@ namespace BRAVATRO.Shell.Browser
 
             if (!this.IsSignedIn)
             {
-                return Resources.YouAreNotLoggedIntoYourFacebookAccount;
+                return Properties.Resources.YouAreNotLoggedIntoYourFacebookAccount;
             }
 
             dynamic user = this.ConnectionContext == null ? null : this.ConnectionContext.User;
             // The user name is read dynamically, so the user object must expose a name member at
             // run time.
-            dynamic name = user == null ? Resources.Unknown : user.name;
-            return string.Format(Resources.YouAreLoggedIntoYourFacebookAccountAs, name);
+            dynamic name = user == null ? Properties.Resources.Unknown : user.name;
+            return string.Format(Properties.Resources.YouAreLoggedIntoYourFacebookAccountAs, name);
         }
 
         /// <summary>

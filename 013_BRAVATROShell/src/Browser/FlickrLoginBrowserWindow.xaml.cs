@@ -6,6 +6,7 @@ namespace BRAVATRO.Shell.Browser {
     using System.Windows.Navigation;
     using System.Windows.Threading;
 
+    using Telranix.MediaExpert.Browser;
     using Telranix.MediaExpert.Browser.Commands;
     using Telranix.MediaExpert.Browser.Indexing;
 

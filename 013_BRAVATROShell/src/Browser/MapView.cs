@@ -6,7 +6,6 @@ namespace BRAVATRO.Shell.Browser {
     using Telranix.MediaExpert.Browser.Behaviors;
     using Telranix.MediaExpert.Browser.Commands;
     using Telranix.MediaExpert.Browser.Helpers;
-    using Telranix.MediaExpert.Browser.Metadatas;
     using Telranix.MediaExpert.Browser.Organizing;
 
     /// <summary>

@@ -7,18 +7,11 @@ using System.Windows.Controls;
 using Telranix.MediaExpert.Browser;
 using Telranix.MediaExpert.Browser.Commands;
 using Telranix.MediaExpert.Browser.Controls;
-using Telranix.MediaExpert.Browser.Controls.TreeView.ViewModel.Groups;
-using Telranix.MediaExpert.Browser.Extensibility;
 using Telranix.MediaExpert.Browser.Helpers;
 using Telranix.MediaExpert.Browser.Indexing;
-using Telranix.MediaExpert.Browser.Navigating;
 using Telranix.MediaExpert.Browser.Organizing;
-using Telranix.MediaExpert.Core.Organizing;
-using Telranix.MediaExpert.Utilities;
 using BRAVATRO.Shell.Settings;
 using System.Windows.Threading;
-using Telranix.MediaExpert.Browser.Common;
-using Telranix.Tools.FlowDocuments.DataSource;
 using System.Windows.Input;
 
 

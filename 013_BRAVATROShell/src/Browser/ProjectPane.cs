@@ -10,7 +10,6 @@ using Telranix.MediaExpert.Browser;
 using Telranix.MediaExpert.Browser.Commands;
 using Telranix.MediaExpert.Browser.Indexing;
 using Telranix.MediaExpert.Browser.Organizing;
-using Telranix.MediaExpert.Diagnostics;
 using Telranix.MediaExpert.Editor;
 using Telranix.MediaExpert.Editor.Helpers;
 using Microsoft.Win32;
@@ -264,11 +263,11 @@ namespace BRAVATRO.Shell.Browser
 						var newDocument = (Document) e.NewValue;
 						var oldDocument = (Document) e.OldValue;
 
-						// The handler is removed from the old document first, so a document the
-						// editor switched away from can no longer change its tray item.
+						// The editor has switched away from the old document: its tray item keeps a
+						// thumbnail and a temporary copy of it.
 						if (oldDocument != null)
 						{
-								oldDocument.Unloading -= HandleDocumentUnloading;
+								HandleDocumentUnloading(oldDocument, EventArgs.Empty);
 						}
 
 						if (newDocument == null)
@@ -310,7 +309,6 @@ namespace BRAVATRO.Shell.Browser
 								existingItem.PixelHeight = (int) newDocument.Height;
 						}
 
-						newDocument.Unloading += HandleDocumentUnloading;
 						// Ties the dirty flag to the new document, so its first edit can add the
 						// document to the tray.
 						pane.Bind(CurrentDocumentIsDirtyProperty, newDocument, Document.IsDirtyProperty);

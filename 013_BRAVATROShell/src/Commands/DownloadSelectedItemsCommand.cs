@@ -10,7 +10,6 @@ using Telranix.MediaExpert.Editor.FileTypes;
 using Telranix.MediaExpert.Print;
 using BRAVATRO.Shell.Browser;
 using BRAVATRO.Shell.Properties;
-using BRAVATRO.Windows.UI.Services;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Threading;

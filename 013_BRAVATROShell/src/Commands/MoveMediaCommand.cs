@@ -4,7 +4,6 @@ using Telranix.MediaExpert.Browser;
 using Telranix.MediaExpert.Browser.Commands;
 using Telranix.MediaExpert.Browser.Organizing;
 using BRAVATRO.Shell.Browser;
-using BRAVATRO.Windows.Interop;
 using System;
 using BRAVATRO.Shell.Properties;
 using System.Windows;

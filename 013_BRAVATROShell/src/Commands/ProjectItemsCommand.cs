@@ -11,7 +11,6 @@ using Telranix.MediaExpert.Browser;
 using Telranix.MediaExpert.Browser.Caching;
 using Telranix.MediaExpert.Browser.Commands;
 using Telranix.MediaExpert.Browser.Organizing;
-using Telranix.MediaExpert.Browser.Views;
 using BRAVATRO.Shell.Browser;
 using BRAVATRO.Shell.Properties;
 using BRAVATRO.Shell.Controls;

@@ -8,6 +8,7 @@ using Telranix.MediaExpert.Editor.Controls;
 using Telranix.MediaExpert.Editor.Controls.Helpers;
 using Telranix.MediaExpert.Editor.FileTypes;
 using Telranix.MediaExpert.Editor.Helpers;
+using Helper = Telranix.MediaExpert.Editor.Helpers.Helper;
 using BRAVATRO.Shell.Properties;
 using BRAVATRO.Shell.Settings;
 

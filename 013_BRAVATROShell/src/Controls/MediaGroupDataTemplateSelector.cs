@@ -57,7 +57,7 @@ namespace BRAVATRO.Shell.Controls
                     {
                         // This key is the mapping name, unlike the "...Template" keys used for the
                         // other groups.
-                        return element.FindResource("KeywordGroupMapping") as DataTemplate;
+                        return element.FindResource("KeywordGroupTemplate") as DataTemplate;
                     }
 
                     // return the default data template.

@@ -150,7 +150,7 @@ namespace BRAVATRO.Shell.Interop
 				// An item in edition is rendered from its document so the thumbnail shows unsaved
 				// edits.
 				var thumbnail = item.IsInEdition && document != null
-					? BitmapSourceHelper.CreateThumbnail(BitmapSourceHelper.Rasterize(document, null, document.DpiX, document.DpiY, null), null, ExifOrientation.Undefined)
+					? BitmapSourceHelper.CreateThumbnail(BitmapSourceHelper.Rasterize(document, null, document.DpiX, document.DpiY, null), null, ExifOrientation.Normal)
 					: item.Thumbnail;
 				if (thumbnail == null)
 				{
@@ -163,7 +163,7 @@ namespace BRAVATRO.Shell.Interop
 					}
 					else
 					{
-						thumbnail = BitmapSourceHelper.CreateThumbnail(BitmapSourceHelper.Rasterize(document, null, document.DpiX, document.DpiY, null), null, ExifOrientation.Undefined);
+						thumbnail = BitmapSourceHelper.CreateThumbnail(BitmapSourceHelper.Rasterize(document, null, document.DpiX, document.DpiY, null), null, ExifOrientation.Normal);
 					}
 				}
 				if (thumbnail == null) return;

@@ -1,6 +1,6 @@
 using System;
 using Telranix.Controls;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Telranix.Core.Services;
 using Telranix.Core.ViewModels;
 using Telranix.Documents;

@@ -20,7 +20,7 @@ using RoutedUICommand = System.Windows.Input.RoutedUICommand;
 using CommandHelpers = System.Windows.Input.CommandHelpers;
 using Telranix.AldeTro.DesignSurface.Commands;
 using CanExecuteRoutedEventHandler = System.Windows.Input.CanExecuteRoutedEventHandler;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace BRAVATRO.Shell.AldeTro.Views
 {

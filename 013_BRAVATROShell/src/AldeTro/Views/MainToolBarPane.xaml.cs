@@ -9,7 +9,7 @@ using Telranix.AldeTro.DesignSurface.Tools;
 using Telranix.AldeTro.DesignSurface.Views;
 
 
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 using BRAVATRO.Shell.AldeTro.ViewModels;
 using BRAVATRO.Shell.Properties;

@@ -2,12 +2,13 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Telranix.Core;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using BRAVATRO.Shell.AldeTro.Converters;
 using BRAVATRO.Shell.AldeTro.Models;
 using BRAVATRO.Shell.AldeTro.ViewModels;
 using System.IO;
 using Telranix.MediaExpert.Browser.Commands;
+using RelayCommand = Telranix.MediaExpert.Browser.Commands.RelayCommand;
 using System.Net;
 using BRAVATRO.Shell.Properties;
 
@@ -165,7 +166,7 @@ namespace BRAVATRO.Shell.AldeTro.Views
                                     if (webException != null && webException.Status == WebExceptionStatus.NameResolutionFailure &&
                                         !InternetHelper.IsConnectedToInternet("ftp.templates-server.example", 3000))
                                     {
-                                        var md = MessageDialog.Show(Resources.PP_Connection_Disconnected, Application.Current.MainWindow.Title, MessageBoxButton.OKCancel);
+                                        var md = MessageDialog.Show(Properties.Resources.PP_Connection_Disconnected, Application.Current.MainWindow.Title, MessageBoxButton.OKCancel);
                                         if (md == MessageBoxResult.OK)
                                         {
                                             // Retries the whole choose flow from the start with

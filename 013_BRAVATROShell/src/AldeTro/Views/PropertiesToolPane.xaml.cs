@@ -1,6 +1,6 @@
 using System.ComponentModel;
 using System.Windows.Controls;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace BRAVATRO.Shell.AldeTro.Views
 {

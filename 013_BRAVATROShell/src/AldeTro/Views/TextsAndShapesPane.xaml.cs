@@ -5,7 +5,7 @@ using Telranix.AldeTro.DesignSurface.Tools;
 
 using Telranix.AldeTro.DesignSurface;
 
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 
 using Telranix.AldeTro.DesignSurface.Commands;
