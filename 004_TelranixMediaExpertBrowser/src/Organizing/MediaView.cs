@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
+using System.IO;
 using System.Linq;
 using System.Windows.Data;
 using Telranix.MediaExpert.Browser.Indexing;
@@ -17,6 +19,7 @@ namespace Telranix.MediaExpert.Browser.Organizing
         private static MediaView _current;
         private SearchFilter _searchFilter;
         private GroupMapping _groupMapping;
+        private readonly HashSet<string> _selectingFilenames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>
         /// The first view made (for example the shell's "MediaView" resource) becomes Current.
@@ -112,6 +115,14 @@ namespace Telranix.MediaExpert.Browser.Organizing
             foreach (var source in Sources.ToArray()) RemoveSource(source);
         }
 
+        /// <summary>
+        /// The instance of this file is selected when it comes into the view (a file being moved or copied there).
+        /// </summary>
+        public void AddSelectingElementInstanceFilename(string filename)
+        {
+            _selectingFilenames.Add(filename);
+        }
+
         public void UnSelectAll()
         {
             foreach (var instance in SelectedItems.ToArray()) instance.IsSelected = false;
@@ -127,7 +138,12 @@ namespace Telranix.MediaExpert.Browser.Organizing
                 }
             if (e.NewItems != null)
                 foreach (ElementInstance instance in e.NewItems)
+                {
                     if (!Contains(instance)) Add(instance);
+                    if (instance.Filepath != null && instance.Filepath.Length > 0 &&
+                        _selectingFilenames.Remove(Path.Combine(instance.Filepath[0], instance.Filename ?? "")))
+                        instance.IsSelected = true;
+                }
         }
 
         /// <summary>

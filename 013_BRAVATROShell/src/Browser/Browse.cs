@@ -1,6 +1,9 @@
 using System;
+using System.IO;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Telranix.MediaExpert.Browser;
@@ -10,6 +13,7 @@ using Telranix.MediaExpert.Browser.Organizing;
 using BRAVATRO.Shell.Controls;
 using Telranix.MediaExpert.Editor;
 using BRAVATRO.Shell.Settings;
+using Telranix.MediaExpert.Browser.Commands;
 
 namespace BRAVATRO.Shell.Browser
 {
@@ -82,6 +86,17 @@ namespace BRAVATRO.Shell.Browser
 			// movement stops, rather than on every step.
 			_timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
 			_timer.Tick += HandleTimerTick;
+			// The tag editor, the move-to-a-new-folder pane and the properties pane are modal dialogs
+			// that nothing else opens: they act on the selected media (the properties pane on the first).
+			ShowMediaTagEditorCommand = new RelayCommand(o => ModalDialog.ShowModal(new MediaTagEditor
+				{
+					Medias = MediaView.SelectedItems.ToList(),
+					AutoCompleteSource = TryFindResource("AutoCompleteSourceForTag") as AutoCompleteSource
+				}), o => MediaView != null && MediaView.SelectedItems.Count > 0);
+			ShowMoveToFolderCommand = new RelayCommand(o => ModalDialog.ShowModal(new MediaMoveToFolderOptions { MediaView = MediaView }),
+				o => MediaView != null && MediaView.SelectedItems.Count > 0);
+			ShowMediaPropertiesCommand = new RelayCommand(o => ModalDialog.ShowModal(new MediaProperties { Media = MediaView.SelectedItems[0] }),
+				o => MediaView != null && MediaView.SelectedItems.Count > 0);
 		}
 
 		#endregion Constructors
@@ -112,6 +127,12 @@ namespace BRAVATRO.Shell.Browser
 			get { return (ShellSettingsService)GetValue(ShellSettingsServiceProperty); }
 			set { SetValue(ShellSettingsServiceProperty, value); }
 		}
+
+		public ICommand ShowMediaPropertiesCommand { get; private set; }
+
+		public ICommand ShowMediaTagEditorCommand { get; private set; }
+
+		public ICommand ShowMoveToFolderCommand { get; private set; }
 
 		public TagStamper TagStamper
 		{
@@ -146,6 +167,36 @@ namespace BRAVATRO.Shell.Browser
 			_timer.Stop();
 			ShellSettingsService.Settings.MediaNavigationPaneWidth = (decimal)MediaNavigationPaneWidth;
 			ShellSettingsService.Save();
+		}
+
+		/// <summary>
+		/// A double click on a media edits it when the FileDoubleClickToEdit setting is on (or when it is online:
+		/// the editor downloads it), else opens the viewer, with the viewer settings, on the local media of the view.
+		/// </summary>
+		protected override void OnMouseDoubleClick(MouseButtonEventArgs e)
+		{
+			base.OnMouseDoubleClick(e);
+			var element = e.OriginalSource as FrameworkElement;
+			var data = element == null ? null : element.DataContext;
+			var instance = data is MediaItem ? ((MediaItem)data).ElementInstance : data as ElementInstance;
+			if (e.Handled || instance == null || !instance.MediaSource.IsPresent)
+				return;
+			e.Handled = true;
+			AppSetting settings = ShellSettingsService.Settings;
+			if (settings.FileDoubleClickToEdit || instance.MediaSource.Source.IsOnline)
+			{
+				((ICommand)FindResource("EditProjectItemCommand")).Execute(instance);
+				return;
+			}
+			var viewer = Telranix.MediaExpert.Viewer.ImageViewerFactory.CreateViewer(Path.Combine(instance.Filepath[0], instance.Filename), instance.Id);
+			viewer.Config.DisplayImageInfo = settings.ViewerShowImageInfo;
+			viewer.Config.IsZoomWithMouseWheel = settings.ViewerMousewheelZoom;
+			var photos = viewer.GetGallery().PhotoService;
+			photos.IsToolbarPinned = settings.ViewerIsToolbarPinned;
+			foreach (var i in CollectionViewSource.GetDefaultView(MediaView).OfType<ElementInstance>().Where(i => i.MediaSource.IsPresent && !i.MediaSource.Source.IsOnline))
+				photos.CachedPhotos.Add(new Telranix.MediaExpert.Viewer.CachedPhoto { Filename = Path.Combine(i.Filepath[0], i.Filename), Id = i.Id, Rating = i.Rating, CanRotate = i.CanRotate });
+			viewer.Closed += (s, a) => { settings.ViewerIsToolbarPinned = photos.IsToolbarPinned; ShellSettingsService.Save(); };
+			viewer.Show();
 		}
 
 		//Press escape to cancel Stam mode

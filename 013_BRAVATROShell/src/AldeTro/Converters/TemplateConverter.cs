@@ -476,12 +476,12 @@ namespace BRAVATRO.Shell.AldeTro.Converters
                             // from the source.
                             if (e.Name.LocalName == "HeartDocumentNode")
                             {
-                                type = Type.GetType("Telranix.AldeTro.DesignSurface.Models.PathDocumentNode, Telranix.AldeTro.DesignSurfac.");
+                                type = Type.GetType("Telranix.AldeTro.DesignSurface.Models.PathDocumentNode, Telranix.AldeTro.DesignSurface");
                                 isHeart = true;
                             }
                             if (e.Name.LocalName == "LineDocumentNode")
                             {
-                                type = Type.GetType("Telranix.AldeTro.DesignSurface.Models.PathDocumentNode, Telranix.AldeTro.DesignSurfac.");
+                                type = Type.GetType("Telranix.AldeTro.DesignSurface.Models.PathDocumentNode, Telranix.AldeTro.DesignSurface");
                                 isLine = true;
                             }
 
