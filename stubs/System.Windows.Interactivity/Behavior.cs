@@ -26,13 +26,20 @@ namespace System.Windows.Interactivity
 	/// <summary>Runs its actions when the trigger fires; the actions attach to the trigger's element.</summary>
 	public abstract class TriggerBase : AttachedObject
 	{
+		private static readonly DependencyPropertyKey ActionsPropertyKey =
+			DependencyProperty.RegisterReadOnly("Actions", typeof(TriggerActionCollection), typeof(TriggerBase), null);
+
 		internal TriggerBase(Type associatedType)
 			: base(associatedType)
 		{
-			Actions = new TriggerActionCollection();
+			// Held in a dependency property, so that the actions take the trigger's data context.
+			SetValue(ActionsPropertyKey, new TriggerActionCollection());
 		}
 
-		public TriggerActionCollection Actions { get; }
+		public TriggerActionCollection Actions
+		{
+			get { return (TriggerActionCollection)GetValue(ActionsPropertyKey.DependencyProperty); }
+		}
 
 		internal override void OnAttachedCore()
 		{

@@ -1,6 +1,8 @@
 // Stand-in for System.Windows.Interactivity (the Blend behaviors library): behaviors, triggers and trigger actions
 // that attach to an element through the attached collections of Interaction.
-using System.Collections.ObjectModel;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Linq;
 
 namespace System.Windows.Interactivity
 {
@@ -36,7 +38,7 @@ namespace System.Windows.Interactivity
 
 		private static TCollection GetCollection<TCollection, T>(DependencyObject obj, DependencyProperty property)
 			where TCollection : AttachableCollection<T>, new()
-			where T : IAttachedObject
+			where T : DependencyObject, IAttachedObject
 		{
 			var collection = (TCollection)obj.GetValue(property);
 			if (collection == null)
@@ -49,66 +51,84 @@ namespace System.Windows.Interactivity
 		}
 	}
 
-	/// <summary>Attaches its items to the collection's element while the collection itself is attached.</summary>
-	public abstract class AttachableCollection<T> : Collection<T>, IAttachedObject where T : IAttachedObject
+	/// <summary>
+	/// Attaches its items to the collection's element while the collection itself is attached. A freezable
+	/// collection, so that its items (freezables too) take the element's data context for their bindings.
+	/// </summary>
+	public abstract class AttachableCollection<T> : FreezableCollection<T>, IAttachedObject
+		where T : DependencyObject, IAttachedObject
 	{
+		private readonly List<T> _attached = new List<T>();
+
+		protected AttachableCollection()
+		{
+			((INotifyCollectionChanged)this).CollectionChanged += HandleCollectionChanged;
+		}
+
 		public DependencyObject AssociatedObject { get; private set; }
 
 		public void Attach(DependencyObject dependencyObject)
 		{
 			AssociatedObject = dependencyObject;
-			foreach (T item in this) item.Attach(dependencyObject);
+			foreach (T item in this) AttachItem(item);
 		}
 
 		public void Detach()
 		{
-			foreach (T item in this) item.Detach();
+			foreach (T item in _attached.ToArray()) DetachItem(item);
 			AssociatedObject = null;
 		}
 
-		protected override void InsertItem(int index, T item)
+		private void AttachItem(T item)
 		{
-			base.InsertItem(index, item);
-			if (AssociatedObject != null) item.Attach(AssociatedObject);
+			if (AssociatedObject == null || _attached.Contains(item)) return;
+			item.Attach(AssociatedObject);
+			_attached.Add(item);
 		}
 
-		protected override void SetItem(int index, T item)
+		private void DetachItem(T item)
 		{
-			if (AssociatedObject != null) this[index].Detach();
-			base.SetItem(index, item);
-			if (AssociatedObject != null) item.Attach(AssociatedObject);
+			if (!_attached.Remove(item)) return;
+			item.Detach();
 		}
 
-		protected override void RemoveItem(int index)
+		private void HandleCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
 		{
-			if (AssociatedObject != null) this[index].Detach();
-			base.RemoveItem(index);
-		}
-
-		protected override void ClearItems()
-		{
-			if (AssociatedObject != null) foreach (T item in this) item.Detach();
-			base.ClearItems();
+			// Items no longer in the collection are detached, new ones attached (a reset gives no old items).
+			foreach (T item in _attached.Where(i => !Contains(i)).ToArray()) DetachItem(item);
+			foreach (T item in this) AttachItem(item);
 		}
 	}
 
 	public sealed class BehaviorCollection : AttachableCollection<Behavior>
 	{
+		protected override Freezable CreateInstanceCore()
+		{
+			return new BehaviorCollection();
+		}
 	}
 
 	public sealed class TriggerCollection : AttachableCollection<TriggerBase>
 	{
+		protected override Freezable CreateInstanceCore()
+		{
+			return new TriggerCollection();
+		}
 	}
 
 	public sealed class TriggerActionCollection : AttachableCollection<TriggerAction>
 	{
+		protected override Freezable CreateInstanceCore()
+		{
+			return new TriggerActionCollection();
+		}
 	}
 
 	/// <summary>
 	/// The common attach logic: an object attaches to one element of its associated type at a time, and must be
-	/// detached before it attaches elsewhere.
+	/// detached before it attaches elsewhere. A freezable, so that its bindings take the element's data context.
 	/// </summary>
-	public abstract class AttachedObject : DependencyObject, IAttachedObject
+	public abstract class AttachedObject : Freezable, IAttachedObject
 	{
 		private readonly Type _associatedType;
 
@@ -140,6 +160,11 @@ namespace System.Windows.Interactivity
 			if (AssociatedObject == null) return;
 			OnDetachingCore();
 			AssociatedObject = null;
+		}
+
+		protected override Freezable CreateInstanceCore()
+		{
+			return (Freezable)Activator.CreateInstance(GetType());
 		}
 
 		internal virtual void OnAttachedCore()

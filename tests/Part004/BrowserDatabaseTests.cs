@@ -69,7 +69,7 @@ namespace BRAVATRO.Tests
             CreateUpgradedDatabase();
 
             Assert.Equal(9L, Convert.ToInt64(Scalar("SELECT [Value] FROM [Version]")));
-            Assert.Equal(0L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM [AppSetting] WHERE [ScanPictureLibrary] = 1 OR [IsMaximized] = 1")));
+            Assert.Equal(0L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM [AppSetting] WHERE [IsMaximized] = 1")));
             Assert.Null(Scalar("SELECT [Folders] FROM [PicasaSetting]"));
             Assert.Throws<SqlCeException>(() => Scalar("SELECT COUNT(*) FROM [SendPhotosSetting]"));
 

@@ -341,9 +341,10 @@ namespace Telranix.MediaExpert.Browser.Behaviors
 
 			_isDragging = true;
 
-			// The payload is stored under ItemType when one is set, so DataIsPresent and GetData
-			// on the target find it by type. Otherwise it uses a private format name.
-			var data = ItemType != null ? new DataObject(ItemType, _dragDropData) : new DataObject(DefaultDataFormatString, _dragDropData);
+			// The payload is stored under ItemType's name when one is set (a group as "MediaGroup", the
+			// format the drop commands of MediaGroup and ElementInstance read); DataIsPresent and GetData
+			// on the target find it as the first format. Otherwise it uses a private format name.
+			var data = ItemType != null ? new DataObject(ItemType.Name, _dragDropData) : new DataObject(DefaultDataFormatString, _dragDropData);
 
 			// Start drag'n drop
 			var result = DragDrop.DoDragDrop(itemsControl, data, DragDropEffects.Copy | DragDropEffects.Move);
