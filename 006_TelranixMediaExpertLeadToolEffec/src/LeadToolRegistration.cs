@@ -12,7 +12,7 @@ namespace Telranix.MediaExpert.LeadToolEffects
     {
         public static readonly Type[] EffectTypes =
         {
-            typeof(AdjustTint), typeof(AntiAliasing), typeof(AutoColorLevel), typeof(Cubism),
+            typeof(AdjustTint), typeof(Aging), typeof(AntiAliasing), typeof(AutoColorLevel), typeof(Cubism),
             typeof(Dry), typeof(Fire), typeof(Glass), typeof(Impressionist), typeof(LensFlare), typeof(Oilify),
             typeof(PicturizeList), typeof(Pointillism), typeof(Puzzle), typeof(SelectiveColor), typeof(Snow),
             typeof(Solarize), typeof(Vignnet)

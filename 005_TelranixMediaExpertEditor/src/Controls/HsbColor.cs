@@ -7,6 +7,20 @@ namespace Telranix.MediaExpert.Editor.Controls
     /// </summary>
     public struct HsbColor
     {
+        public HsbColor(ScRgbColor color)
+            : this()
+        {
+            var max = Math.Max(color.R, Math.Max(color.G, color.B));
+            var c = max - Math.Min(color.R, Math.Min(color.G, color.B));
+            float h = 0;
+            if (c > 0)
+                h = max == color.R ? (color.G - color.B) / c : max == color.G ? 2 + (color.B - color.R) / c : 4 + (color.R - color.G) / c;
+            Alpha = color.A;
+            Hue = (h < 0 ? h + 6 : h) / 6f;
+            Saturation = max > 0 ? c / max : 0;
+            Brightness = max;
+        }
+
         public float Alpha { get; set; }
 
         public float Hue { get; set; }

@@ -131,6 +131,10 @@ namespace Telranix.MediaExpert.Editor.Helpers
             {
                 ps = null;
             }
+            catch (System.IO.IOException)  // No compiled shader of that name is in the assembly (see README).
+            {
+                ps = null;
+            }
             return ps;
         }
 
