@@ -4,6 +4,8 @@ using System.Windows.Threading;
 using BRAVATRO.Shell.Controls;
 using BRAVATRO.Shell.Interop;
 using SnapImport;
+using Telranix.MediaExpert.Editor.FileTypes;
+using Telranix.MediaExpert.LeadToolEffects;
 
 namespace BRAVATRO.Shell
 {
@@ -36,6 +38,7 @@ namespace BRAVATRO.Shell
             }
 
             DispatcherUnhandledException += HandleDispatcherUnhandledException;
+            LeadToolRegistration.RegisterFileTypes(FileTypesService.Current);
             TrayService.Start();
             var window = new MainWindow { Title = ApplicationLongName };
             MainWindow = window;

@@ -23,6 +23,11 @@ namespace BRAVATRO.Shell.Controls
         public static readonly DependencyProperty IsExpandedProperty =
             DependencyProperty.Register("IsExpanded", typeof(bool), typeof(ToolboxControl), new UIPropertyMetadata(false, HandleIsExpandedChanged));
 
+        static ToolboxControl()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(ToolboxControl), new FrameworkPropertyMetadata(typeof(ToolboxControl)));
+        }
+
         public ToolboxControl()
         {
             ApplyCommand = new DelegateCommand<object>(p => { if (Current == this) { OnApplied(); } });

@@ -1,9 +1,14 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using BRAVATRO.Shell.Editor.FileOperations;
 using Microsoft.Practices.Prism.Commands;
+using Telranix.MediaExpert.Editor;
+using Telranix.MediaExpert.Editor.Effects;
+using Telranix.MediaExpert.LeadToolEffects;
 
 namespace BRAVATRO.Shell.Editor
 {
@@ -39,8 +44,8 @@ namespace BRAVATRO.Shell.Editor
         public MainPane()
         {
             Current = this;
-            var tools = new DrawToolsPane();
-            _panes.Add("Adjustments", new EffectsPane());
+            var tools = new DrawToolsPane { Tools = new[] { "PointerTool", "TextTool", "PanTool" }.Select(CreateTool).ToList() };
+            _panes.Add("Adjustments", new EffectsPane { Effects = CreateEffects() });
             _panes.Add("CutOuts", tools);
             _panes.Add("DrawTools", tools);
             _panes.Add("FileOperations", CreateFileOperationsPane());
@@ -61,6 +66,22 @@ namespace BRAVATRO.Shell.Editor
         }
 
         public static MainPane Current { get; private set; }
+
+        /// <summary>One of each effect: the editor's own (its WpfEffect kinds) and the LEADTOOLS ones
+        /// (<see cref="LeadToolRegistration.EffectTypes"/>).</summary>
+        private static List<DecoratorBase> CreateEffects()
+        {
+            var own = typeof(WpfEffect).Assembly.GetTypes().Where(t => t.IsSealed && typeof(WpfEffect).IsAssignableFrom(t));
+            return own.Concat(LeadToolRegistration.EffectTypes).Select(t => (DecoratorBase)Activator.CreateInstance(t)).ToList();
+        }
+
+        /// <summary>An editor tool from the application's resources (the editor's EditorResources.xaml), shown under its key.</summary>
+        private static Telranix.MediaExpert.Editor.Tools.Tool CreateTool(string key)
+        {
+            var tool = (Telranix.MediaExpert.Editor.Tools.Tool)Application.Current.FindResource(key);
+            DisplayInfo.SetDisplayName(tool, key);
+            return tool;
+        }
 
         /// <summary>A button for each file operation (EditorFileOperationCommand), with the operation's own pane under it.</summary>
         private static FrameworkElement CreateFileOperationsPane()
