@@ -281,6 +281,25 @@ namespace Telranix.MediaExpert.Editor
         }
 
         /// <summary>
+        /// Crops the document to <paramref name="area"/>: every layer moves by the area's offset and
+        /// the document takes its size.
+        /// </summary>
+        public void Crop(Rect area)
+        {
+            foreach (ElementBase child in Children)
+            {
+                var matrix = (child.RenderTransform ?? Transform.Identity).Value;
+                matrix.Translate(-area.X, -area.Y);
+                var transform = new MatrixTransform(matrix);
+                transform.Freeze();
+                child.RenderTransform = transform;
+            }
+
+            Width = area.Width;
+            Height = area.Height;
+        }
+
+        /// <summary>
         /// Gets or sets the dpi X.
         /// </summary>
         /// <value>The dpi X.</value>

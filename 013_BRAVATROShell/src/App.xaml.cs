@@ -15,7 +15,7 @@ namespace BRAVATRO.Shell
     {
         public string ApplicationName { get { return "BRAVATRO"; } }
 
-        public string ApplicationLongName { get { return "BRAVATRO Photo Studio"; } }
+        public string ApplicationLongName { get { return "BRAVATRO"; } }
 
         protected override void OnStartup(StartupEventArgs e)
         {
