@@ -201,10 +201,10 @@ namespace Telranix.MediaExpert.Editor
         {
             base.OnPropertyChanged(source, e);
 
-            // Geometry changes and the dirty flag itself are skipped, so setting IsDirty does not
-            // re-enter this handler and geometry updates neither mark the document as changed nor
-            // reach the undo monitor.
-            if (e.Property == ElementBase.GeometryProperty || e.Property == IsDirtyProperty)
+            // Geometry changes, selection and the dirty flag itself are skipped, so setting IsDirty
+            // does not re-enter this handler and neither geometry updates nor selection clicks mark
+            // the document as changed or reach the undo monitor.
+            if (e.Property == ElementBase.GeometryProperty || e.Property == IsDirtyProperty || e.Property == IsSelectedProperty)
             {
                 return;
             }

@@ -19,7 +19,7 @@ namespace Telranix.MediaExpert.Editor
 
         public static readonly DependencyProperty ThumbnailProperty = DisplayInfo.ThumbnailProperty.AddOwner(typeof(DocumentItem));
 
-        public static readonly DependencyProperty IsSelectedProperty = DependencyProperty.Register("IsSelected", typeof(bool), typeof(DocumentItem), new UIPropertyMetadata(false));
+        public static readonly DependencyProperty IsSelectedProperty = System.Windows.Controls.Primitives.Selector.IsSelectedProperty.AddOwner(typeof(DocumentItem));
 
         private bool _isVisibleInternal;
         private BitmapCached _rasterizedImage;

@@ -99,12 +99,40 @@ namespace Telranix.MediaExpert.Editor
             var oldDocument = (Document)e.OldValue;
             var newDocument = (Document)e.NewValue;
             if (oldDocument != null)
+            {
                 oldDocument.Unload();
+                oldDocument.PropertyChanged -= context.HandleDocumentPropertyChanged;
+                oldDocument.CollectionChanged -= context.HandleDocumentCollectionChanged;
+            }
             if (newDocument != null)
+            {
                 newDocument.Load();
+                newDocument.PropertyChanged += context.HandleDocumentPropertyChanged;
+                newDocument.CollectionChanged += context.HandleDocumentCollectionChanged;
+            }
+            context.UpdateEditedElement();
             var handler = context.DocumentChanged;
             if (handler != null)
                 handler(context, new ValueChangedEventArgs<Document>((Document)e.OldValue, (Document)e.NewValue));
+        }
+
+        private void HandleDocumentPropertyChanged(DocumentItem source, DocumentPropertyChangedEventArgs e)
+        {
+            if (e.Property == DocumentItem.IsSelectedProperty)
+                UpdateEditedElement();
+        }
+
+        private void HandleDocumentCollectionChanged(DocumentItem source, DocumentCollectionChangedEventArgs e)
+        {
+            UpdateEditedElement();
+        }
+
+        /// <summary>
+        /// The element that effects apply to follows the document and its selection.
+        /// </summary>
+        private void UpdateEditedElement()
+        {
+            DecoratorContext.Current.EditedElement = Document == null ? null : Helpers.DocumentHelper.GetEffectInsertElement(Document);
         }
 
         private static void HandleDesignerChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)

@@ -8,7 +8,7 @@ namespace Telranix.MediaExpert.Editor.Effects
 {
     /// <summary>
     /// A pixel-shader effect whose compiled shader (.ps) is a resource of this assembly under
-    /// Effects/ (see Helper.CreatePixelShader; no compiled shader is shipped, see README).
+    /// Effects/ (see Helper.CreatePixelShader; the shipped ones are placeholders, see README).
     /// </summary>
     public abstract class ShaderEffectBase : ShaderEffect
     {

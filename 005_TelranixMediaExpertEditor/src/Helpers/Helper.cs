@@ -131,10 +131,6 @@ namespace Telranix.MediaExpert.Editor.Helpers
             {
                 ps = null;
             }
-            catch (System.IO.IOException)  // No compiled shader of that name is in the assembly (see README).
-            {
-                ps = null;
-            }
             return ps;
         }
 
