@@ -6,16 +6,43 @@ using Microsoft.Data.Sqlite;
 
 namespace System.Data.SqlServerCe
 {
-	public sealed class SqlCeConnection : IDisposable
+	public sealed class SqlCeConnection : DbConnection
 	{
-		public SqlCeConnection(string connectionString)
+		private string _connectionString;
+
+		public SqlCeConnection()
 		{
-			Inner = new SqliteConnection(ToSqlite(connectionString, SqliteOpenMode.ReadWrite));
 		}
 
-		internal SqliteConnection Inner { get; }
+		public SqlCeConnection(string connectionString)
+		{
+			ConnectionString = connectionString;
+		}
+
+		internal SqliteConnection Inner { get; private set; }
 
 		internal SqlCeTransaction Transaction { get; set; }
+
+		public override string ConnectionString
+		{
+			get { return _connectionString; }
+			set
+			{
+				Inner = new SqliteConnection(ToSqlite(value, SqliteOpenMode.ReadWrite));
+				_connectionString = value;
+			}
+		}
+
+		public override string Database { get { return Inner?.Database ?? ""; } }
+
+		public override string DataSource { get { return Inner?.DataSource ?? ""; } }
+
+		public override string ServerVersion { get { return Inner.ServerVersion; } }
+
+		public override ConnectionState State { get { return Inner?.State ?? ConnectionState.Closed; } }
+
+		/// <summary>The factory that Entity Framework asks for this connection's provider services.</summary>
+		protected override DbProviderFactory DbProviderFactory { get { return SqlCeProviderFactory.Instance; } }
 
 		/// <summary>
 		/// Keeps only the file name: the SQL Server Compact keys (Password, Max Database Size, ...) have no SQLite
@@ -30,28 +57,54 @@ namespace System.Data.SqlServerCe
 			return new SqliteConnectionStringBuilder { DataSource = (string)dataSource, Mode = mode }.ToString();
 		}
 
-		public void Open()
+		public override void Open()
 		{
 			SqlCeException.Run(() => { Inner.Open(); return 0; });
 		}
 
-		public SqlCeCommand CreateCommand()
+		public override void Close()
+		{
+			Inner?.Close();
+		}
+
+		public override void ChangeDatabase(string databaseName)
+		{
+			Inner.ChangeDatabase(databaseName);
+		}
+
+		public new SqlCeCommand CreateCommand()
 		{
 			return new SqlCeCommand(this);
 		}
 
-		public SqlCeTransaction BeginTransaction()
+		protected override DbCommand CreateDbCommand()
 		{
-			return Transaction = new SqlCeTransaction(this, SqlCeException.Run(() => Inner.BeginTransaction()));
+			return CreateCommand();
 		}
 
-		public void Dispose()
+		public new SqlCeTransaction BeginTransaction()
 		{
-			Inner.Dispose();
+			return BeginTransaction(IsolationLevel.Unspecified);
+		}
+
+		public new SqlCeTransaction BeginTransaction(IsolationLevel isolationLevel)
+		{
+			return (SqlCeTransaction)BeginDbTransaction(isolationLevel);
+		}
+
+		protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel)
+		{
+			return Transaction = new SqlCeTransaction(this, SqlCeException.Run(() => Inner.BeginTransaction(isolationLevel)));
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing) Inner?.Dispose();
+			base.Dispose(disposing);
 		}
 	}
 
-	public sealed class SqlCeTransaction : IDisposable
+	public sealed class SqlCeTransaction : DbTransaction
 	{
 		private readonly SqlCeConnection _connection;
 
@@ -63,17 +116,31 @@ namespace System.Data.SqlServerCe
 
 		internal SqliteTransaction Inner { get; }
 
-		public void Commit()
+		public override IsolationLevel IsolationLevel { get { return Inner.IsolationLevel; } }
+
+		protected override DbConnection DbConnection { get { return _connection; } }
+
+		public override void Commit()
 		{
 			SqlCeException.Run(() => { Inner.Commit(); return 0; });
 			End();
 		}
 
-		/// <summary>A transaction not committed is rolled back.</summary>
-		public void Dispose()
+		public override void Rollback()
 		{
-			Inner.Dispose();
+			SqlCeException.Run(() => { Inner.Rollback(); return 0; });
 			End();
+		}
+
+		/// <summary>A transaction not committed is rolled back.</summary>
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				Inner.Dispose();
+				End();
+			}
+			base.Dispose(disposing);
 		}
 
 		private void End()

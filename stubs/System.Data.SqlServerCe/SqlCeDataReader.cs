@@ -1,11 +1,12 @@
 // Stand-in for SqlCeDataReader and SqlCeException of System.Data.SqlServerCe (SQL Server Compact), reading rows
 // of SQLite through Microsoft.Data.Sqlite.
+using System.Collections;
 using System.Data.Common;
 using Microsoft.Data.Sqlite;
 
 namespace System.Data.SqlServerCe
 {
-	public sealed class SqlCeDataReader : IDisposable
+	public sealed class SqlCeDataReader : DbDataReader
 	{
 		private readonly SqliteDataReader _reader;
 
@@ -14,31 +15,92 @@ namespace System.Data.SqlServerCe
 			_reader = reader;
 		}
 
-		public bool Read()
+		public override bool Read()
 		{
 			return SqlCeException.Run(() => _reader.Read());
 		}
 
-		public bool IsDBNull(int ordinal) { return _reader.IsDBNull(ordinal); }
+		public override bool NextResult()
+		{
+			return SqlCeException.Run(() => _reader.NextResult());
+		}
 
-		public bool GetBoolean(int ordinal) { return _reader.GetBoolean(ordinal); }
+		public override int Depth { get { return _reader.Depth; } }
 
-		public int GetInt32(int ordinal) { return _reader.GetInt32(ordinal); }
+		public override int FieldCount { get { return _reader.FieldCount; } }
 
-		public long GetInt64(int ordinal) { return _reader.GetInt64(ordinal); }
+		public override bool HasRows { get { return _reader.HasRows; } }
 
-		public string GetString(int ordinal) { return _reader.GetString(ordinal); }
+		public override bool IsClosed { get { return _reader.IsClosed; } }
 
-		public long GetBytes(int ordinal, long dataOffset, byte[] buffer, int bufferOffset, int length)
+		public override int RecordsAffected { get { return _reader.RecordsAffected; } }
+
+		public override object this[int ordinal] { get { return GetValue(ordinal); } }
+
+		public override object this[string name] { get { return GetValue(GetOrdinal(name)); } }
+
+		public override string GetName(int ordinal) { return _reader.GetName(ordinal); }
+
+		public override int GetOrdinal(string name) { return _reader.GetOrdinal(name); }
+
+		public override string GetDataTypeName(int ordinal) { return _reader.GetDataTypeName(ordinal); }
+
+		public override Type GetFieldType(int ordinal) { return _reader.GetFieldType(ordinal); }
+
+		public override bool IsDBNull(int ordinal) { return _reader.IsDBNull(ordinal); }
+
+		public override bool GetBoolean(int ordinal) { return _reader.GetBoolean(ordinal); }
+
+		public override byte GetByte(int ordinal) { return _reader.GetByte(ordinal); }
+
+		public override char GetChar(int ordinal) { return _reader.GetChar(ordinal); }
+
+		public override DateTime GetDateTime(int ordinal) { return _reader.GetDateTime(ordinal); }
+
+		public override decimal GetDecimal(int ordinal) { return _reader.GetDecimal(ordinal); }
+
+		public override double GetDouble(int ordinal) { return _reader.GetDouble(ordinal); }
+
+		public override float GetFloat(int ordinal) { return _reader.GetFloat(ordinal); }
+
+		public override Guid GetGuid(int ordinal) { return _reader.GetGuid(ordinal); }
+
+		public override short GetInt16(int ordinal) { return _reader.GetInt16(ordinal); }
+
+		public override int GetInt32(int ordinal) { return _reader.GetInt32(ordinal); }
+
+		public override long GetInt64(int ordinal) { return _reader.GetInt64(ordinal); }
+
+		public override string GetString(int ordinal) { return _reader.GetString(ordinal); }
+
+		public override long GetBytes(int ordinal, long dataOffset, byte[] buffer, int bufferOffset, int length)
 		{
 			return _reader.GetBytes(ordinal, dataOffset, buffer, bufferOffset, length);
 		}
+
+		public override long GetChars(int ordinal, long dataOffset, char[] buffer, int bufferOffset, int length)
+		{
+			return _reader.GetChars(ordinal, dataOffset, buffer, bufferOffset, length);
+		}
+
+		public override int GetValues(object[] values)
+		{
+			int count = Math.Min(values.Length, FieldCount);
+			for (int i = 0; i < count; i++) values[i] = GetValue(i);
+			return count;
+		}
+
+		public override DataTable GetSchemaTable() { return _reader.GetSchemaTable(); }
+
+		public override IEnumerator GetEnumerator() { return new DbEnumerator(this); }
+
+		public override void Close() { _reader.Close(); }
 
 		/// <summary>
 		/// SQLite keeps only integers, reals, text and blobs: the column's declared SQL Server Compact type gives
 		/// back the .NET type that SQL Server Compact returns.
 		/// </summary>
-		public object GetValue(int ordinal)
+		public override object GetValue(int ordinal)
 		{
 			if (_reader.IsDBNull(ordinal)) return DBNull.Value;
 			string type = _reader.GetDataTypeName(ordinal).ToLowerInvariant();
@@ -58,9 +120,10 @@ namespace System.Data.SqlServerCe
 			}
 		}
 
-		public void Dispose()
+		protected override void Dispose(bool disposing)
 		{
-			_reader.Dispose();
+			if (disposing) _reader.Dispose();
+			base.Dispose(disposing);
 		}
 	}
 
