@@ -40,11 +40,11 @@ namespace BRAVATRO.Shell.AldeTro
         }
     }
 
-    /// <summary>Kinds of the design module's files by their names: pictures, and cliparts (metafiles).</summary>
+    /// <summary>Kinds of the design module's files by their names: pictures, and cliparts (XAML drawings, FSClipart).</summary>
     public static class AldeTroPathExtensions
     {
         private static readonly string[] ImageExtensions = { ".jpg", ".jpeg", ".png", ".bmp", ".gif", ".tif", ".tiff", ".wdp", ".jxr" };
-        private static readonly string[] ClipartExtensions = { ".wmf", ".emf" };
+        private static readonly string[] ClipartExtensions = { ".xaml" };
 
         public static bool IsImage(this string path) { return HasExtension(path, ImageExtensions); }
 
