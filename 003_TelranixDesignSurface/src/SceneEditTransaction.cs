@@ -7,8 +7,9 @@ using Telranix.Documents.Undo;
 namespace Telranix.DesignSurface
 {
     /// <summary>
-    /// A group of changes made as one undo step. Each unit added is applied at once; Commit puts
-    /// the group on the document's undo stack, and disposing an uncommitted transaction undoes
+    /// A group of changes made as one undo step. Each unit added, here or to the document's undo
+    /// service while it is open, is applied at once; Commit puts the group on the document's undo
+    /// stack (or into the transaction around it), and disposing an uncommitted transaction undoes
     /// its units in reverse order.
     /// </summary>
     public class SceneEditTransaction : IDisposable
@@ -21,6 +22,7 @@ namespace Telranix.DesignSurface
         {
             _document = document;
             _container = new SceneUndoUnitContainer(description);
+            _document.UndoService.Open(_container);
         }
 
         public string Description
@@ -41,10 +43,9 @@ namespace Telranix.DesignSurface
                 return;
             }
             _completed = true;
+            _document.UndoService.Close(_container, true);
             if (_container.UndoUnits.Count > 0)
             {
-                _document.UndoService.UndoStack.Push(_container);
-                _document.UndoService.RedoStack.Clear();
                 _document.IsDirty = true;
             }
         }
@@ -56,6 +57,7 @@ namespace Telranix.DesignSurface
                 return;
             }
             _completed = true;
+            _document.UndoService.Close(_container, false);
             for (int i = _container.UndoUnits.Count - 1; i >= 0; i--)
             {
                 _container.UndoUnits[i].Undo();

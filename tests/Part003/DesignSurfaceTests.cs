@@ -119,6 +119,34 @@ namespace BRAVATRO.Tests
         }
 
         [Fact]
+        public void UndoServiceUnits_JoinTheOpenTransaction_OneStepOrNothing()
+        {
+            var vm = CreateScene(0);
+            var root = vm.ActiveSceneInsertionPoint;
+
+            // A two-item drop (MainPaneViewModel) inserts each node through the undo service.
+            using (var transaction = vm.Document.CreateEditTransaction("drop"))
+            {
+                vm.InsertSceneNode(root, new BoxDocumentNode());
+                vm.InsertSceneNode(root, new BoxDocumentNode());
+                transaction.Commit();
+            }
+            Assert.Equal(2, root.Children.Count);
+            Assert.Equal(1, vm.Document.UndoService.UndoStack.Count);
+            vm.Document.Undo(null);
+            Assert.Equal(0, root.Children.Count);
+
+            using (vm.Document.CreateEditTransaction("cancelled"))
+            {
+                vm.InsertSceneNode(root, new BoxDocumentNode());
+            }
+            Assert.Equal(0, root.Children.Count);
+            Assert.False(vm.Document.CanUndo);
+            vm.InsertSceneNode(root, new BoxDocumentNode());
+            Assert.Equal(1, vm.Document.UndoService.UndoStack.Count);
+        }
+
+        [Fact]
         public void RemoveElement_GoesThroughTheUndoService()
         {
             var vm = CreateScene(2);

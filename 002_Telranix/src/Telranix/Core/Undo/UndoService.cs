@@ -7,6 +7,8 @@ namespace Telranix.Core.Undo
     /// </summary>
     public class UndoService
     {
+        private readonly List<IUndoUnitContainer> _openContainers = new List<IUndoUnitContainer>();
+
         public UndoService()
         {
             this.UndoStack = new Stack<IUndoUnit>();
@@ -28,11 +30,43 @@ namespace Telranix.Core.Undo
         }
 
         /// <summary>
-        /// Applies the unit (its Redo) and records it; a new change clears the redo stack.
+        /// Applies the unit (its Redo) and records it: in the innermost open container, else as an
+        /// undo step of its own; a new step clears the redo stack.
         /// </summary>
         public void Add(IUndoUnit unit)
         {
             unit.Redo();
+            this.Record(unit);
+        }
+
+        /// <summary>
+        /// Opens a container (an edit transaction): units added until it is closed join it.
+        /// </summary>
+        public void Open(IUndoUnitContainer container)
+        {
+            _openContainers.Add(container);
+        }
+
+        /// <summary>
+        /// Closes an open container; kept with units, it becomes one unit of the container around it
+        /// or one undo step.
+        /// </summary>
+        public void Close(IUndoUnitContainer container, bool keep)
+        {
+            _openContainers.Remove(container);
+            if (keep && container.UndoUnits.Count > 0)
+            {
+                this.Record(container);
+            }
+        }
+
+        private void Record(IUndoUnit unit)
+        {
+            if (_openContainers.Count > 0)
+            {
+                _openContainers[_openContainers.Count - 1].UndoUnits.Add(unit);
+                return;
+            }
             this.UndoStack.Push(unit);
             this.RedoStack.Clear();
         }
