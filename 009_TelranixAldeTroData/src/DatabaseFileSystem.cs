@@ -25,7 +25,7 @@ namespace Telranix.AldeTro.Data
         private const string Papers = "papers";
         private const string MODEL_CREATOR_IMAGE_FOLDER_KEY = "0_Images_Graphistes_Externes";
         private const string MODEL_CREATOR_CLIPART_FOLDER_KEY = "0_Cliparts_Graphistes_Externes";
-        private const string UriRoot = "http://content.example/shared/";
+        private static string UriRoot { get { return Telranix.Core.Properties.Settings.Default.ContentUrl; } }
 
         #endregion
 
@@ -481,7 +481,7 @@ namespace Telranix.AldeTro.Data
                         if (image != null)
                         {
                             var photoSizes = new PhotoSizeCollection();
-                            var uri = "http://content.example/shared/images/" + image.Guid;
+                            var uri = UriRoot + "images/" + image.Guid;
                             var extension = image.Extension;
                             var w = image.Width;
                             var h = image.Height;
@@ -562,7 +562,7 @@ namespace Telranix.AldeTro.Data
                     if (image != null)
                     {
                         var photoSizes = new PhotoSizeCollection();
-                        var uri = "http://content.example/shared/images/" + image.Guid;
+                        var uri = UriRoot + "images/" + image.Guid;
                         var extension = image.Extension;
                         var w = image.Width;
                         var h = image.Height;

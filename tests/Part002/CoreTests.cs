@@ -55,6 +55,28 @@ namespace BRAVATRO.Tests
         }
 
         [Fact]
+        public void AddressesUnderTheContentRootAreReadFromTheLocalArchive()
+        {
+            // The design module's data file system builds template and clipart addresses on this root.
+            string root = Telranix.Core.Properties.Settings.Default.ContentUrl;
+            ZipHelper.Initialize(MakeZip("modeles/card", "template"));
+            try
+            {
+                DownloadResult<byte[]> template = new FSTemplate(root + "modeles/card").GetData();
+                Assert.Equal("template", Encoding.UTF8.GetString(template.Result));
+                using (var downloader = new WebDownloader())
+                {
+                    downloader._cacheFileName = Path.Combine(_folder, "data.zip");
+                    Assert.Equal("template", downloader.DownloadString(new Uri(root + "modeles/card")).Result);
+                }
+            }
+            finally
+            {
+                ZipHelper.GetInstance(null).CloseZip();
+            }
+        }
+
+        [Fact]
         public void DownloaderAnswersFromTheCacheWithoutFetching()
         {
             // The file does not exist: only the cache can answer.

@@ -2,6 +2,6 @@ namespace Telranix.Core
 {
     public class Asset
     {
-        protected const string UriRoot = "http://assets.example/";
+        protected static string UriRoot { get { return Properties.Settings.Default.ContentUrl; } }
     }
 }

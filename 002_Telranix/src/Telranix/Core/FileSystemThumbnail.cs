@@ -18,7 +18,7 @@ namespace Telranix.Core
     /// </summary>
     public abstract class FileSystemThumbnail
     {
-        protected const string UriRoot = "http://content.example/";
+        protected static string UriRoot { get { return Properties.Settings.Default.ContentUrl; } }
 
         public abstract ImageSource GetThumbnail(int longEdge);
 

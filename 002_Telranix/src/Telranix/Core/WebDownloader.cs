@@ -109,12 +109,12 @@ namespace Telranix.Core
         /// </summary>
         private string CheckStringCache(Uri address)
         {
-            if (!string.IsNullOrEmpty(_cacheFileName) && address.LocalPath.StartsWith(UriRoot))
+            if (!string.IsNullOrEmpty(_cacheFileName) && address.AbsoluteUri.StartsWith(UriRoot))
             {
                 try
                 {
                     ZipHelper zip = ZipHelper.GetInstance(_cacheFileName);
-                    byte[] data = zip.GetBytes(address.LocalPath.Substring(UriRoot.Length));
+                    byte[] data = zip.GetBytes(address.AbsoluteUri.Substring(UriRoot.Length));
                     if (data != null)
                     {
                         return Encoding.UTF8.GetString(data);
@@ -132,12 +132,12 @@ namespace Telranix.Core
 
         private byte[] CheckDataCache(Uri address)
         {
-            if (!string.IsNullOrEmpty(_cacheFileName) && address.LocalPath.StartsWith(UriRoot))
+            if (!string.IsNullOrEmpty(_cacheFileName) && address.AbsoluteUri.StartsWith(UriRoot))
             {
                 try
                 {
                     ZipHelper zip = ZipHelper.GetInstance(_cacheFileName);
-                    byte[] data = zip.GetBytes(address.LocalPath.Substring(UriRoot.Length));
+                    byte[] data = zip.GetBytes(address.AbsoluteUri.Substring(UriRoot.Length));
                     if (data != null)
                     {
                         return data;
@@ -169,7 +169,7 @@ namespace Telranix.Core
             }
         }
 
-        protected const string UriRoot = "http://ftp.downloads.example/";
+        protected static string UriRoot { get { return Properties.Settings.Default.ContentUrl; } }
         public WebClient _client;
         public string _cacheFileName; 
         

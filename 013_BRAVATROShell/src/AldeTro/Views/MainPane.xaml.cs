@@ -81,7 +81,7 @@ namespace BRAVATRO.Shell.AldeTro.Views
             {
                 // The template dialog opens only after this check succeeds. Without a connection
                 // the user is asked to retry instead.
-                bool conn = InternetHelper.IsConnectedToInternet("ftp-pe.example", 3000);
+                bool conn = InternetHelper.IsConnectedToInternet(new System.Uri(Telranix.Core.Properties.Settings.Default.ContentUrl).Host, 3000);
 
                 if (conn)
                 {
