@@ -1,9 +1,12 @@
 using System;
+using System.Collections.ObjectModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Threading;
 using BRAVATRO.Shell.Controls;
 using BRAVATRO.Shell.Interop;
 using SnapImport;
+using Telranix.MediaExpert.Browser.Indexing;
 using Telranix.MediaExpert.Editor.FileTypes;
 using Telranix.MediaExpert.LeadToolEffects;
 
@@ -39,6 +42,10 @@ namespace BRAVATRO.Shell
 
             DispatcherUnhandledException += HandleDispatcherUnhandledException;
             LeadToolRegistration.RegisterFileTypes(FileTypesService.Current);
+            // The file sources index the files of every type the editor reads; the scanners match the extension's
+            // case, so each is listed in lower and upper case.
+            MediaSourcesService.Current.FileExtensions = new ObservableCollection<Extension>(FileTypesService.Current.FileTypesDictionary.Keys
+                .SelectMany(k => new[] { k.ToLowerInvariant(), k.ToUpperInvariant() }).Distinct().Select(k => new Extension { FileExtension = k }));
             TrayService.Start();
             var window = new MainWindow { Title = ApplicationLongName };
             MainWindow = window;

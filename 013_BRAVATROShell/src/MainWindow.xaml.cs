@@ -259,11 +259,12 @@ namespace BRAVATRO.Shell {
         ///     Edits the command line options if present.
         /// </summary>
         /// <param name="param">The param.</param>
-        public void EditCommandLinePhoto(string param) {
+        /// <param name="file">The path after -file as given (it may hold spaces); else it is read from param.</param>
+        public void EditCommandLinePhoto(string param, string file = null) {
             string[] parameters = param.Split(' ');
             bool closeWithoutSave = parameters.Contains("-cancel", StringComparer.OrdinalIgnoreCase);
             int i = parameters.IndexOf("-file", StringComparer.OrdinalIgnoreCase);
-            string filename = i >= 0 && i + 1 < parameters.Length ? parameters[i + 1] : null;
+            string filename = file ?? (i >= 0 && i + 1 < parameters.Length ? parameters[i + 1] : null);
             bool isCrop = parameters.Contains("-crop", StringComparer.OrdinalIgnoreCase);
             IsFromPojectStudio = parameters.Contains("-pa", StringComparer.OrdinalIgnoreCase) && !closeWithoutSave;
             if (closeWithoutSave) {
@@ -438,7 +439,8 @@ namespace BRAVATRO.Shell {
             string param = string.Join(" ", arguments);
             bool hasInputFile = arguments.Contains("-file", StringComparer.OrdinalIgnoreCase);
             bool isLaunchFromPortrayPro = arguments.Contains("-pa", StringComparer.OrdinalIgnoreCase);
-            if (hasInputFile && AppFeatures.Current.IsEditorVisible) { EditCommandLinePhoto(param); }
+            int fileIndex = arguments.IndexOf("-file", StringComparer.OrdinalIgnoreCase) + 1;
+            if (hasInputFile && AppFeatures.Current.IsEditorVisible) { EditCommandLinePhoto(param, fileIndex < arguments.Length ? arguments[fileIndex] : null); }
 
             if (AppFeatures.Current.IsCutOutVisible) { IsCutOut = AppFeatures.Current.IsCutOutVisible; }
 

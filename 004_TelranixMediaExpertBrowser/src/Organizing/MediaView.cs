@@ -75,10 +75,12 @@ namespace Telranix.MediaExpert.Browser.Organizing
         }
 
         /// <summary>
-        /// Shows only the instances the filter accepts; null shows all of them again.
+        /// Shows only the instances the filter accepts; null shows all of them again. FilterChanged is raised
+        /// only on a change, so its handlers may apply a filter again (the result pane clears it on closing).
         /// </summary>
         public void ApplySearchFilter(SearchFilter searchFilter)
         {
+            if (searchFilter == _searchFilter) return;
             _searchFilter = searchFilter;
             CollectionViewSource.GetDefaultView(this).Filter = searchFilter == null ? null : new Predicate<object>(searchFilter.IsAccepted);
             var handler = FilterChanged;

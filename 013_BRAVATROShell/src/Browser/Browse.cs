@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Windows;
@@ -229,6 +230,15 @@ namespace BRAVATRO.Shell.Browser
 			
 			if (_partGridSplitter != null)
 				_partGridSplitter.MouseDoubleClick += HandlePartGridSplitterMouseDoubleClick;
+
+			// The list follows the view's current item, which a group's navigation moves to the group's first media.
+			var mediaList = GetTemplateChild("MediaList") as ListBox;
+			if (mediaList != null && MediaView != null)
+				CollectionViewSource.GetDefaultView(MediaView).CurrentChanged += (s, a) =>
+				{
+					var current = ((ICollectionView)s).CurrentItem;
+					if (current != null) mediaList.ScrollIntoView(current);
+				};
 
 			AppSetting settings = ShellSettingsService.Settings;
 			// On first run there is no stored width, so the current value (the 250 default) is

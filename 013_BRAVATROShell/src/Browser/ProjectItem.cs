@@ -54,7 +54,7 @@ namespace BRAVATRO.Shell.Browser
                 if (value != null)
                 {
                     Uri = value.Id.ToString();
-                    Filename = value.Filepath != null && value.Filepath.Length > 0 ? value.Filepath[0] : value.Filename;
+                    Filename = value.Filepath != null && value.Filepath.Length > 0 ? value.ToString() : value.Filename;
                     PixelWidth = value.PixelWidth;
                     PixelHeight = value.PixelHeight;
                     _thumbnail = _thumbnail ?? value.Thumbnail;
@@ -140,16 +140,17 @@ namespace BRAVATRO.Shell.Browser
 
                     if (job.State == JobState.Cancelled) { return; }
                     var path = jobService.CacheService.GetFilePath(uri);
+                    // The job ends on the UI thread: the JobService's listeners (commands, notice panes) expect it.
                     dispatcher.BeginInvoke(new Action(() => {
                         if (isOnline && path != null) { Filename = path; }
                         IsDownloaded = !string.IsNullOrEmpty(path);
                         DownloadJob = null;
+                        job.State = JobState.Completed;
                     }));
-                    job.State = JobState.Completed;
                 }
                 catch (IOException)
                 {
-                    job.State = JobState.Cancelled;
+                    dispatcher.BeginInvoke(new Action(() => job.State = JobState.Cancelled));
                 }
             }, true);
             var downloadJob = DownloadJob;

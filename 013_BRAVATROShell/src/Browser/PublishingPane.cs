@@ -47,7 +47,7 @@ namespace BRAVATRO.Shell.Browser
             }
 
             var elements = CurrentMediaGroup != null ? CurrentMediaGroup.GroupItems : MediaView.Current.SelectedItems;
-            return elements.Select(e => e.MediaSource.Source.IsOnline ? JobService.Current.CacheService.GetFilePath(e) : e.Filepath.FirstOrDefault());
+            return elements.Select(e => e.MediaSource.Source.IsOnline ? JobService.Current.CacheService.GetFilePath(e) : e.ToString());
         }
 
         private void Publish()

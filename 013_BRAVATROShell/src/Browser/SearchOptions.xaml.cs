@@ -93,6 +93,9 @@ namespace BRAVATRO.Shell.Browser
         {
             // Initialize properties
             this.Filter = new Filter();
+            // The application's view and filters, unless the opener sets its own.
+            this.SetResourceReference(MediaViewProperty, "MediaView");
+            this.SetResourceReference(FilterSourceProperty, "Filters");
 
             // Initialize commands
             this.ApplyCommand = new RelayCommand(this.HandleApplyCommand);
