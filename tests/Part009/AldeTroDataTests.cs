@@ -81,6 +81,47 @@ namespace BRAVATRO.Tests
             }
         }
 
+        static object Scalar(SqlCeConnection connection, string sql)
+        {
+            using (var command = connection.CreateCommand())
+            {
+                command.CommandText = sql;
+                command.Parameters.Add(new SqlCeParameter("@kind", System.Data.SqlDbType.Int) { Value = 86 });
+                return command.ExecuteScalar();
+            }
+        }
+
+        [Fact]
+        public void ShippedDataOpensPaperKind86AndItsTemplateFromTheLocalArchive()
+        {
+            // 013's build writes the design module's data beside the program (009's tools/MakeData).
+            var testDir = new DirectoryInfo(Path.GetDirectoryName(typeof(Part009DataTests).Assembly.Location));
+            string output = Path.Combine(testDir.Parent.Parent.Parent.Parent.FullName, "013_BRAVATROShell", "bin", testDir.Parent.Name, testDir.Name, "AldeTro");
+            string guid;
+            using (var connection = new SqlCeConnection("Data Source=" + Path.Combine(output, "Data.sdf")))
+            {
+                connection.Open();
+                Assert.NotNull(Scalar(connection, "SELECT Id FROM Locales WHERE Name = 'en'"));
+                Assert.Equal("cm", Scalar(connection, "SELECT Unit FROM PaperKinds WHERE Id = @kind"));
+                Assert.Equal("0.5,0.5", Scalar(connection, "SELECT zp.Origin FROM Zones z JOIN ZonePlacements zp ON zp.ZoneId = z.Id " +
+                    "JOIN Papers p ON p.Id = zp.PaperId AND p.PaperKindId = z.PaperKindId WHERE z.PaperKindId = @kind"));
+                guid = Scalar(connection, "SELECT t.Guid FROM Templates t JOIN TemplateTemplateCategory tc ON tc.TemplateId = t.Id " +
+                    "JOIN PaperKindTemplateCategory pc ON pc.TemplateCategoryId = tc.TemplateCategoryId WHERE pc.PaperKindId = @kind AND t.PaperKindId = @kind").ToString();
+            }
+
+            // FSTemplate's entry is a zip whose first entry is the template XAML (TemplateConverter.ConvertAsync).
+            using (var archive = new ICSharpCode.SharpZipLib.Zip.ZipFile(Path.Combine(output, "data.zip")))
+            using (var template = new ICSharpCode.SharpZipLib.Zip.ZipInputStream(archive.GetInputStream(archive.GetEntry("modeles/" + guid))))
+            {
+                var entry = template.GetNextEntry();
+                var data = new byte[entry.Size];
+                template.Read(data, 0, data.Length);
+                var root = System.Xml.Linq.XDocument.Parse(System.Text.Encoding.UTF8.GetString(data)).Root;
+                string map = File.ReadAllText(Path.Combine(output, "Data", "PaperKindMap.csv")).Trim();
+                Assert.Equal(root.Attribute("PaperKindId").Value + ";86", map);
+            }
+        }
+
         class Item : IDataLoader
         {
             public Action Work;
