@@ -133,10 +133,19 @@ namespace Telranix.MediaExpert.Editor.Behaviors
     }
 
     /// <summary>
-    /// Shows the rescale adorner (its handles come from AdornerStyle) over the element.
+    /// Shows the rescale adorner (its handles come from AdornerStyle, named as ResizeAdorner's
+    /// thumbs) over the element; dragging a handle scales the element's RenderTransform about the
+    /// opposite side or corner.
     /// </summary>
     public sealed class RescaleBehavior : AdornedBehavior<FrameworkElement, Adorner>
     {
+        private Adorner _dragged;
+        private string _thumbName;
+        private Point _start;
+        private Matrix _startMatrix;
+        private GeneralTransform _toStartLocal;
+        private Size _size;
+
         public event EventHandler RescaleStarted;
 
         public event EventHandler RescaleCompleted;
@@ -145,24 +154,156 @@ namespace Telranix.MediaExpert.Editor.Behaviors
 
         protected override Adorner OnRequestAdorner()
         {
-            return new Adorner();
+            var adorner = new Adorner();
+            adorner.AddHandler(UIElement.MouseLeftButtonDownEvent, new MouseButtonEventHandler(HandleMouseDown));
+            adorner.MouseMove += HandleMouseMove;
+            adorner.LostMouseCapture += (o, e) => EndRescale();
+            adorner.MouseLeftButtonUp += (o, e) => ((UIElement)o).ReleaseMouseCapture();
+            return adorner;
         }
 
+        private UIElement Parent
+        {
+            get { return VisualTreeHelper.GetParent(AssociatedObject) as UIElement ?? AssociatedObject; }
+        }
 
+        private void HandleMouseDown(object sender, MouseButtonEventArgs e)
+        {
+            var thumb = e.OriginalSource as FrameworkElement;
+            if (!IsEnabled || AssociatedObject == null || thumb == null || !thumb.Name.EndsWith("Thumb", StringComparison.Ordinal))
+                return;
+            var transform = AssociatedObject.RenderTransform;
+            _startMatrix = transform == null ? Matrix.Identity : transform.Value;
+            if (!_startMatrix.HasInverse || Parent == AssociatedObject)
+                return;
+            _size = AssociatedObject.RenderSize;
+            _start = e.GetPosition(AssociatedObject);
+            _toStartLocal = AssociatedObject.TransformToVisual(Parent).Inverse;
+            _thumbName = thumb.Name;
+            _dragged = (Adorner)sender;
+            if (!_dragged.CaptureMouse())
+            {
+                _dragged = null;
+                return;
+            }
+            e.Handled = true;
+            if (RescaleStarted != null)
+                RescaleStarted(this, EventArgs.Empty);
+        }
+
+        private void HandleMouseMove(object sender, MouseEventArgs e)
+        {
+            if (_dragged == null)
+                return;
+            // The pointer in the element's own space as it was when the drag started.
+            var position = _toStartLocal.Transform(e.GetPosition(Parent));
+            // The side or corner opposite the handle stays where it is.
+            double anchorX = _thumbName.Contains("Left") ? _size.Width : 0, anchorY = _thumbName.Contains("Top") ? _size.Height : 0;
+            double scaleX = 1, scaleY = 1;
+            if (_thumbName.Contains("Left") || _thumbName.Contains("Right"))
+                scaleX = Math.Max((position.X - anchorX) / (_start.X - anchorX), 1 / _size.Width);
+            if (_thumbName.Contains("Top") || _thumbName.Contains("Bottom"))
+                scaleY = Math.Max((position.Y - anchorY) / (_start.Y - anchorY), 1 / _size.Height);
+            var origin = AssociatedObject.RenderTransformOrigin;
+            var matrix = _startMatrix;
+            matrix.ScaleAtPrepend(scaleX, scaleY, anchorX - origin.X * _size.Width, anchorY - origin.Y * _size.Height);
+            var transform = new MatrixTransform(matrix);
+            var element = DocumentHelper.GetElementFromVisual(AssociatedObject);
+            if (element != null && element.Output == AssociatedObject)
+                element.RenderTransform = transform;
+            else
+                AssociatedObject.RenderTransform = transform;
+            if (Rescaling != null)
+                Rescaling(this, new RescaleEventArgs(new Vector(scaleX, scaleY)));
+        }
+
+        private void EndRescale()
+        {
+            if (_dragged == null)
+                return;
+            _dragged = null;
+            if (RescaleCompleted != null)
+                RescaleCompleted(this, EventArgs.Empty);
+        }
     }
 
     /// <summary>
-    /// Shows the rotate adorner over the element.
+    /// Shows the rotate adorner over the element; dragging its handle (a part named ...Thumb) turns
+    /// the element about its centre, in steps of 15 degrees when snapping or with Shift.
     /// </summary>
     public sealed class RotateBehavior : AdornedBehavior<FrameworkElement, RotateAdorner>
     {
+        private RotateAdorner _dragged;
+        private Point _center;
+        private Vector _start;
+        private Matrix _startMatrix;
+
         public event EventHandler Rotating;
 
         public event EventHandler Rotated;
 
         protected override RotateAdorner OnRequestAdorner()
         {
-            return new RotateAdorner();
+            var adorner = new RotateAdorner();
+            adorner.AddHandler(UIElement.MouseLeftButtonDownEvent, new MouseButtonEventHandler(HandleMouseDown));
+            adorner.MouseMove += HandleMouseMove;
+            adorner.MouseLeftButtonUp += (o, e) => ((UIElement)o).ReleaseMouseCapture();
+            adorner.LostMouseCapture += (o, e) =>
+            {
+                if (_dragged == null)
+                    return;
+                _dragged = null;
+                if (Rotated != null)
+                    Rotated(this, EventArgs.Empty);
+            };
+            return adorner;
+        }
+
+        private UIElement Parent
+        {
+            get { return VisualTreeHelper.GetParent(AssociatedObject) as UIElement; }
+        }
+
+        private void HandleMouseDown(object sender, MouseButtonEventArgs e)
+        {
+            var thumb = e.OriginalSource as FrameworkElement;
+            if (!IsEnabled || AssociatedObject == null || Parent == null || thumb == null || !thumb.Name.EndsWith("Thumb", StringComparison.Ordinal))
+                return;
+            var size = AssociatedObject.RenderSize;
+            _center = AssociatedObject.TransformToVisual(Parent).Transform(new Point(size.Width / 2, size.Height / 2));
+            _start = e.GetPosition(Parent) - _center;
+            var transform = AssociatedObject.RenderTransform;
+            _startMatrix = transform == null ? Matrix.Identity : transform.Value;
+            _dragged = (RotateAdorner)sender;
+            if (!_dragged.CaptureMouse())
+            {
+                _dragged = null;
+                return;
+            }
+            e.Handled = true;
+            if (Rotating != null)
+                Rotating(this, EventArgs.Empty);
+        }
+
+        private void HandleMouseMove(object sender, MouseEventArgs e)
+        {
+            if (_dragged == null)
+                return;
+            var angle = Vector.AngleBetween(_start, e.GetPosition(Parent) - _center);
+            if (_dragged.IsAngleSnapping || (Keyboard.Modifiers & ModifierKeys.Shift) != 0)
+                angle = Math.Round(angle / 15) * 15;
+            // The turn about the centre in the parent, taken back before the layout offset and the
+            // transform origin that the render transform sits between.
+            var offset = VisualTreeHelper.GetOffset(AssociatedObject);
+            var origin = AssociatedObject.RenderTransformOrigin;
+            var matrix = _startMatrix;
+            matrix.RotateAt(angle, _center.X - offset.X - origin.X * AssociatedObject.RenderSize.Width, _center.Y - offset.Y - origin.Y * AssociatedObject.RenderSize.Height);
+            var transform = new MatrixTransform(matrix);
+            var element = DocumentHelper.GetElementFromVisual(AssociatedObject);
+            if (element != null && element.Output == AssociatedObject)
+                element.RenderTransform = transform;
+            else
+                AssociatedObject.RenderTransform = transform;
         }
     }
 

@@ -8,7 +8,7 @@ namespace Telranix.MediaExpert.Editor.Controls
 {
     /// <summary>
     /// The editor's view of the document: shows the DesignView scaled by Scale around the document
-    /// point (CenterX, CenterY), and keeps the compare image and fast image the shell sets.
+    /// point (CenterX, CenterY) under the adorner layer, and keeps the compare image and fast image the shell sets.
     /// </summary>
     public sealed class Artboard : ContentControl
     {
@@ -34,7 +34,8 @@ namespace Telranix.MediaExpert.Editor.Controls
 
         public Artboard()
         {
-            Content = _designView;
+            // The editor's adorner layer (handles, frames) lies over the design view, unzoomed.
+            Content = new Grid { Children = { _designView, new AdornerDecorator() } };
             ClipToBounds = true;
         }
 

@@ -2,12 +2,14 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Telranix.MediaExpert.Editor.Commands;
 using Telranix.MediaExpert.Editor.Helpers;
+using Telranix.MediaExpert.Editor.PropertySystem;
 
 namespace Telranix.MediaExpert.Editor.Controls
 {
     /// <summary>
-    /// Shows the effect being edited (DecoratorContext.Decorator, through its data template) and
-    /// ends its editing: Apply keeps the effect, Cancel removes it. The parent commands are those
+    /// Shows the effect being edited (DecoratorContext.Decorator): its properties through a
+    /// PropertyContext (editors by template key, Themes/EditorResources.xaml) and its adorners on the
+    /// decorated element; and ends its editing: Apply keeps the effect, Cancel removes it. The parent commands are those
     /// of the toolbox hosting the pane.
     /// </summary>
     public sealed class DecoratorItemPane : ContentControl
@@ -34,18 +36,29 @@ namespace Telranix.MediaExpert.Editor.Controls
         public void Activate(bool isDelayed)
         {
             Decorator = DecoratorContext.Current.Decorator;
-            Content = Decorator;
-            if (Decorator != null)
-                Decorator.IsDelayed = isDelayed;
+            Content = null;
+            if (Decorator == null)
+                return;
+            Decorator.IsDelayed = isDelayed;
+            var propertyContext = new PropertyContext();
+            propertyContext.BindElement(Decorator, PropertyValueSource.Object);
+            Content = propertyContext;
+            var element = Decorator.DecoratedElement;
+            if (element != null && element.Output != null)
+                AdornerBinding.Activate(Decorator, element.Output);
         }
 
         private void End(bool remove)
         {
             var decorator = Decorator;
+            var propertyContext = Content as PropertyContext;
             Decorator = null;
             Content = null;
+            if (propertyContext != null)
+                propertyContext.UnbindElement(decorator);
             if (decorator == null)
                 return;
+            AdornerBinding.Desactivate(decorator);
             if (remove)
                 decorator.RemoveDecorator();
             else

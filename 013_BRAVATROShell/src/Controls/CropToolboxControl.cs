@@ -32,9 +32,9 @@ namespace BRAVATRO.Shell.Controls
             _canvas.Bind(CropDocumentCanvas.DesignViewTransformProperty, artboard.DesignView, UIElement.RenderTransformProperty, BindingMode.OneWay);
             _canvas.Bind(CropDocumentCanvas.CroppedAreaBrushProperty, artboard, Artboard.CroppedAreaBrushProperty, BindingMode.OneWay);
 
-            // The overlay lies over the design view, at the same origin, so DesignViewTransform maps the crop into view.
-            artboard.Content = null;
-            artboard.Content = new Grid { Children = { artboard.DesignView, _canvas } };
+            // The overlay lies over the design view (under the adorner layer that shows the frame's handles), at the
+            // same origin, so DesignViewTransform maps the crop into view.
+            ((Grid)artboard.Content).Children.Insert(1, _canvas);
         }
 
         protected override void OnApplied()
@@ -68,9 +68,7 @@ namespace BRAVATRO.Shell.Controls
         private void RemoveCanvas()
         {
             if (_canvas == null) { return; }
-            var artboard = EditorContext.Current.Editor.Artboard;
-            ((Grid)artboard.Content).Children.Clear();
-            artboard.Content = artboard.DesignView;
+            ((Grid)EditorContext.Current.Editor.Artboard.Content).Children.Remove(_canvas);
             _canvas = null;
         }
     }
