@@ -192,7 +192,8 @@ namespace BRAVATRO.Shell.Browser
 			var viewer = Telranix.MediaExpert.Viewer.ImageViewerFactory.CreateViewer(Path.Combine(instance.Filepath[0], instance.Filename), instance.Id);
 			viewer.Config.DisplayImageInfo = settings.ViewerShowImageInfo;
 			viewer.Config.IsZoomWithMouseWheel = settings.ViewerMousewheelZoom;
-			var photos = viewer.GetGallery().PhotoService;
+			var photos = new BrowserPhotoService(MediaView);
+			viewer.GetGallery().PhotoService = photos;
 			photos.IsToolbarPinned = settings.ViewerIsToolbarPinned;
 			foreach (var i in CollectionViewSource.GetDefaultView(MediaView).OfType<ElementInstance>().Where(i => i.MediaSource.IsPresent && !i.MediaSource.Source.IsOnline))
 				photos.CachedPhotos.Add(new Telranix.MediaExpert.Viewer.CachedPhoto { Filename = Path.Combine(i.Filepath[0], i.Filename), Id = i.Id, Rating = i.Rating, CanRotate = i.CanRotate });
