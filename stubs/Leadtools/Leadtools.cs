@@ -1,15 +1,17 @@
 // Stand-in for the LEADTOOLS imaging SDK (namespaces Leadtools, Leadtools.Codecs, Leadtools.Windows.Media),
-// which no registry serves and which is not rebuilt here. Only the members that part 006 calls. A
-// RasterImage holds a GDI+ bitmap; the codecs load what GDI+ reads and save PNG; saving any other
-// format fails with RasterException. Image-processing commands (RasterCommands.cs)
-// report progress and leave the image unchanged.
+// which no registry serves. Only the members that part 006 calls. The work is handed on to ImageMagick
+// through the served Magick.NET: a RasterImage holds ImageMagick images, the codecs read and write the
+// formats through its coders (IFF has none: it fails with RasterException), and the image-processing
+// commands (RasterCommands.cs) run its operations or a few lines of pixel code.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.IO;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using ImageMagick;
 
 namespace Leadtools
 {
@@ -46,39 +48,50 @@ namespace Leadtools
         public byte B { get; set; }
     }
 
-    /// <summary>A raster image of one or more pages, each a GDI+ bitmap.</summary>
+    /// <summary>A raster image of one or more pages, each an ImageMagick image.</summary>
     public class RasterImage : IDisposable
     {
-        private readonly List<Bitmap> _pages = new List<Bitmap>();
+        private readonly List<MagickImage> _pages = new List<MagickImage>();
 
         public RasterImage(Bitmap bitmap)
         {
             if (bitmap == null)
                 throw new ArgumentNullException("bitmap");
-            _pages.Add(new Bitmap(bitmap));
+            using (var stream = new MemoryStream())
+            {
+                bitmap.Save(stream, ImageFormat.Png);
+                stream.Position = 0;
+                _pages.Add(new MagickImage(stream));
+            }
         }
 
-        internal Bitmap Bitmap { get { return _pages[0]; } }
+        internal RasterImage(MagickImage image)
+        {
+            _pages.Add(image);
+        }
 
-        public int Width { get { return Bitmap.Width; } }
-        public int Height { get { return Bitmap.Height; } }
-        public int BitsPerPixel { get { return System.Drawing.Image.GetPixelFormatSize(Bitmap.PixelFormat); } }
+        internal MagickImage Image { get { return _pages[0]; } }
+        internal IList<MagickImage> Pages { get { return _pages; } }
+
+        public int Width { get { return (int)Image.Width; } }
+        public int Height { get { return (int)Image.Height; } }
+        public int BitsPerPixel { get { return (int)(Image.Depth * Image.ChannelCount); } }
 
         public void AddPage(RasterImage image)
         {
             if (image == null)
                 throw new ArgumentNullException("image");
-            _pages.Add(new Bitmap(image.Bitmap));
+            _pages.Add((MagickImage)image.Image.Clone());
         }
 
         public RasterImage Clone()
         {
-            return new RasterImage(Bitmap);
+            return new RasterImage((MagickImage)Image.Clone());
         }
 
         public void Dispose()
         {
-            foreach (Bitmap page in _pages)
+            foreach (MagickImage page in _pages)
                 page.Dispose();
             _pages.Clear();
         }
@@ -119,6 +132,17 @@ namespace Leadtools.Codecs
 
     public class RasterCodecs : IDisposable
     {
+        // ImageMagick has no IFF (ILBM) coder: those formats are not in this table.
+        private static readonly Dictionary<RasterImageFormat, MagickFormat> Formats = new Dictionary<RasterImageFormat, MagickFormat>
+        {
+            { RasterImageFormat.Png, MagickFormat.Png }, { RasterImageFormat.Jp2, MagickFormat.Jp2 },
+            { RasterImageFormat.Pcx, MagickFormat.Pcx }, { RasterImageFormat.Psd, MagickFormat.Psd },
+            { RasterImageFormat.Ras, MagickFormat.Sun }, { RasterImageFormat.RasRle, MagickFormat.Sun },
+            { RasterImageFormat.Sgi, MagickFormat.Sgi }, { RasterImageFormat.SgiRle, MagickFormat.Sgi },
+            { RasterImageFormat.Tga, MagickFormat.Tga }, { RasterImageFormat.TgaRle, MagickFormat.Tga },
+            { RasterImageFormat.Wbmp, MagickFormat.Wbmp }
+        };
+
         public RasterCodecs()
         {
             Options = new CodecsOptions();
@@ -132,29 +156,73 @@ namespace Leadtools.Codecs
 
         public RasterImage Load(Stream stream)
         {
-            try
-            {
-                using (var image = System.Drawing.Image.FromStream(stream))
-                using (var bitmap = new Bitmap(image))
-                    return new RasterImage(bitmap);
-            }
-            catch (ArgumentException e)
-            {
-                throw new RasterException("Invalid file format", e);
-            }
+            return Load(stream, 0, CodecsLoadByteOrder.Bgr, 1, 1);
         }
 
-        /// <summary>Loads the first page; the bit depth and byte order of the bitmap are kept.</summary>
+        /// <summary>Loads the first page asked for; the file's own bit depth is kept.</summary>
         public RasterImage Load(Stream stream, int bitsPerPixel, CodecsLoadByteOrder order, int firstPage, int lastPage)
         {
-            return Load(stream);
+            long start = stream.Position;
+            MagickException error = null;
+            // TGA and WBMP carry no signature: a file that no coder recognises is tried as each of them.
+            foreach (MagickFormat format in new[] { MagickFormat.Unknown, MagickFormat.Tga, MagickFormat.Wbmp })
+            {
+                stream.Position = start;
+                try
+                {
+                    var settings = new MagickReadSettings { Format = format, FrameIndex = (uint)(firstPage - 1), FrameCount = 1 };
+                    return new RasterImage(new MagickImage(stream, settings));
+                }
+                catch (MagickException e)
+                {
+                    error = error ?? e;
+                }
+            }
+            throw new RasterException("Invalid file format", error);
         }
 
         public void Save(RasterImage image, Stream stream, RasterImageFormat format, int bitsPerPixel)
         {
-            if (format != RasterImageFormat.Png)
+            MagickFormat magickFormat;
+            if (!Formats.TryGetValue(format, out magickFormat))
                 throw new RasterException("Format not supported: " + format);
-            image.Bitmap.Save(stream, ImageFormat.Png);
+            using (var copy = (MagickImage)image.Image.Clone())
+            {
+                // ImageMagick writes SUN rasters without RLE.
+                if (format == RasterImageFormat.SgiRle || format == RasterImageFormat.TgaRle)
+                    copy.Settings.Compression = CompressionMethod.RLE;
+                else if (format == RasterImageFormat.Sgi || format == RasterImageFormat.Tga)
+                    copy.Settings.Compression = CompressionMethod.NoCompression;
+                // 24 bits or fewer hold no alpha channel; WBMP reduces to one bit itself.
+                if (bitsPerPixel > 0 && bitsPerPixel <= 24)
+                    copy.Alpha(AlphaOption.Off);
+                if (format == RasterImageFormat.Jp2)
+                    SetJpeg2000Options(copy, Options.Jpeg2000.Save);
+                try
+                {
+                    copy.Write(stream, magickFormat);
+                }
+                catch (MagickException e)
+                {
+                    throw new RasterException(e.Message, e);
+                }
+            }
+        }
+
+        /// <summary>Compression ratio (a target size becomes the ratio that reaches it), resolution levels and
+        /// progression order; the codec picks the tiles.</summary>
+        private static void SetJpeg2000Options(MagickImage image, CodecsJpeg2000SaveOptions options)
+        {
+            double ratio = 0;
+            if (options.CompressionControl == CodecsJpeg2000CompressionControl.Ratio)
+                ratio = options.CompressionRatio;
+            else if (options.CompressionControl == CodecsJpeg2000CompressionControl.TargetSize && options.TargetFileSize > 0)
+                ratio = (double)image.Width * image.Height * image.ChannelCount / options.TargetFileSize;
+            if (ratio > 1)
+                image.Settings.SetDefine(MagickFormat.Jp2, "rate", ratio.ToString(CultureInfo.InvariantCulture));
+            if (options.DecompositionLevels > 0)
+                image.Settings.SetDefine(MagickFormat.Jp2, "number-resolutions", (options.DecompositionLevels + 1).ToString(CultureInfo.InvariantCulture));
+            image.Settings.SetDefine(MagickFormat.Jp2, "progression-order", "LRCP");
         }
 
         public void Dispose()
@@ -178,7 +246,7 @@ namespace Leadtools.Windows.Media
         {
             using (var stream = new MemoryStream())
             {
-                image.Bitmap.Save(stream, ImageFormat.Png);
+                image.Image.Write(stream, MagickFormat.Png);
                 stream.Position = 0;
                 BitmapFrame frame = BitmapDecoder.Create(stream, BitmapCreateOptions.None, BitmapCacheOption.OnLoad).Frames[0];
                 frame.Freeze();
@@ -194,8 +262,7 @@ namespace Leadtools.Windows.Media
             {
                 encoder.Save(stream);
                 stream.Position = 0;
-                using (var bitmap = new Bitmap(stream))
-                    return new RasterImage(bitmap);
+                return new RasterImage(new MagickImage(stream));
             }
         }
     }

@@ -545,6 +545,10 @@ namespace BRAVATRO.Shell.Commands
             {
                 MessageDialog.Show(Resources.FileCannotBeOpened, Application.Current.MainWindow.Title, MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
             }
+            catch (FileFormatException)
+            {
+                MessageDialog.Show(Resources.FileCannotBeOpened, Application.Current.MainWindow.Title, MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
+            }
             finally
             {
                 _isLock = false;
