@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Globalization;
 using System.Reflection;
@@ -179,9 +180,23 @@ namespace Telranix.DesignSurface
     /// The children of an element, read from its node's children. Inserting and removing change the
     /// node's children and tell the view model.
     /// </summary>
-    public class SceneElementChildrenCollection : IList<SceneElement>
+    public class SceneElementChildrenCollection : IList<SceneElement>, INotifyCollectionChanged
     {
         private readonly SceneElement _owner;
+
+        /// <summary>
+        /// Raised after an element is inserted or removed through this collection, so the views
+        /// that list the children (the design surface's scene tree) follow.
+        /// </summary>
+        public event NotifyCollectionChangedEventHandler CollectionChanged;
+
+        private void OnCollectionChanged(NotifyCollectionChangedAction action, SceneElement item, int index)
+        {
+            if (this.CollectionChanged != null)
+            {
+                this.CollectionChanged(this, new NotifyCollectionChangedEventArgs(action, item, index));
+            }
+        }
 
         public SceneElementChildrenCollection(SceneElement owner)
         {
@@ -223,6 +238,7 @@ namespace Telranix.DesignSurface
             SceneViewModel viewModel = _owner.ViewModel;
             viewModel.OnNodeAdding(_owner, item);
             this.Nodes.Insert(index, item.DocumentNode);
+            this.OnCollectionChanged(NotifyCollectionChangedAction.Add, item, index);
             viewModel.OnNodeAdded(_owner, item);
         }
 
@@ -232,6 +248,7 @@ namespace Telranix.DesignSurface
             SceneElement item = this[index];
             viewModel.OnNodeRemoving(_owner, item);
             this.Nodes.RemoveAt(index);
+            this.OnCollectionChanged(NotifyCollectionChangedAction.Remove, item, index);
             viewModel.OnNodeRemoved(_owner, item);
         }
 

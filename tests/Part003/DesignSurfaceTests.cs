@@ -123,6 +123,9 @@ namespace BRAVATRO.Tests
         {
             var vm = CreateScene(0);
             var root = vm.ActiveSceneInsertionPoint;
+            // The design surface's scene tree follows the children through their change events.
+            int changes = 0;
+            ((System.Collections.Specialized.INotifyCollectionChanged)root.Children).CollectionChanged += (s, e) => changes++;
 
             // A two-item drop (MainPaneViewModel) inserts each node through the undo service.
             using (var transaction = vm.Document.CreateEditTransaction("drop"))
@@ -144,6 +147,7 @@ namespace BRAVATRO.Tests
             Assert.False(vm.Document.CanUndo);
             vm.InsertSceneNode(root, new BoxDocumentNode());
             Assert.Equal(1, vm.Document.UndoService.UndoStack.Count);
+            Assert.Equal(7, changes);
         }
 
         [Fact]
