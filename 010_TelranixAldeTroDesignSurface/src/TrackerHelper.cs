@@ -353,9 +353,9 @@ namespace Telranix.AldeTro.DesignSurface
 
     #region Hit testing
     /// <summary>
-    /// Handles are tried in order: resize, then skew, then Move, then the selection body. The first
-    /// hit wins. The loops try every enum value between the named bounds. Move is tested without
-    /// IsHandleEnabled.
+    /// Handles are tried in order: resize, then skew, then Move, then rotation, then the selection
+    /// body. The first hit wins. The loops try every enum value between the named bounds. Move and
+    /// rotation are tested without IsHandleEnabled.
     /// </summary>
     public SelectionHandleHitResult SelectionHandleHitTest(Point position)
     {
@@ -406,6 +406,14 @@ namespace Telranix.AldeTro.DesignSurface
         Point handlePosition = GetHandlePosition(SelectionHandleHitResult.Move, out distance);
         if(handlePosition.Distance(position) < distance)
           hitResult = SelectionHandleHitResult.Move;
+      }
+
+      // The rotation handle, which the tracker adorner draws for every selection but a single line.
+      if(hitResult == SelectionHandleHitResult.None && !(Elements.Count == 1 && PrimaryElement is LineElement))
+      {
+        Point handlePosition = GetHandlePosition(SelectionHandleHitResult.RotationRight, out distance);
+        if(handlePosition.Distance(position) < distance)
+          hitResult = SelectionHandleHitResult.RotationRight;
       }
 
       // This checks whether the point falls on one of the tracked elements rather than on a

@@ -79,6 +79,11 @@ namespace Telranix.AldeTro.DesignSurface.Tools
                     PushBehavior(new CenterElementsTask(ToolBehaviorContext));
                     return true;
                 }
+                if (hit == SelectionHandleHitResult.RotationRight)
+                {
+                    PushBehavior(new RotateTask(ToolBehaviorContext));
+                    return true;
+                }
                 if (hit == SelectionHandleHitResult.Move || hit == SelectionHandleHitResult.Selection)
                 {
                     PushTranslate(pointerPosition);

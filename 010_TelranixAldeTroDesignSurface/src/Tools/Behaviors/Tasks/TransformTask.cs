@@ -200,4 +200,49 @@ namespace Telranix.AldeTro.DesignSurface.Tools.Behaviors.Tasks
 
         protected abstract void UpdateCenterPoint(Point centerPoint);
     }
+
+    /// <summary>
+    /// Rotates the primary element around its render transform origin by the angle the pointer
+    /// turns around that point (Shift: in steps of 15 degrees).
+    /// </summary>
+    public class RotateTask : TransformTask
+    {
+        private Point _center;
+        private double _startAngle;
+        private CompositeTransform _startTransform;
+
+        public RotateTask(ToolBehaviorContext toolContext)
+            : base(toolContext)
+        {
+        }
+
+        public override string UndoUnitString
+        {
+            get { return StringTable.UndoUnit_Rotate; }
+        }
+
+        protected override bool OnButtonDown(Point pointerPosition)
+        {
+            _center = EditingElement.GetTransformToRoot().Transform(EditingElement.GetRenderTransformOriginInElementCoordinates());
+            _startAngle = GetAngle(pointerPosition);
+            _startTransform = new CompositeTransform(((TransformGroup)EditingElement.RenderTransform).CloneCurrentValue());
+            return true;
+        }
+
+        protected override void OnDrag(Point dragStartPosition, Point dragCurrentPosition)
+        {
+            double rotation = _startTransform.Rotation + GetAngle(dragCurrentPosition) - _startAngle;
+            if (IsShiftDown)
+                rotation = Math.Round(rotation / 15.0) * 15.0;
+            CompositeTransform target = (CompositeTransform)_startTransform.Clone();
+            target.Rotation = rotation;
+            UpdateElementTransform(EditingElement, target, TransformFlags.Rotation);
+            EditingElementSet.Invalidate();
+        }
+
+        private double GetAngle(Point point)
+        {
+            return Math.Atan2(point.Y - _center.Y, point.X - _center.X) * 180.0 / Math.PI;
+        }
+    }
 }
