@@ -38,13 +38,15 @@ namespace Telranix.MediaExpert.Editor.FileTypes
         }
 
         /// <summary>
-        /// Sets the enum to the parameter's member. This happens for any incoming value, including
-        /// false, so it suits radio-button style controls.
+        /// Sets the enum to the parameter's member when checked; an unchecked radio button (its group
+        /// unchecks it when another is checked) leaves the value alone.
         /// </summary>
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             var enumParameter = parameter as string;
 
+            if (!true.Equals(value))
+                return Binding.DoNothing;
             return enumParameter != null
                 ? Enum.Parse(targetType, enumParameter)
                 : DependencyProperty.UnsetValue;

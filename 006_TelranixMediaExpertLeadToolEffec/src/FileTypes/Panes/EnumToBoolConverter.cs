@@ -45,10 +45,15 @@ namespace Telranix.MediaExpert.LeadToolEffects.FileTypes.Panes
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             var v = parameter as string;
+            // An unchecked radio button (its group unchecks it when another is checked) leaves the
+            // value alone.
+            if (!true.Equals(value))
+            {
+                return Binding.DoNothing;
+            }
             if (v != null)
             {
-                // Parses the parameter as a member of targetType and writes it back, whatever the
-                // incoming value is.
+                // Parses the parameter as a member of targetType and writes it back.
                 return Enum.Parse(targetType, v);
             }
 
