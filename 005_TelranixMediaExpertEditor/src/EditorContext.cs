@@ -148,6 +148,11 @@ namespace Telranix.MediaExpert.Editor
         private static void HandleToolChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
             var context = (EditorContext)o;
+            // The current tool is the selected one (the manipulation behaviors read the pointer tool's).
+            if (e.OldValue != null)
+                System.Windows.Controls.Primitives.Selector.SetIsSelected((Tool)e.OldValue, false);
+            if (e.NewValue != null)
+                System.Windows.Controls.Primitives.Selector.SetIsSelected((Tool)e.NewValue, true);
             var handler = context.ToolChanged;
             if (handler != null)
                 handler(context, new ValueChangedEventArgs<Tool>((Tool)e.OldValue, (Tool)e.NewValue));

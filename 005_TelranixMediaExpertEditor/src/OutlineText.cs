@@ -1,11 +1,14 @@
 using System.Globalization;
 using System.Windows;
+using System.Windows.Input;
 using System.Windows.Media;
 
 namespace Telranix.MediaExpert.Editor
 {
     /// <summary>
-    /// Text drawn as a geometry (TextGeometry), filled and stroked like a shape.
+    /// Text drawn as a geometry (TextGeometry), filled and stroked like a shape. While IsEditing it takes
+    /// the keyboard: typing adds to the text, Backspace removes the last character, Enter or Escape (or
+    /// leaving it) ends the editing.
     /// </summary>
     public sealed class OutlineText : FrameworkElement
     {
@@ -32,7 +35,7 @@ namespace Telranix.MediaExpert.Editor
         /// <summary>
         /// True while the text is typed in place (manipulation handles are then off).
         /// </summary>
-        public static readonly DependencyProperty IsEditingProperty = DependencyProperty.Register("IsEditing", typeof(bool), typeof(OutlineText), new UIPropertyMetadata(false));
+        public static readonly DependencyProperty IsEditingProperty = DependencyProperty.Register("IsEditing", typeof(bool), typeof(OutlineText), new UIPropertyMetadata(false, HandleIsEditingChanged));
 
         public string Text
         {
@@ -109,6 +112,48 @@ namespace Telranix.MediaExpert.Editor
         {
             var stroke = Stroke;
             drawingContext.DrawGeometry(Fill, stroke == null ? null : new Pen(stroke, StrokeThickness), TextGeometry);
+        }
+
+        static OutlineText()
+        {
+            FocusableProperty.OverrideMetadata(typeof(OutlineText), new FrameworkPropertyMetadata(true));
+        }
+
+        private static void HandleIsEditingChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
+        {
+            var text = (OutlineText)o;
+            // Deferred, as a text just added to the document is not shown yet.
+            if ((bool)e.NewValue)
+                text.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Input, new System.Action(() => Keyboard.Focus(text)));
+        }
+
+        protected override void OnTextInput(TextCompositionEventArgs e)
+        {
+            base.OnTextInput(e);
+            if (!IsEditing || string.IsNullOrEmpty(e.Text) || char.IsControl(e.Text[0]))
+                return;
+            Text += e.Text;
+            e.Handled = true;
+        }
+
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            base.OnKeyDown(e);
+            if (!IsEditing)
+                return;
+            if (e.Key == Key.Back && !string.IsNullOrEmpty(Text))
+                Text = Text.Substring(0, Text.Length - 1);
+            else if (e.Key == Key.Enter || e.Key == Key.Escape)
+                IsEditing = false;
+            else
+                return;
+            e.Handled = true;
+        }
+
+        protected override void OnLostKeyboardFocus(KeyboardFocusChangedEventArgs e)
+        {
+            base.OnLostKeyboardFocus(e);
+            IsEditing = false;
         }
 
         private static void HandleTextChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)

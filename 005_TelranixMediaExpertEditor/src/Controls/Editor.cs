@@ -22,7 +22,7 @@ namespace Telranix.MediaExpert.Editor.Controls
             ShowDocument(context.Document);
 
             // The designers (application resources, see Themes/EditorResources.xaml) follow this
-            // context; element editing is active first.
+            // context; element editing with the pointer tool is active first.
             var application = Application.Current;
             var documentDesigner = application == null ? null : application.TryFindResource("DocumentDesigner") as DocumentDesigner;
             var selectionDesigner = application == null ? null : application.TryFindResource("SelectionDesigner") as SelectionDesigner;
@@ -33,6 +33,8 @@ namespace Telranix.MediaExpert.Editor.Controls
                 documentDesigner.Attach(context);
                 context.Designer = documentDesigner;
             }
+            if (context.Tool == null && application != null)
+                context.Tool = application.TryFindResource("PointerTool") as Tool;
         }
 
         public Artboard Artboard

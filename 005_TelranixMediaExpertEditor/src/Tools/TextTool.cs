@@ -4,7 +4,7 @@ using System.Windows.Media;
 namespace Telranix.MediaExpert.Editor.Tools
 {
     /// <summary>
-    /// Adds a text element where the artboard is clicked.
+    /// Edits the text clicked on, or adds a text element where the artboard is clicked and edits it.
     /// </summary>
     public sealed class TextTool : Tool
     {
@@ -21,11 +21,23 @@ namespace Telranix.MediaExpert.Editor.Tools
             if (designer == null || document == null)
                 return;
             var position = args.MouseArgs.GetPosition(document.Output);
-            var element = designer.CreateElement(new OutlineText { Text = Properties.Resources.Text });
-            element.RenderTransform = new TranslateTransform(position.X, position.Y);
+            var hit = document.Output.InputHitTest(position) as FrameworkElement;
+            var element = hit == null ? null : Helpers.DocumentHelper.GetElementFromVisual(hit) as Element;
+            var text = element == null ? null : element.Child as OutlineText;
             designer.UnselectAll();
-            element.IsSelected = true;
-            designer.AddElement(element, Properties.Resources.Text);
+            if (text == null)
+            {
+                text = new OutlineText { Text = Properties.Resources.Text };
+                element = designer.CreateElement(text);
+                element.RenderTransform = new TranslateTransform(position.X, position.Y);
+                element.IsSelected = true;
+                designer.AddElement(element, Properties.Resources.Text);
+            }
+            else
+            {
+                element.IsSelected = true;
+            }
+            text.IsEditing = true;
         }
     }
 
