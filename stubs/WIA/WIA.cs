@@ -1,22 +1,25 @@
-// Stand-in for WIA (the Windows Image Acquisition automation library): a scanner that is never there. Every
-// acquisition fails with the COM error that WIA gives when no device is available.
+// Stand-in for WIA (the Windows Image Acquisition automation library, part of Windows): it hands its calls on, by
+// late binding, to Windows' own COM class "WIA.CommonDialog" where that class exists. Where it does not (as on the
+// machines that build this project), an acquisition fails with the COM error that WIA gives when no device is
+// available.
+using System;
 using System.Runtime.InteropServices;
 
 namespace WIA
 {
 	public enum WiaDeviceType
 	{
-		ScannerDeviceType
+		ScannerDeviceType = 1
 	}
 
 	public enum WiaImageIntent
 	{
-		ColorIntent
+		ColorIntent = 1
 	}
 
 	public enum WiaImageBias
 	{
-		MaximizeQuality
+		MaximizeQuality = 131072
 	}
 
 	/// <summary>An image that a device delivered.</summary>
@@ -36,11 +39,52 @@ namespace WIA
 		/// <summary>The HRESULT of WIA_S_NO_DEVICE_AVAILABLE.</summary>
 		private const int NoDeviceAvailable = unchecked((int)0x80210015);
 
-		/// <summary>No device is ever found, so no image is acquired.</summary>
+		/// <summary>Shows WIA's acquisition dialog; null when the user cancels.</summary>
 		public ImageFile ShowAcquireImage(WiaDeviceType deviceType, WiaImageIntent intent, WiaImageBias bias,
 			string formatID, bool alwaysSelectDevice, bool useCommonUI, bool cancelError)
 		{
-			throw new COMException("No WIA device is available.", NoDeviceAvailable);
+			Type type = Type.GetTypeFromProgID("WIA.CommonDialog");
+			if (type == null)
+			{
+				throw new COMException("No WIA device is available.", NoDeviceAvailable);
+			}
+			dynamic dialog = Activator.CreateInstance(type);
+			object image = dialog.ShowAcquireImage((int)deviceType, (int)intent, (int)bias, formatID, alwaysSelectDevice, useCommonUI, cancelError);
+			return image == null ? null : new LateBoundImageFile(image);
+		}
+
+		private sealed class LateBoundImageFile : ImageFile
+		{
+			private readonly dynamic _image;
+
+			internal LateBoundImageFile(object image)
+			{
+				_image = image;
+			}
+
+			public Vector FileData
+			{
+				get
+				{
+					object data = _image.FileData;
+					return data == null ? null : new LateBoundVector(data);
+				}
+			}
+		}
+
+		private sealed class LateBoundVector : Vector
+		{
+			private readonly dynamic _vector;
+
+			internal LateBoundVector(object vector)
+			{
+				_vector = vector;
+			}
+
+			public object BinaryData
+			{
+				get { return _vector.BinaryData; }
+			}
 		}
 	}
 }
