@@ -9,14 +9,14 @@ namespace Telranix.AldeTro.Data.MakeData
     /// <summary>
     /// MakeData &lt;009 src folder&gt; &lt;output folder&gt;: writes the templates database Data.sdf from Data.sql
     /// and Seed.sql, the local archive data.zip holding each template's content (Seed/&lt;FileName&gt;.xml,
-    /// zipped) under "modeles/&lt;Guid&gt;", and the template converter's maps (Seed/*.csv) under Data/.
+    /// zipped) under "modeles/&lt;Guid&gt;".
     /// </summary>
     internal static class Program
     {
         private static int Main(string[] args)
         {
             string source = args[0], output = args[1];
-            Directory.CreateDirectory(Path.Combine(output, "Data"));
+            Directory.CreateDirectory(output);
             string database = Path.Combine(output, "Data.sdf");
             File.Delete(database);
             string connectionString = "Data Source=" + database;
@@ -65,9 +65,6 @@ namespace Telranix.AldeTro.Data.MakeData
                     }
                 }
             }
-
-            foreach (string map in Directory.GetFiles(Path.Combine(source, "Seed"), "*.csv"))
-                File.Copy(map, Path.Combine(output, "Data", Path.GetFileName(map)), true);
             return 0;
         }
     }
