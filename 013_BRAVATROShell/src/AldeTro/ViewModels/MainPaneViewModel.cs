@@ -1084,7 +1084,7 @@ namespace BRAVATRO.Shell.AldeTro.ViewModels
 											// copy flag. Any other failure shows its message.
 											if (we.Status == WebExceptionStatus.NameResolutionFailure)
 											{
-												if (!InternetHelper.IsConnectedToInternet("downloads.example", 3000))
+												if (!InternetHelper.IsConnectedToInternet(new Uri(Telranix.Core.Properties.Settings.Default.ContentUrl).Host, 3000))
 												{
 													if (MessageDialog.Show(Properties.Resources.PP_Connection_Disconnected,
 																Application.Current.MainWindow.Title,

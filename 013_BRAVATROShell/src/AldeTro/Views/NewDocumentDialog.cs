@@ -164,7 +164,7 @@ namespace BRAVATRO.Shell.AldeTro.Views
                                     // and a connectivity probe with a 3000 ms timeout also fails;
                                     // any other download error is shown as its plain message.
                                     if (webException != null && webException.Status == WebExceptionStatus.NameResolutionFailure &&
-                                        !InternetHelper.IsConnectedToInternet("ftp.templates-server.example", 3000))
+                                        !InternetHelper.IsConnectedToInternet(new System.Uri(Telranix.Core.Properties.Settings.Default.ContentUrl).Host, 3000))
                                     {
                                         var md = MessageDialog.Show(Properties.Resources.PP_Connection_Disconnected, Application.Current.MainWindow.Title, MessageBoxButton.OKCancel);
                                         if (md == MessageBoxResult.OK)
