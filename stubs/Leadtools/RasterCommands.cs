@@ -517,7 +517,7 @@ namespace Leadtools.ImageProcessing.Effects
 
         internal override void Apply(RasterImage image)
         {
-            image.Image.GaussianBlur(Radius, Math.Max(0.5, Radius / 2.0));
+            image.Image.Blur(Radius, Math.Max(0.5, Radius / 2.0));
         }
     }
 
@@ -860,14 +860,30 @@ namespace Leadtools.ImageProcessing.SpecialEffects
         public int Opacity { get; set; }
 
         /// <summary>Streaks blown along Angle (hundredths of a degree, counter-clockwise from the right, so
-        /// 9000 blows upwards) over Dimension pixels; the picture stays under them at Opacity percent.</summary>
+        /// 9000 blows upwards, in steps of 45 degrees): each pixel's colour trails off over about Dimension
+        /// pixels; the picture stays under the streaks at Opacity percent.</summary>
         internal override void Apply(RasterImage image)
         {
-            using (var original = (MagickImage)image.Image.Clone())
-            {
-                image.Image.MotionBlur(Dimension, Math.Max(1, Dimension / 2.0), -Angle / 100.0);
-                image.Image.Composite(original, CompositeOperator.Blend, Opacity.ToString(System.Globalization.CultureInfo.InvariantCulture));
-            }
+            MagickImage img = image.Image;
+            int width = (int)img.Width, height = (int)img.Height;
+            double angle = Angle / 100.0 * Math.PI / 180, keep = 1 - 1.0 / Math.Max(1, Dimension), opacity = Opacity / 100.0;
+            int sx = (int)Math.Round(Math.Cos(angle)), sy = -(int)Math.Round(Math.Sin(angle));
+            byte[] data = GetPixels(img), streak = (byte[])data.Clone();
+            // Visited so that the pixel the wind comes from is done first.
+            for (int row = 0; row < height; row++)
+                for (int column = 0; column < width; column++)
+                {
+                    int x = sx < 0 ? width - 1 - column : column, y = sy < 0 ? height - 1 - row : row, px = x - sx, py = y - sy;
+                    if (px < 0 || py < 0 || px >= width || py >= height)
+                        continue;
+                    int i = (y * width + x) * 4, p = (py * width + px) * 4;
+                    for (int c = 0; c < 3; c++)
+                        streak[i + c] = (byte)Math.Max(streak[i + c], streak[p + c] * keep);
+                }
+            for (int i = 0; i < data.Length; i++)
+                if (i % 4 != 3)
+                    data[i] = Clamp(data[i] * opacity + streak[i] * (1 - opacity));
+            SetPixels(img, data);
         }
     }
 }
