@@ -22,7 +22,7 @@ namespace Telranix.MediaExpert.LeadToolEffects.FileTypes
 
         public TgaFileType()
         {
-            _saveSettings = new TgaFileTypeSaveSettings();
+            SaveSettings = new TgaFileTypeSaveSettings();
             _propertyControl = new TgaFileTypePane(this);
         }
 
