@@ -199,11 +199,12 @@ namespace Telranix.MediaExpert.Editor.Behaviors
             var position = _toStartLocal.Transform(e.GetPosition(Parent));
             // The side or corner opposite the handle stays where it is.
             double anchorX = _thumbName.Contains("Left") ? _size.Width : 0, anchorY = _thumbName.Contains("Top") ? _size.Height : 0;
+            // At least one unit of the parent wide and high (the crop frame is a unit square scaled to the crop).
             double scaleX = 1, scaleY = 1;
             if (_thumbName.Contains("Left") || _thumbName.Contains("Right"))
-                scaleX = Math.Max((position.X - anchorX) / (_start.X - anchorX), 1 / _size.Width);
+                scaleX = Math.Max((position.X - anchorX) / (_start.X - anchorX), 1 / (_size.Width * new Vector(_startMatrix.M11, _startMatrix.M12).Length));
             if (_thumbName.Contains("Top") || _thumbName.Contains("Bottom"))
-                scaleY = Math.Max((position.Y - anchorY) / (_start.Y - anchorY), 1 / _size.Height);
+                scaleY = Math.Max((position.Y - anchorY) / (_start.Y - anchorY), 1 / (_size.Height * new Vector(_startMatrix.M21, _startMatrix.M22).Length));
             var origin = AssociatedObject.RenderTransformOrigin;
             var matrix = _startMatrix;
             matrix.ScaleAtPrepend(scaleX, scaleY, anchorX - origin.X * _size.Width, anchorY - origin.Y * _size.Height);
