@@ -20,10 +20,10 @@ namespace Telranix.Core
 
         IgnoreEmptyDirectories = 32,
 
-        // Names the browser and data parts use for the same filters: a files-only listing ignores
-        // directories, a directories-only listing ignores files. Directories and empty directories
-        // are listed by default, so their Include names set nothing.
-        Files = IgnoreDirectories,
+        // Names the browser and data parts use for the same filters: a directories-only listing
+        // ignores files. Files, directories and empty directories are listed by default, so Files
+        // and the Include names set nothing (the data file system lists no files under OnlyFiles).
+        Files = Default,
         OnlyFiles = IgnoreDirectories,
         Directories = IgnoreFiles,
         OnlyDirectories = IgnoreFiles,
