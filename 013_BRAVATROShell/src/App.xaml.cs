@@ -42,12 +42,13 @@ namespace BRAVATRO.Shell
 
             DispatcherUnhandledException += HandleDispatcherUnhandledException;
             LeadToolRegistration.RegisterFileTypes(FileTypesService.Current);
-            // The file sources index the files of every type the editor reads; the scanners match the extension's
-            // case, so each is listed in lower and upper case.
-            MediaSourcesService.Current.FileExtensions = new ObservableCollection<Extension>(FileTypesService.Current.FileTypesDictionary.Keys
-                .SelectMany(k => new[] { k.ToLowerInvariant(), k.ToUpperInvariant() }).Distinct().Select(k => new Extension { FileExtension = k }));
             TrayService.Start();
             var window = new MainWindow { Title = ApplicationLongName };
+            // The file sources index the files of every type the editor reads; the scanners match the extension's
+            // case, so each is listed in lower and upper case. Set once the window exists (the service's volume
+            // monitor hooks the application's main window) and before it loads (which starts the sources).
+            MediaSourcesService.Current.FileExtensions = new ObservableCollection<Extension>(FileTypesService.Current.FileTypesDictionary.Keys
+                .SelectMany(k => new[] { k.ToLowerInvariant(), k.ToUpperInvariant() }).Distinct().Select(k => new Extension { FileExtension = k }));
             MainWindow = window;
             ShutdownMode = ShutdownMode.OnMainWindowClose;
             window.Show();
