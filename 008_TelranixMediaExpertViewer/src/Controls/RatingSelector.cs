@@ -34,8 +34,9 @@ namespace Telranix.MediaExpert.Viewer.Controls
             RatingItem item = sender as RatingItem; if (item == null) return;
             int value = item.RatingValue;
             // Clicking the star equal to the current rating clears it. With Value 3, the third
-            // star sets 0 and the fourth sets 4.
-            Value = Value == value ? 0 : value;
+            // star sets 0 and the fourth sets 4. Set as the current value, so a one-way binding (the browser's Info
+            // popup on the selected media) stays and shows the next media's rating.
+            SetCurrentValue(ValueProperty, Value == value ? 0 : value);
         }
 
         internal event EventHandler<RatingItemMouseOverEventArgs> RatingItemMouseOver;
