@@ -18,11 +18,14 @@ namespace System.Windows.Interactivity
 
 	public static class Interaction
 	{
+		// Registered under other names than Behaviors and Triggers: WPF's XAML reader reads a dependency property
+		// of the member's name directly (null before the first Get), so XAML must reach the collections through
+		// GetBehaviors and GetTriggers, which create them.
 		private static readonly DependencyProperty BehaviorsProperty =
-			DependencyProperty.RegisterAttached("Behaviors", typeof(BehaviorCollection), typeof(Interaction));
+			DependencyProperty.RegisterAttached("BehaviorsStore", typeof(BehaviorCollection), typeof(Interaction));
 
 		private static readonly DependencyProperty TriggersProperty =
-			DependencyProperty.RegisterAttached("Triggers", typeof(TriggerCollection), typeof(Interaction));
+			DependencyProperty.RegisterAttached("TriggersStore", typeof(TriggerCollection), typeof(Interaction));
 
 		/// <summary>The element's behaviors; one added is attached to the element, one removed is detached.</summary>
 		public static BehaviorCollection GetBehaviors(DependencyObject obj)
