@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
@@ -231,6 +232,8 @@ namespace Telranix.MediaExpert.Browser.Indexing
                 var handler = ElementInstanceChanged;
                 if (handler != null) handler(new ElementInstanceChangedArgs(action, instance));
             }
+            // The thumbnail database's workers load the thumbnails of the shown instances.
+            ThumbnailDatabase.UpdateInstances(Instances.ToArray());
         }
 
         internal void OnSelectionChanged(ElementInstanceSelectionChangedEventArgs e)
