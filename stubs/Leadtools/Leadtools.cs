@@ -1,7 +1,7 @@
 // Stand-in for the LEADTOOLS imaging SDK (namespaces Leadtools, Leadtools.Codecs, Leadtools.Windows.Media),
 // which no registry serves. Only the members that part 006 calls. The work is handed on to ImageMagick
 // through the served Magick.NET: a RasterImage holds ImageMagick images, the codecs read and write the
-// formats through its coders (IFF has none: it fails with RasterException), and the image-processing
+// formats through its coders (IFF ILBM, which has none, through IffCodec.cs), and the image-processing
 // commands (RasterCommands.cs) run its operations or a few lines of pixel code.
 using System;
 using System.Collections.Generic;
@@ -132,7 +132,7 @@ namespace Leadtools.Codecs
 
     public class RasterCodecs : IDisposable
     {
-        // ImageMagick has no IFF (ILBM) coder: those formats are not in this table.
+        // ImageMagick has no IFF (ILBM) coder: those formats are not in this table, IffCodec writes them.
         private static readonly Dictionary<RasterImageFormat, MagickFormat> Formats = new Dictionary<RasterImageFormat, MagickFormat>
         {
             { RasterImageFormat.Png, MagickFormat.Png }, { RasterImageFormat.Jp2, MagickFormat.Jp2 },
@@ -162,6 +162,8 @@ namespace Leadtools.Codecs
         /// <summary>Loads the first page asked for; the file's own bit depth is kept.</summary>
         public RasterImage Load(Stream stream, int bitsPerPixel, CodecsLoadByteOrder order, int firstPage, int lastPage)
         {
+            if (IffCodec.IsIlbm(stream))
+                return IffCodec.Read(stream);
             long start = stream.Position;
             MagickException error = null;
             // TGA and WBMP carry no signature: a file that no coder recognises is tried as each of them.
@@ -183,6 +185,11 @@ namespace Leadtools.Codecs
 
         public void Save(RasterImage image, Stream stream, RasterImageFormat format, int bitsPerPixel)
         {
+            if (format == RasterImageFormat.Iff || format == RasterImageFormat.IffIlbmUncompressed)
+            {
+                IffCodec.Write(image.Image, stream, format == RasterImageFormat.Iff);
+                return;
+            }
             MagickFormat magickFormat;
             if (!Formats.TryGetValue(format, out magickFormat))
                 throw new RasterException("Format not supported: " + format);
