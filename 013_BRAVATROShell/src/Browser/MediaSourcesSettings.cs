@@ -30,6 +30,7 @@ namespace BRAVATRO.Shell.Browser
             grid.Children.Add(list);
             grid.Children.Add(_paneHost);
             AddElement(grid);
+            ((FrameworkElement)Content).MaxWidth = double.PositiveInfinity; // the source list and a 560-wide pane, past the small panes' 480
             AddButton(Properties.Resources.Cancel, Close);
             list.SelectedItem = items.FirstOrDefault(i => i.Source == source) ?? items.FirstOrDefault();
         }
