@@ -57,6 +57,17 @@ namespace Telranix.AldeTro.DesignSurface.Tools
         {
         }
 
+        protected override void OnAttach()
+        {
+            ActiveView.SelectionAdornerVisibility = Visibility.Visible;
+        }
+
+        protected override void OnDetach()
+        {
+            ActiveView.SelectionAdornerVisibility = Visibility.Collapsed;
+            base.OnDetach();
+        }
+
         protected override bool OnButtonDown(Point pointerPosition)
         {
             _rubberBand = false;
