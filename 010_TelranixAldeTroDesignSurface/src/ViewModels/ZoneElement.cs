@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Media;
+using Telranix.DesignSurface;
 using Telranix.AldeTro.DesignSurface.Models;
 
 namespace Telranix.AldeTro.DesignSurface.ViewModels
@@ -7,7 +8,7 @@ namespace Telranix.AldeTro.DesignSurface.ViewModels
     /// <summary>
     /// The element of the design's root node.
     /// </summary>
-    public class RootElement : ContainerElement
+    public class RootElement : SceneElement
     {
     }
 
