@@ -38,6 +38,12 @@ namespace BRAVATRO.Shell.AldeTro
 
             return new FileSystemResult<T>(null, (T)(object)new FSPhoto(document.EmbededImageCache[index - 1].Data));
         }
+
+        public override void GetFileAsync<T>(string path, object userState, FileSystemResultEventHandler<T> callback)
+        {
+            FileSystemResult<T> result = GetFile<T>(path);
+            callback(this, new FileSystemResultEventArgs<T>(result.Error, false, userState, result.Result));
+        }
     }
 
     /// <summary>Kinds of the design module's files by their names: pictures, and cliparts (XAML drawings, FSClipart).</summary>
