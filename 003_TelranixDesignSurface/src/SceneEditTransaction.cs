@@ -112,13 +112,27 @@ namespace Telranix.DesignSurface
     /// </summary>
     public abstract class SceneUndoUnit : IUndoUnit
     {
+        private readonly SceneViewModel _viewModel;
+
         protected SceneUndoUnit(SceneViewModel viewModel, DocumentNode node)
         {
-            this.ViewModel = viewModel;
+            _viewModel = viewModel;
             this.DocumentNode = node;
         }
 
-        public SceneViewModel ViewModel { get; private set; }
+        /// <summary>
+        /// Gets the view model whose element the node has now: a view rebuilt over the document
+        /// (after the print pane or another module) binds the nodes to the elements of its own
+        /// view model, and an undo has to change those.
+        /// </summary>
+        public SceneViewModel ViewModel
+        {
+            get
+            {
+                SceneElement element = this.DocumentNode.GetSceneElement() as SceneElement;
+                return element != null ? element.ViewModel : _viewModel;
+            }
+        }
 
         public DocumentNode DocumentNode { get; private set; }
 

@@ -165,6 +165,30 @@ namespace BRAVATRO.Tests
         }
 
         [Fact]
+        public void Undo_AfterTheViewIsRebuilt_ChangesTheElementsOfTheNewViewModel()
+        {
+            var vm = CreateScene(2);
+            using (var transaction = vm.Document.CreateEditTransaction("remove"))
+            {
+                vm.RemoveElement(vm.ActiveSceneInsertionPoint.Children[1]);
+                transaction.Commit();
+            }
+
+            // Visiting the print pane or another module closes the view; coming back builds a new
+            // view model over the same document, whose elements the surface shows.
+            var rebuilt = new CountingViewModel(vm.Document);
+            var root = rebuilt.ActiveSceneInsertionPoint;
+            int changes = 0;
+            ((System.Collections.Specialized.INotifyCollectionChanged)root.Children).CollectionChanged += (s, e) => changes++;
+
+            new UndoCommand(rebuilt, false).Execute(null);
+            Assert.Equal(2, root.Children.Count);
+            Assert.Equal(1, changes);
+            Assert.Equal(1, rebuilt.Refreshes);
+            Assert.Same(root, rebuilt.GetSceneElement(vm.Document.RootNode));
+        }
+
+        [Fact]
         public void SelectionSet_KeepsDocumentOrderAndAPrimary_AndReportsOnlyRealChanges()
         {
             var vm = CreateScene(3);
