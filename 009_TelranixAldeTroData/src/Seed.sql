@@ -1,7 +1,7 @@
 INSERT INTO [Locales] ([Id], [Guid], [Name], [EnglishName], [NativeName]) VALUES (1, 'a1f2c6f0-0001-4000-8000-000000000001', 'en', 'English', 'English');
 INSERT INTO [PaperKinds] ([Id], [Guid], [Unit], [IsLandscape], [CanLandscape], [CanPortrait]) VALUES (86, 'a1f2c6f0-0086-4000-8000-000000000086', 'cm', 0, 1, 1);
 INSERT INTO [PaperKindLocales] ([PaperKindId], [LocaleId], [Name], [Description]) VALUES (86, 1, 'Card (10 x 15 cm)', 'A single-sided card');
-INSERT INTO [Zones] ([Id], [Guid], [PaperKindId], [Size], [Side], [Bleed], [SafeArea], [LandscapeRotation], [PortraitRotation]) VALUES (1, 'a1f2c6f0-0002-4000-8000-000000000001', 86, '10,15', 0, '0.2', '0.5', 0, 0);
+INSERT INTO [Zones] ([Id], [Guid], [PaperKindId], [Size], [Side], [Bleed], [SafeArea], [LandscapeRotation], [PortraitRotation]) VALUES (1, 'a1f2c6f0-0002-4000-8000-000000000001', 86, '10,15', 0, '0.2', '0.5', 3, 0);
 INSERT INTO [Papers] ([Id], [Guid], [PaperKindId], [Size], [IsDoubleSided], [IsMirrored], [IsHidden]) VALUES (1, 'a1f2c6f0-0003-4000-8000-000000000001', 86, '21,29.7', 0, 0, 0);
 INSERT INTO [PaperLocales] ([PaperId], [LocaleId], [Name], [Description], [Reference], [Publisher]) VALUES (1, 1, 'A4 sheet, 2 cards', 'Two cards on an A4 sheet', 'A4-2', 'BRAVATRO');
 INSERT INTO [ZonePlacements] ([PaperId], [ZoneId], [Origin], [Columns], [Rows], [ColumnSpacing], [RowSpacing]) VALUES (1, 1, '0.5,0.5', 2, 1, 0, 0);
@@ -11,3 +11,16 @@ INSERT INTO [PaperKindTemplateCategory] ([PaperKindId], [TemplateCategoryId]) VA
 INSERT INTO [Templates] ([Id], [Guid], [PaperKindId], [FileName], [Extension], [IsLandscape], [Version], [CreationTime], [TouchTime], [TouchCount], [IsHidden]) VALUES (1, 'a1f2c6f0-0005-4000-8000-000000000001', 86, 'card', '.xml', 0, '1.0', '2026-01-01 00:00:00', '2026-01-01 00:00:00', 0, 0);
 INSERT INTO [TemplateLocales] ([TemplateId], [LocaleId], [Name]) VALUES (1, 1, 'Blue card');
 INSERT INTO [TemplateTemplateCategory] ([TemplateId], [TemplateCategoryId]) VALUES (1, 1);
+INSERT INTO [ImageCategories] ([Id], [Guid], [ParentId], [IsHidden]) VALUES (1, 'a1f2c6f0-0006-4000-8000-000000000001', NULL, 0);
+INSERT INTO [ImageCategoryLocales] ([CategoryId], [LocaleId], [Name]) VALUES (1, 1, '1_Photos');
+INSERT INTO [Images] ([Id], [Guid], [FileName], [Extension], [Width], [Height], [FileSize], [Copyright], [IsHidden]) VALUES (1, 'a1f2c6f0-0007-4000-8000-000000000001', 'blank', '.png', 1, 1, 68, NULL, 0);
+INSERT INTO [ImageImageCategory] ([ImageId], [ImageCategoryId]) VALUES (1, 1);
+INSERT INTO [ClipartCategories] ([Id], [Guid], [ParentId], [IsHidden]) VALUES (1, 'a1f2c6f0-0008-4000-8000-000000000001', NULL, 0);
+INSERT INTO [ClipartCategoryLocales] ([CategoryId], [LocaleId], [Name]) VALUES (1, 1, 'Shapes');
+INSERT INTO [Cliparts] ([Id], [Guid], [FileName], [Extension], [Width], [Height], [FileSize], [Copyright], [IsHidden]) VALUES (1, 'a1f2c6f0-0009-4000-8000-000000000001', 'square', '.xaml', 100, 100, 168, NULL, 0);
+INSERT INTO [ClipartClipartCategory] ([ClipartId], [ClipartCategoryId]) VALUES (1, 1);
+INSERT INTO [TextCategories] ([Id], [Guid], [ParentId], [IsHidden]) VALUES (1, 'a1f2c6f0-000a-4000-8000-000000000001', NULL, 0);
+INSERT INTO [TextCategoryLocales] ([CategoryId], [LocaleId], [Name]) VALUES (1, 1, 'Greetings');
+INSERT INTO [Texts] ([Id], [Guid]) VALUES (1, 'a1f2c6f0-000b-4000-8000-000000000001');
+INSERT INTO [TextLocales] ([TextId], [LocaleId], [Title], [Content]) VALUES (1, 1, 'Happy birthday', 'With our best wishes');
+INSERT INTO [TextTextCategory] ([TextId], [TextCategoryId]) VALUES (1, 1);

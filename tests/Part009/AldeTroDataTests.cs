@@ -83,21 +83,31 @@ namespace BRAVATRO.Tests
 
         static object Scalar(SqlCeConnection connection, string sql)
         {
+            return Row(connection, sql)[0];
+        }
+
+        /// <summary>The first row's values, as text; @kind is paper kind 86.</summary>
+        static string[] Row(SqlCeConnection connection, string sql)
+        {
             using (var command = connection.CreateCommand())
             {
                 command.CommandText = sql;
                 command.Parameters.Add(new SqlCeParameter("@kind", System.Data.SqlDbType.Int) { Value = 86 });
-                return command.ExecuteScalar();
+                using (var reader = command.ExecuteReader())
+                {
+                    Assert.True(reader.Read());
+                    return Enumerable.Range(0, reader.FieldCount).Select(i => Convert.ToString(reader.GetValue(i))).ToArray();
+                }
             }
         }
 
         [Fact]
-        public void ShippedDataOpensPaperKind86AndItsTemplateFromTheLocalArchive()
+        public void ShippedDataOpensPaperKind86ItsTemplateAndEachListersEntryFromTheLocalArchive()
         {
             // 013's build writes the design module's data beside the program (009's tools/MakeData).
             var testDir = new DirectoryInfo(Path.GetDirectoryName(typeof(Part009DataTests).Assembly.Location));
             string output = Path.Combine(testDir.Parent.Parent.Parent.Parent.FullName, "013_BRAVATROShell", "bin", testDir.Parent.Name, testDir.Name, "AldeTro");
-            string guid;
+            string[] template, image, clipart;
             using (var connection = new SqlCeConnection("Data Source=" + Path.Combine(output, "Data.sdf")))
             {
                 connection.Open();
@@ -105,20 +115,39 @@ namespace BRAVATRO.Tests
                 Assert.Equal("cm", Scalar(connection, "SELECT Unit FROM PaperKinds WHERE Id = @kind"));
                 Assert.Equal("0.5,0.5", Scalar(connection, "SELECT zp.Origin FROM Zones z JOIN ZonePlacements zp ON zp.ZoneId = z.Id " +
                     "JOIN Papers p ON p.Id = zp.PaperId AND p.PaperKindId = z.PaperKindId WHERE z.PaperKindId = @kind"));
-                guid = Scalar(connection, "SELECT t.Guid FROM Templates t JOIN TemplateTemplateCategory tc ON tc.TemplateId = t.Id " +
-                    "JOIN PaperKindTemplateCategory pc ON pc.TemplateCategoryId = tc.TemplateCategoryId WHERE pc.PaperKindId = @kind AND t.PaperKindId = @kind").ToString();
+                // The landscape entry (.pkl) opens the zone turned by its LandscapeRotation (DbPaperKind.GetOrCreateZone).
+                Assert.Equal((int)Telranix.AldeTro.Data.Papers.RotateType.Rotate270, Convert.ToInt32(Scalar(connection, "SELECT LandscapeRotation FROM Zones WHERE PaperKindId = @kind")));
+                template = Row(connection, "SELECT t.Guid, t.FileName FROM Templates t JOIN TemplateTemplateCategory tc ON tc.TemplateId = t.Id " +
+                    "JOIN PaperKindTemplateCategory pc ON pc.TemplateCategoryId = tc.TemplateCategoryId WHERE pc.PaperKindId = @kind AND t.PaperKindId = @kind");
+                // The listers of database://images, cliparts and texts open a top-level folder and list its entries.
+                image = Row(connection, "SELECT i.Guid, i.Extension FROM Images i JOIN ImageImageCategory ic ON ic.ImageId = i.Id " +
+                    "JOIN ImageCategories c ON c.Id = ic.ImageCategoryId WHERE c.ParentId IS NULL AND i.IsHidden = 0");
+                clipart = Row(connection, "SELECT k.Guid, k.Extension FROM Cliparts k JOIN ClipartClipartCategory kc ON kc.ClipartId = k.Id " +
+                    "JOIN ClipartCategories c ON c.Id = kc.ClipartCategoryId WHERE c.ParentId IS NULL AND k.IsHidden = 0");
+                Assert.NotEmpty(Row(connection, "SELECT l.Content FROM TextLocales l JOIN TextTextCategory tc ON tc.TextId = l.TextId " +
+                    "JOIN TextCategories c ON c.Id = tc.TextCategoryId WHERE c.ParentId IS NULL")[0]);
             }
 
             // FSTemplate's entry is a zip whose first entry is the template XAML (TemplateConverter.ConvertAsync).
             using (var archive = new ICSharpCode.SharpZipLib.Zip.ZipFile(Path.Combine(output, "data.zip")))
-            using (var template = new ICSharpCode.SharpZipLib.Zip.ZipInputStream(archive.GetInputStream(archive.GetEntry("modeles/" + guid))))
             {
-                var entry = template.GetNextEntry();
-                var data = new byte[entry.Size];
-                template.Read(data, 0, data.Length);
-                var root = System.Xml.Linq.XDocument.Parse(System.Text.Encoding.UTF8.GetString(data)).Root;
-                string map = File.ReadAllText(Path.Combine(output, "Data", "PaperKindMap.csv")).Trim();
-                Assert.Equal(root.Attribute("PaperKindId").Value + ";86", map);
+                using (var content = new ICSharpCode.SharpZipLib.Zip.ZipInputStream(archive.GetInputStream(archive.GetEntry("modeles/" + template[0]))))
+                {
+                    var entry = content.GetNextEntry();
+                    var data = new byte[entry.Size];
+                    content.Read(data, 0, data.Length);
+                    var root = System.Xml.Linq.XDocument.Parse(System.Text.Encoding.UTF8.GetString(data)).Root;
+                    string map = File.ReadAllText(Path.Combine(output, "Data", "PaperKindMap.csv")).Trim();
+                    Assert.Equal(root.Attribute("PaperKindId").Value + ";86", map);
+                }
+
+                // The thumbnails and pictures at the addresses DatabaseFileSystem gives below ContentUrl.
+                foreach (var name in new[] { "modeles/thumbs/" + template[1] + "_0.png", "cliparts/" + clipart[0] + ".png" }
+                    .Concat(new[] { "_s", "_t", "_m", "" }.Select(size => "images/" + image[0] + size + image[1])))
+                    Assert.NotNull(archive.GetEntry(name));
+                // FSClipart reads its entry as a XAML Canvas.
+                using (var reader = new StreamReader(archive.GetInputStream(archive.GetEntry("cliparts/" + clipart[0] + clipart[1]))))
+                    Assert.Equal("Canvas", System.Xml.Linq.XDocument.Parse(reader.ReadToEnd()).Root.Name.LocalName);
             }
         }
 
