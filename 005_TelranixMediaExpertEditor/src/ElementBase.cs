@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Media;
+using System.Windows.Threading;
 using Telranix.MediaExpert.Editor.Helpers;
 
 namespace Telranix.MediaExpert.Editor
@@ -29,6 +30,7 @@ namespace Telranix.MediaExpert.Editor
         private readonly ElementPresenter _presenter;
         private FrameworkElement _internalOutput;
         private Thickness _internalPadding;
+        private bool _isRenderPending;
 
         protected ElementBase()
         {
@@ -249,28 +251,74 @@ namespace Telranix.MediaExpert.Editor
             MakeIsRasterizing(false);
             var input = new BitmapCached(bitmap);
             RasterizedImage = null;
-            decorator.SetInput(input);
+            DecoratorBase.FindFirstDecorator(decorator).SetInput(input);
             InvalidateRender();
         }
 
         /// <summary>
-        /// Renders the decorators that wait for it (unless delayed) and shows their output.
+        /// Renders the decorator chain as DecoratorCollection and DecoratorGroup.UpdateFirstDecorator link
+        /// it: the first decorator takes the rasterized content, each one's result (after its blend) is the
+        /// input of the next, its ParentItem, up to the group; a delayed one passes its input on. The element
+        /// shows the end of the chain.
         /// </summary>
         internal void InvalidateRender()
         {
-            var decorator = Decorator;
-            if (decorator != null && !decorator.IsDelayed && decorator.Input != null)
+            var group = Decorator;
+            var first = DecoratorBase.FindFirstDecorator(group);
+            var input = first == group ? null : first.Input as VirtualImage;
+            if (input != null)
             {
-                var input = ((VirtualImage)decorator.Input).BitmapCached;
-                decorator.PrepareForRender();
-                using (var context = new RenderContext(input, EditorContext.Current.RenderingInfo))
+                using (var context = new RenderContext(input.BitmapCached, EditorContext.Current.RenderingInfo))
                 {
-                    decorator.RenderAsync(context);
+                    for (var decorator = first; decorator != null && decorator != group; decorator = decorator.ParentItem as DecoratorBase)
+                    {
+                        if (decorator is DecoratorGroup)
+                            continue;
+                        decorator.SetInput(context.OutputCached);
+                        if (decorator.IsDelayed)
+                            continue;
+                        decorator.PrepareForRender();
+                        decorator.RenderAsync(context);
+                        decorator.UnPrepareForRender();
+                    }
                 }
-                decorator.UnPrepareForRender();
             }
             UpdateMaskSizeAndPadding();
             _presenter.UpdateChild();
+        }
+
+        /// <summary>
+        /// A decorator's setting changed (IsEffectDirty) or the decorators did: the chain renders again
+        /// once the change is done, from a new raster of the content where the first decorator lost it.
+        /// </summary>
+        protected override void OnPropertyChanged(DocumentItem source, DocumentPropertyChangedEventArgs e)
+        {
+            base.OnPropertyChanged(source, e);
+            if (e.Property == DecoratorBase.IsEffectDirtyProperty && (bool)e.NewValue)
+                RenderLater();
+        }
+
+        protected override void OnCollectionChanged(DocumentItem source, DocumentCollectionChangedEventArgs e)
+        {
+            base.OnCollectionChanged(source, e);
+            if (source is DecoratorBase)
+                RenderLater();
+        }
+
+        private void RenderLater()
+        {
+            if (_isRenderPending || Decorator == null)
+                return;
+            _isRenderPending = true;
+            Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
+            {
+                _isRenderPending = false;
+                var first = DecoratorBase.FindFirstDecorator(Decorator);
+                if (first != null && first.Input == null)
+                    CaptureRasterize();
+                else
+                    InvalidateRender();
+            }));
         }
 
         internal void UpdateMaskSizeAndPadding()
@@ -319,6 +367,10 @@ namespace Telranix.MediaExpert.Editor
                 newValue.OutputChanged = () => _presenter.UpdateChild();
                 CaptureRasterize();
             }
+            // A group's children hand their changes on to its first decorator, or to the group without one.
+            var group = this as ElementGroup;
+            if (group != null)
+                group.Children.SetParent(group, newValue == null ? (DocumentItem)this : DecoratorBase.FindFirstDecorator(newValue));
             UpdateMaskSizeAndPadding();
             _presenter.UpdateChild();
         }
@@ -364,8 +416,13 @@ namespace Telranix.MediaExpert.Editor
 
             internal void UpdateChild()
             {
+                // The end of the chain, the last decorator of the group, shows the result.
                 var decorator = Element.Decorator;
-                var child = _temporaryImage ?? (decorator != null && decorator.Output != null && !decorator.IsEditingMask ? decorator.Output : Element._internalOutput);
+                for (var group = decorator as DecoratorGroup; group != null && group.Children.Count != 0; group = decorator as DecoratorGroup)
+                    decorator = group.Children[group.Children.Count - 1];
+                if (decorator != null)
+                    decorator.OutputChanged = UpdateChild;
+                var child = _temporaryImage ?? (decorator != null && decorator.Output != null && decorator.Input != null && !decorator.IsEditingMask ? decorator.Output : Element._internalOutput);
                 if (child == _child)
                     return;
                 if (_child != null)
@@ -391,6 +448,16 @@ namespace Telranix.MediaExpert.Editor
             protected override int VisualChildrenCount
             {
                 get { return _child == null ? 0 : 1; }
+            }
+
+            /// <summary>
+            /// A decorator's input ignores the mouse, so a decorated element is hit anywhere in its bounds.
+            /// </summary>
+            protected override HitTestResult HitTestCore(PointHitTestParameters hitTestParameters)
+            {
+                if (Element.Decorator != null && new Rect(RenderSize).Contains(hitTestParameters.HitPoint))
+                    return new PointHitTestResult(this, hitTestParameters.HitPoint);
+                return base.HitTestCore(hitTestParameters);
             }
 
             protected override Visual GetVisualChild(int index)

@@ -67,9 +67,13 @@ namespace Telranix.MediaExpert.Editor.Behaviors
             get { return VisualTreeHelper.GetParent(MovedElement) as UIElement ?? MovedElement; }
         }
 
+        /// <summary>
+        /// An element's own move lets the click go on to the editor, whose tool selects the element; the
+        /// move of an element inside it already has the mouse. An adorner's move (Target) ends the click.
+        /// </summary>
         private void HandleMouseDown(object sender, MouseButtonEventArgs e)
         {
-            if (!IsEnabled)
+            if (!IsEnabled || Mouse.Captured != null)
                 return;
             _start = e.GetPosition(Parent);
             var transform = MovedElement.RenderTransform;
@@ -77,7 +81,7 @@ namespace Telranix.MediaExpert.Editor.Behaviors
             _isMoving = AssociatedObject.CaptureMouse();
             if (!_isMoving)
                 return;
-            e.Handled = true;
+            e.Handled = Target != null;
             if (MoveStarted != null)
                 MoveStarted(this, EventArgs.Empty);
         }
