@@ -37,6 +37,22 @@ namespace Telranix.Core
         {
             // Images are looked up in the packaged data archive first; any failure there falls
             // through to the local file and then to the online address.
+            var archived = RetrieveArchivedImage(onlineUri);
+            if (archived != null)
+                return archived;
+
+            var localUri = LocalUri(onlineUri);
+            if (File.Exists(localUri.LocalPath))
+                return new BitmapImage(localUri);
+
+            // The online address is the last resort, used when neither the archive nor the local
+            // copy has the image.
+            return new BitmapImage(onlineUri);
+        }
+
+        /// <summary>The image of the packaged data archive under the address's path below UriRoot, else null.</summary>
+        protected BitmapImage RetrieveArchivedImage(Uri onlineUri)
+        {
             try
             {
                 var file = onlineUri.ToString().Replace(UriRoot, "");
@@ -51,14 +67,7 @@ namespace Telranix.Core
             catch (Exception)
             {
             }
-
-            var localUri = LocalUri(onlineUri);
-            if (File.Exists(localUri.LocalPath))
-                return new BitmapImage(localUri);
-
-            // The online address is the last resort, used when neither the archive nor the local
-            // copy has the image.
-            return new BitmapImage(onlineUri);
+            return null;
         }
     }
 }

@@ -21,11 +21,18 @@ namespace Telranix.Core
         }
 
         /// <summary>
-        /// The load is queued on the shared Thumbnails queue, so the callback runs when the image
-        /// is loaded; longEdge is ignored in both methods.
+        /// An image of the packaged data archive is handed on at once; else the load is queued on the
+        /// shared Thumbnails queue, so the callback runs when the image is loaded; longEdge is ignored
+        /// in both methods.
         /// </summary>
         public override void GetThumbnailAsync(int longEdge, Action<ImageSource> callback)
         {
+            var archived = RetrieveArchivedImage(_uri);
+            if (archived != null)
+            {
+                callback(archived);
+                return;
+            }
             AsyncObjectLoader.Current.GetOrCreateQueue("Thumbnails").LoadImageAsync(_uri, i => callback(i));
         }
     }
