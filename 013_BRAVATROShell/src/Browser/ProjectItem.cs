@@ -57,7 +57,8 @@ namespace BRAVATRO.Shell.Browser
                     Filename = value.Filepath != null && value.Filepath.Length > 0 ? value.ToString() : value.Filename;
                     PixelWidth = value.PixelWidth;
                     PixelHeight = value.PixelHeight;
-                    _thumbnail = _thumbnail ?? value.Thumbnail;
+                    // A media selected while not shown in the browse list (Ctrl+A, a Shift range, the tray loaded at start) has no thumbnail loaded yet.
+                    _thumbnail = _thumbnail ?? value.Thumbnail ?? value.MediaSource.ThumbnailDatabase.LoadThumbnail(value);
                     IsDownloaded = !string.IsNullOrEmpty(JobService.Current.CacheService.GetFilePath(Uri));
                 }
                 OnChanged("ElementInstance");
