@@ -105,7 +105,9 @@ namespace BRAVATRO.Shell.AldeTro.Models
 
 		/// <summary>
 		/// Once a thumbnail has arrived it is cached and returned for any longEdge. Until then each
-		/// call returns the placeholder and asks for a thumbnail at the requested size.
+		/// call asks for a thumbnail at the requested size and returns the placeholder, or the
+		/// thumbnail itself when it is handed on at once (the archive's, a text's, a template's):
+		/// the binding that reads this getter sets its result last.
 		/// </summary>
 		public ImageSource GetThumbnail( int longEdge )
 		{
@@ -135,7 +137,7 @@ namespace BRAVATRO.Shell.AldeTro.Models
 				} );
 			}
 
-			return tmp;
+			return _thumb ?? tmp;
 		}
 
 		public Visual Visual
