@@ -177,7 +177,9 @@ namespace Telranix.AldeTro.DesignSurface
 			using (Package package = Package.Open(stream, FileMode.Open, FileAccess.Read))
 			{
 				Uri uri = PackUriHelper.CreatePartUri(new Uri("content.xml", UriKind.Relative));
-				foreach (PackagePart current in package.GetParts())
+				// The package lists its parts by name, image_10 before image_2; package://image_N is the Nth
+				// picture of the cache, so the pictures are read in the order of their numbers.
+				foreach (PackagePart current in package.GetParts().OrderBy(p => p.Uri.OriginalString.LastIndexOf('.')).ThenBy(p => p.Uri.OriginalString, StringComparer.Ordinal))
 				{
 					if (current.Uri == uri)
 					{
