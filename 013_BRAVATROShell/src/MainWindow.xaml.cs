@@ -525,6 +525,12 @@ namespace BRAVATRO.Shell {
         }
 
         private static void LoadProjectPane() {
+            // The sources' instances reach the media view from their queues at Background priority: the tray,
+            // which finds its items there, loads after them.
+            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(LoadProjectItems));
+        }
+
+        private static void LoadProjectItems() {
             var projectPane = ProjectPane.Current;
             if (projectPane == null) { return; }
             try { projectPane.ProjectItemCollection.Load(AppEnvironment.ProjectFileName); }
