@@ -156,6 +156,15 @@ namespace Telranix.MediaExpert.Editor
         protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
         {
             base.OnPropertyChanged(e);
+            // That an effect waits to be rendered changes nothing in the document (the effect would take it as a
+            // change of its own and the undo stack as a step): only its element, which renders it, is told.
+            var decorator = this as DecoratorBase;
+            if (decorator != null && e.Property == DecoratorBase.IsEffectDirtyProperty)
+            {
+                if ((bool)e.NewValue && decorator.DecoratedElement != null)
+                    decorator.DecoratedElement.RenderLater();
+                return;
+            }
             OnPropertyChanged(this, new DocumentPropertyChangedEventArgs(this, e));
         }
 

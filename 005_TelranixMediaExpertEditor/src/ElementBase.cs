@@ -244,10 +244,12 @@ namespace Telranix.MediaExpert.Editor
             if (decorator == null || _internalOutput == null || BitmapSourceHelper.IsRasterizing)
                 return;
             FrameworkElementHelper.EnsureArrangeInfinity(_internalOutput);
-            if (_internalOutput.RenderSize.Width < 1 || _internalOutput.RenderSize.Height < 1)
+            // A group's panel takes no room of its own: its content is as large as the group (the page of a document).
+            var size = this is ElementGroup ? new Size(Width, Height) : _internalOutput.RenderSize;
+            if (!(size.Width >= 1 && size.Height >= 1))
                 return;
             MakeIsRasterizing(true);
-            var bitmap = BitmapSourceHelper.Rasterize(_internalOutput, null, 96, 96);
+            var bitmap = BitmapSourceHelper.Rasterize(_internalOutput, new RectangleGeometry(new Rect(size)), 96, 96);
             MakeIsRasterizing(false);
             var input = new BitmapCached(bitmap);
             RasterizedImage = null;
@@ -287,17 +289,6 @@ namespace Telranix.MediaExpert.Editor
             _presenter.UpdateChild();
         }
 
-        /// <summary>
-        /// A decorator's setting changed (IsEffectDirty) or the decorators did: the chain renders again
-        /// once the change is done, from a new raster of the content where the first decorator lost it.
-        /// </summary>
-        protected override void OnPropertyChanged(DocumentItem source, DocumentPropertyChangedEventArgs e)
-        {
-            base.OnPropertyChanged(source, e);
-            if (e.Property == DecoratorBase.IsEffectDirtyProperty && (bool)e.NewValue)
-                RenderLater();
-        }
-
         protected override void OnCollectionChanged(DocumentItem source, DocumentCollectionChangedEventArgs e)
         {
             base.OnCollectionChanged(source, e);
@@ -305,7 +296,11 @@ namespace Telranix.MediaExpert.Editor
                 RenderLater();
         }
 
-        private void RenderLater()
+        /// <summary>
+        /// A decorator's setting changed (IsEffectDirty, see DocumentItem) or the decorators did: the chain renders
+        /// again once the change is done, from a new raster of the content where the first decorator lost it.
+        /// </summary>
+        internal void RenderLater()
         {
             if (_isRenderPending || Decorator == null)
                 return;

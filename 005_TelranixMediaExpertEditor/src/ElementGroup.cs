@@ -10,9 +10,14 @@ namespace Telranix.MediaExpert.Editor
     /// </summary>
     public class ElementGroup : ElementBase
     {
-        public static readonly DependencyProperty IsChildSelectedProperty = DependencyProperty.Register("IsChildSelected", typeof(bool), typeof(ElementGroup), new UIPropertyMetadata(false));
+        // Read-only, as they follow the selection: the undo monitor records no step for them (a click that selects).
+        private static readonly DependencyPropertyKey IsChildSelectedPropertyKey = DependencyProperty.RegisterReadOnly("IsChildSelected", typeof(bool), typeof(ElementGroup), new UIPropertyMetadata(false));
 
-        public static readonly DependencyProperty IsChildSelectedWithinProperty = DependencyProperty.Register("IsChildSelectedWithin", typeof(bool), typeof(ElementGroup), new UIPropertyMetadata(false));
+        public static readonly DependencyProperty IsChildSelectedProperty = IsChildSelectedPropertyKey.DependencyProperty;
+
+        private static readonly DependencyPropertyKey IsChildSelectedWithinPropertyKey = DependencyProperty.RegisterReadOnly("IsChildSelectedWithin", typeof(bool), typeof(ElementGroup), new UIPropertyMetadata(false));
+
+        public static readonly DependencyProperty IsChildSelectedWithinProperty = IsChildSelectedWithinPropertyKey.DependencyProperty;
 
         private readonly ElementCollection _children;
 
@@ -98,7 +103,7 @@ namespace Telranix.MediaExpert.Editor
 
         private void UpdateIsChildSelected()
         {
-            SetValue(IsChildSelectedProperty, _children.Any(c => c.IsSelected));
+            SetValue(IsChildSelectedPropertyKey, _children.Any(c => c.IsSelected));
             var within = false;
             ForEachChildElement(e =>
             {
@@ -107,7 +112,7 @@ namespace Telranix.MediaExpert.Editor
                 within = true;
                 return TreeNavigationResult.Stop;
             });
-            SetValue(IsChildSelectedWithinProperty, within);
+            SetValue(IsChildSelectedWithinPropertyKey, within);
         }
 
         protected virtual void OnChildrenChanged(ElementCollection oldValue, ElementCollection newValue)

@@ -17,6 +17,8 @@ namespace Telranix.MediaExpert.Editor.Commands
         {
             var p = (Parameter)parameter;
             var decorator = p.Decorator.DecoratedElement == null ? p.Decorator : p.Decorator.Clone();
+            // An effect used before (then cancelled) still holds that element's picture: it takes the new one's.
+            decorator.SetInput(null);
             var element = DecoratorContext.Current.EditedElement ?? DocumentHelper.GetEffectInsertElement(EditorContext.Document);
             CreateUndo(DisplayInfo.GetDisplayName(decorator));
             // Without a preview the effect is not rendered until it is applied.

@@ -34,8 +34,9 @@ namespace Telranix.MediaExpert.Editor.Controls
 
         public Artboard()
         {
-            // The editor's adorner layer (handles, frames) lies over the design view, unzoomed.
-            Content = new Grid { Children = { _designView, new AdornerDecorator() } };
+            // The editor's adorner layer (handles, frames) lies over the design view, unzoomed; a click beside the
+            // document hits the artboard too, so the tool gets it (the pointer tool then unselects).
+            Content = new Grid { Background = Brushes.Transparent, Children = { _designView, new AdornerDecorator() } };
             ClipToBounds = true;
         }
 

@@ -67,8 +67,8 @@ namespace Telranix.MediaExpert.Editor.Tools
             _originalPosition = args.MouseArgs.GetPosition(artboard);
                 
             // Capture keeps move events arriving when the cursor leaves the artboard; the move
-            // handler ignores moves without it.
-            CaptureMouse();
+            // handler ignores moves without it. The editor takes it: the tool is no visual of the window.
+            Editor.CaptureMouse();
         }
 
         /// <summary>
@@ -164,7 +164,7 @@ namespace Telranix.MediaExpert.Editor.Tools
             base.OnReviewToolMouseUp(args);
 
             // Capture is released before handing control back to the previous tool.
-            ReleaseMouseCapture();
+            Editor.ReleaseMouseCapture();
 
             if (Mode == PanToolMode.RestorePreviousTool)
             {
