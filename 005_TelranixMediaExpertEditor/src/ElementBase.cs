@@ -249,7 +249,11 @@ namespace Telranix.MediaExpert.Editor
             if (!(size.Width >= 1 && size.Height >= 1))
                 return;
             MakeIsRasterizing(true);
+            // The page under an effect on the whole document is kept in its presenter undrawn (see UpdateChild).
+            var opacity = _internalOutput.Opacity;
+            _internalOutput.Opacity = 1;
             var bitmap = BitmapSourceHelper.Rasterize(_internalOutput, new RectangleGeometry(new Rect(size)), 96, 96);
+            _internalOutput.Opacity = opacity;
             MakeIsRasterizing(false);
             var input = new BitmapCached(bitmap);
             RasterizedImage = null;
@@ -292,8 +296,35 @@ namespace Telranix.MediaExpert.Editor
         protected override void OnCollectionChanged(DocumentItem source, DocumentCollectionChangedEventArgs e)
         {
             base.OnCollectionChanged(source, e);
-            if (source is DecoratorBase)
+            if (source == this)
+                InvalidateContent();
+            else if (source is DecoratorBase)
                 RenderLater();
+        }
+
+        /// <summary>
+        /// A text's outline follows what is typed: the raster that shows the text is taken again.
+        /// </summary>
+        protected override void OnPropertyChanged(DocumentItem source, DocumentPropertyChangedEventArgs e)
+        {
+            base.OnPropertyChanged(source, e);
+            var element = source as Element;
+            if (e.Property == GeometryProperty && element != null && element.Child is OutlineText)
+                InvalidateContent();
+        }
+
+        /// <summary>
+        /// The content changed (a group's children, a text): each decorator renders again, from a new raster.
+        /// </summary>
+        private void InvalidateContent()
+        {
+            var decorator = Decorator;
+            if (decorator == null)
+                return;
+            decorator.RasterizedImage = null;
+            decorator.ForEachChildDecorator(d => d.RasterizedImage = null);
+            DecoratorBase.FindFirstDecorator(decorator).SetInput(null);
+            RenderLater();
         }
 
         /// <summary>
@@ -376,6 +407,7 @@ namespace Telranix.MediaExpert.Editor
         public sealed class ElementPresenter : FrameworkElement
         {
             private FrameworkElement _child;
+            private FrameworkElement _content;
             private System.Windows.Controls.Image _temporaryImage;
 
             internal ElementPresenter(ElementBase element)
@@ -418,16 +450,29 @@ namespace Telranix.MediaExpert.Editor
                 if (decorator != null)
                     decorator.OutputChanged = UpdateChild;
                 var child = _temporaryImage ?? (decorator != null && decorator.Output != null && decorator.Input != null && !decorator.IsEditingMask ? decorator.Output : Element._internalOutput);
-                if (child == _child)
+                // Under an effect on the whole document its page stays, undrawn, so that a click finds the layer under it.
+                var content = child != Element._internalOutput && Element is RootElement ? Element._internalOutput : null;
+                if (child == _child && content == _content)
                     return;
                 if (_child != null)
                     RemoveVisualChild(_child);
+                if (_content != null)
+                {
+                    RemoveVisualChild(_content);
+                    _content.Opacity = 1;
+                }
                 var parent = child == null ? null : VisualTreeHelper.GetParent(child) as ElementPresenter;
                 if (parent != null)
                     parent.Detach(child);
                 _child = child;
                 if (child != null)
                     AddVisualChild(child);
+                _content = content;
+                if (content != null)
+                {
+                    content.Opacity = 0;
+                    AddVisualChild(content);
+                }
                 InvalidateMeasure();
             }
 
@@ -442,7 +487,7 @@ namespace Telranix.MediaExpert.Editor
 
             protected override int VisualChildrenCount
             {
-                get { return _child == null ? 0 : 1; }
+                get { return (_child == null ? 0 : 1) + (_content == null ? 0 : 1); }
             }
 
             /// <summary>
@@ -457,11 +502,13 @@ namespace Telranix.MediaExpert.Editor
 
             protected override Visual GetVisualChild(int index)
             {
-                return _child;
+                return index == 0 && _child != null ? _child : _content;
             }
 
             protected override Size MeasureOverride(Size availableSize)
             {
+                if (_content != null)
+                    _content.Measure(availableSize);
                 if (_child == null)
                     return new Size();
                 _child.Measure(availableSize);
@@ -472,6 +519,8 @@ namespace Telranix.MediaExpert.Editor
             {
                 if (_child != null)
                     _child.Arrange(new Rect(finalSize));
+                if (_content != null)
+                    _content.Arrange(new Rect(finalSize));
                 return finalSize;
             }
         }

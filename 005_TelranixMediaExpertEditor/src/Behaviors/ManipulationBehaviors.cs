@@ -69,7 +69,8 @@ namespace Telranix.MediaExpert.Editor.Behaviors
 
         /// <summary>
         /// An element's own move lets the click go on to the editor, whose tool selects the element; the
-        /// move of an element inside it already has the mouse. An adorner's move (Target) ends the click.
+        /// move of an element inside it already has the mouse. Any other move (an adorner's, the crop
+        /// frame's, an effect's centre point) ends the click.
         /// </summary>
         private void HandleMouseDown(object sender, MouseButtonEventArgs e)
         {
@@ -81,7 +82,8 @@ namespace Telranix.MediaExpert.Editor.Behaviors
             _isMoving = AssociatedObject.CaptureMouse();
             if (!_isMoving)
                 return;
-            e.Handled = Target != null;
+            var element = DocumentHelper.GetElementFromVisual(AssociatedObject);
+            e.Handled = element == null || element.Output != AssociatedObject;
             if (MoveStarted != null)
                 MoveStarted(this, EventArgs.Empty);
         }
