@@ -82,8 +82,7 @@ namespace Telranix.MediaExpert.Editor.Behaviors
             _isMoving = AssociatedObject.CaptureMouse();
             if (!_isMoving)
                 return;
-            var element = DocumentHelper.GetElementFromVisual(AssociatedObject);
-            e.Handled = element == null || element.Output != AssociatedObject;
+            e.Handled = DocumentHelper.GetElementFromOutput(AssociatedObject) == null;
             if (MoveStarted != null)
                 MoveStarted(this, EventArgs.Empty);
         }
@@ -96,8 +95,8 @@ namespace Telranix.MediaExpert.Editor.Behaviors
             var matrix = _startMatrix;
             matrix.Translate(offset.X, offset.Y);
             var transform = new MatrixTransform(matrix);
-            var element = DocumentHelper.GetElementFromVisual(MovedElement);
-            if (element != null && element.Output == MovedElement)
+            var element = DocumentHelper.GetElementFromOutput(MovedElement);
+            if (element != null)
                 element.RenderTransform = transform;
             else
                 MovedElement.RenderTransform = transform;
@@ -215,8 +214,8 @@ namespace Telranix.MediaExpert.Editor.Behaviors
             var matrix = _startMatrix;
             matrix.ScaleAtPrepend(scaleX, scaleY, anchorX - origin.X * _size.Width, anchorY - origin.Y * _size.Height);
             var transform = new MatrixTransform(matrix);
-            var element = DocumentHelper.GetElementFromVisual(AssociatedObject);
-            if (element != null && element.Output == AssociatedObject)
+            var element = DocumentHelper.GetElementFromOutput(AssociatedObject);
+            if (element != null)
                 element.RenderTransform = transform;
             else
                 AssociatedObject.RenderTransform = transform;
@@ -306,8 +305,8 @@ namespace Telranix.MediaExpert.Editor.Behaviors
             var matrix = _startMatrix;
             matrix.RotateAt(angle, _center.X - offset.X - origin.X * AssociatedObject.RenderSize.Width, _center.Y - offset.Y - origin.Y * AssociatedObject.RenderSize.Height);
             var transform = new MatrixTransform(matrix);
-            var element = DocumentHelper.GetElementFromVisual(AssociatedObject);
-            if (element != null && element.Output == AssociatedObject)
+            var element = DocumentHelper.GetElementFromOutput(AssociatedObject);
+            if (element != null)
                 element.RenderTransform = transform;
             else
                 AssociatedObject.RenderTransform = transform;

@@ -285,6 +285,15 @@ namespace Telranix.MediaExpert.Editor.Helpers
         }
 
         /// <summary>
+        /// The element whose output the visual is; null for any other visual (an adorner, a part of a template).
+        /// </summary>
+        internal static ElementBase GetElementFromOutput(FrameworkElement visual)
+        {
+            var element = GetElementFromVisual(visual);
+            return element != null && element.Output == visual ? element : null;
+        }
+
+        /// <summary>
         /// Gets the hit test elements.
         /// </summary>
         /// <param name="elementGroup"></param>
