@@ -173,6 +173,11 @@ namespace Telranix.Controls
                     totalSeconds++;
                 }
             }
+            else if (EnumUtils.IsBitSet(mode, ConverterMode.TenthSecond) && milliseconds >= 950)
+            {
+                totalSeconds++;
+                milliseconds = 0;
+            }
             else if (milliseconds > 999.5)
             {
                 totalSeconds++;
@@ -229,8 +234,8 @@ namespace Telranix.Controls
                 // Check for tenth format *.N
                 if (EnumUtils.IsBitSet(mode, ConverterMode.TenthSecond))
                 {
-                    // The tenth digit rounds half up. Example: 340 ms shows as .3, but 960 ms
-                    // rounds to "10".
+                    // The tenth digit rounds half up. Example: 340 ms shows as .3, and 960 ms
+                    // carries into the seconds.
                     result += CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + ((long) ((milliseconds/100) + 0.5)).ToString("0", CultureInfo.CurrentCulture);
                 }
                 else
