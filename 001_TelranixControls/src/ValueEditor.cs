@@ -276,12 +276,13 @@ namespace Telranix.Controls
 				string before = tb.Text;
 				before = before.Substring( 0, tb.SelectionStart ) + e.Text + before.Substring( tb.SelectionStart + tb.SelectionLength);
 				double result;
-				if (!double.TryParse( before, out result))
+				if (!double.TryParse( before, out result) && before != "-")
 				{
 					e.Handled = true;
 				}
 				// After a failed parse the result is 0, and it is still range-checked.
-				if (result < this.Minimum || result > this.Maximum) e.Handled = true;
+				// A partial entry is only rejected when typing more digits cannot bring it back in range.
+				if ((result < this.Minimum && result < 0) || (result > this.Maximum && result > 0)) e.Handled = true;
 			}
 			if (e.Handled) ValueEditor.MessageBeep(unchecked((int)-1));
 		}
