@@ -809,8 +809,8 @@ namespace Telranix.Controls
             if (child != null)
             {
                 // Elements like adorners do not have right sizes, padding, ... so just clamp the delta against sizes
-                childPoint.X = Math.Max(0, Math.Min(childPoint.X, child.Width));
-                childPoint.Y = Math.Max(0, Math.Min(childPoint.Y, child.Height));
+                childPoint.X = Math.Max(0, Math.Min(childPoint.X, child.ActualWidth));
+                childPoint.Y = Math.Max(0, Math.Min(childPoint.Y, child.ActualHeight));
                 point = child.TransformToVisual(this).Transform(childPoint);
             }
 
