@@ -218,13 +218,16 @@ namespace System.Windows
             }
             rect.X -= left;
             rect.Y -= top;
-            rect.Width += left;
-            rect.Width += right;
-            rect.Height += top;
-            rect.Height += bottom;
-            if ((rect.Width < 0.0) || (rect.Height < 0.0))
+            double width = rect.Width + left + right;
+            double height = rect.Height + top + bottom;
+            if ((width < 0.0) || (height < 0.0))
             {
                 rect = Rect.Empty;
+            }
+            else
+            {
+                rect.Width = width;
+                rect.Height = height;
             }
             return rect;
         }
