@@ -466,11 +466,11 @@ namespace System.Windows
             appliedSkew.X = Math.Tan(MathExtentions.ToRadians(appliedSkew.X));
             appliedSkew.Y = Math.Tan(MathExtentions.ToRadians(appliedSkew.Y));
 
+            var transformMatrix = transform.Value;
             ApplySkewScaleInternal(transform, appliedSkew, appliedScale);
 
             var delta = new Vector(fixedPoint.X - origin.X, fixedPoint.Y - origin.Y);
-            var transformMatrix = transform.Value;
-            var pretransformMatrix = new Matrix(appliedScale.X, appliedSkew.X * appliedScale.Y, appliedSkew.Y * appliedScale.X, appliedScale.Y, 0, 0);
+            var pretransformMatrix = new Matrix(appliedScale.X, appliedSkew.Y * appliedScale.X, appliedSkew.X * appliedScale.Y, appliedScale.Y, 0, 0);
             // This is the displacement of the fixed point under the applied skew and scale,
             // negated so the translation adjustment cancels it.
             var invalidatingInterpretation = new Vector(delta.X - delta.X * pretransformMatrix.M11 - delta.Y * pretransformMatrix.M21, delta.Y - delta.X * pretransformMatrix.M12 - delta.Y * pretransformMatrix.M22);
