@@ -62,7 +62,7 @@ namespace Telranix.Core
                 // The event is raised only when someone is subscribed. The args carry the raw
                 // outcome together with the caller's userState.
                 if (LoadCompleted != null)
-                    LoadCompleted(this, new LoadCompletedEventArgs(e.Result, e.Error, e.Cancelled, e.UserState));
+                    LoadCompleted(this, new LoadCompletedEventArgs(e.Error == null && !e.Cancelled ? e.Result : null, e.Error, e.Cancelled, e.UserState));
             });
             wcl.DownloadDataAsync(uriSource, userState);
         }
@@ -253,7 +253,17 @@ namespace Telranix.Core
 
                 if (wi != null)
                 {
-                    ImageSource src = AsyncObjectLoader.Current.LoadImage(wi.UriSource);
+                    ImageSource src = null;
+                    try
+                    {
+                        src = AsyncObjectLoader.Current.LoadImage(wi.UriSource);
+                        if (src != null && src.CanFreeze)
+                            src.Freeze();
+                    }
+                    catch (Exception)
+                    {
+                        src = null;
+                    }
                     // The callback runs on this worker thread, not the UI thread, and the
                     // ImageSource was created here.
                     wi.Callback(src);
@@ -283,6 +293,7 @@ namespace Telranix.Core
                     catch (Exception e)
                     {
                         Exception e2 = e.InnerException;
+                        _loadEvent.Set();
                     }
                 }
             }
@@ -323,6 +334,7 @@ namespace Telranix.Core
 
             int _connectionCount;
             Queue<WorkItem> _loadQueue = new Queue<WorkItem>();
+            WorkItem _inFlight;
 
             public AsyncLoaderQueue2(int connectionCount = 1)
             {
@@ -332,6 +344,8 @@ namespace Telranix.Core
             public void ClearWorkItem()
             {
                 _loadQueue.Clear();
+                if (_inFlight != null)
+                    _loadQueue.Enqueue(_inFlight);
             }
 
             public void LoadImageAsync(Uri uriSource, Action<ImageSource> callback)
@@ -358,8 +372,10 @@ namespace Telranix.Core
                     // Peek rather than Dequeue keeps the in-flight item counted, so new enqueues
                     // don't start a second chain.
                     WorkItem wi = _loadQueue.Peek();
+                    _inFlight = wi;
                     AsyncObjectLoader.Current.LoadImageAsync(wi.UriSource, (i) =>
                         {
+                            _inFlight = null;
                             _loadQueue.Dequeue();
                             wi.Callback(i);
                             // The next item is scheduled on the application dispatcher at
