@@ -245,8 +245,9 @@ namespace Telranix.Core
                         break;
 
                     case System.Windows.Media.Stretch.UniformToFill:
-                        scaleX =
-                            scaleY = Math.Max(scaleX, scaleY);
+                        if (isConstrainedWidth && isConstrainedHeight)
+                            scaleX =
+                                scaleY = Math.Max(scaleX, scaleY);
                         break;
 
                     case System.Windows.Media.Stretch.Fill:
@@ -471,7 +472,7 @@ namespace Telranix.Core
         ///
         public static System.Windows.Media.Imaging.BitmapSource GetImageFromBytesOnDemand(byte[] bytes)
         {
-            using (MemoryStream stream = new MemoryStream(bytes))
+            MemoryStream stream = new MemoryStream(bytes);
             {
                 System.Windows.Media.Imaging.BitmapImage wpfBitmap
                   = new System.Windows.Media.Imaging.BitmapImage();
@@ -503,7 +504,7 @@ namespace Telranix.Core
                 jpegEncoder.Save(fs);
 
             // The re-encoded file is decoded once, only to read its frame size.
-            Stream imageStreamSource = new FileStream(tempFile, FileMode.Open, FileAccess.Read, FileShare.Read);
+            using (Stream imageStreamSource = new FileStream(tempFile, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
                 // Create lossy photo decoder
                 var jpegDecoder = new WmpBitmapDecoder(imageStreamSource, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
