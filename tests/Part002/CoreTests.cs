@@ -77,6 +77,17 @@ namespace BRAVATRO.Tests
         }
 
         [Fact]
+        public void PhotoMadeFromSizesReadsTheLargestSize()
+        {
+            string small = Path.Combine(_folder, "small.jpg"), large = Path.Combine(_folder, "large.jpg");
+            File.WriteAllText(small, "small");
+            File.WriteAllText(large, "large");
+            var sizes = new PhotoSizeCollection { new PhotoSize(75, 75, new Uri(small).AbsoluteUri), new PhotoSize(800, 600, new Uri(large).AbsoluteUri) };
+
+            Assert.Equal("large", Encoding.UTF8.GetString(new FSPhoto(sizes).GetData()));
+        }
+
+        [Fact]
         public void DownloaderAnswersFromTheCacheWithoutFetching()
         {
             // The file does not exist: only the cache can answer.

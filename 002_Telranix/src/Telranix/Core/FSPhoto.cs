@@ -40,6 +40,7 @@ namespace Telranix.Core
                 throw new ArgumentOutOfRangeException("sizes");
 
             _sizes = sizes;
+            _path = sizes.Last().Url;
             _originalWidth = sizes.Last().Width;
             _originalHeight = sizes.Last().Height;
         }
