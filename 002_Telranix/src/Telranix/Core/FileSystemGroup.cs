@@ -22,6 +22,7 @@ namespace Telranix.Core
         public class Request<T>
         {
             int _finishCount;
+            bool _finished;
             Dictionary<FileSystem, T> _status = new Dictionary<FileSystem, T>();
 
             public object UserState { get; set; }
@@ -48,7 +49,7 @@ namespace Telranix.Core
             }
 
             /// <summary>
-            /// Stores the result and reports whether the request is complete. Under AnyNotNull it
+            /// Stores the result and reports true once, when the request completes. Under AnyNotNull it
             /// completes once any stored result is non-null, and under Any on the first completion.
             /// Otherwise it waits until every file system has reported.
             /// </summary>
@@ -57,18 +58,21 @@ namespace Telranix.Core
                 _status[fs] = result;
                 _finishCount++;
 
+                if (_finished)
+                    return false;
+
                 if (FinishStrategy == FinishStrategy.AnyNotNull)
                 {
                     if (_status.Values.Any(b => b != null))
-                        return true;
+                        return _finished = true;
                 }
                 else if (FinishStrategy == FinishStrategy.Any)
                 {
-                    return true;
+                    return _finished = true;
                 }
 
                 if (_finishCount == FileSystems.Count)
-                    return true;
+                    return _finished = true;
 
                 return false;
             }
