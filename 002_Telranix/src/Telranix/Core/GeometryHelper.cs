@@ -303,7 +303,7 @@ namespace Telranix.Core
             for (var k = i + 1; k < to; k++)
             {
                 var ki = points[k] - points[i];
-                var f = (ki.X * toI.X + ki.Y * toI.Y) / toLengthSquared;
+                var f = toLengthSquared == 0 ? 0 : (ki.X * toI.X + ki.Y * toI.Y) / toLengthSquared;
                 var project = points[i] + f * toI;
                 var r = project.DistanceSquared(points[k]);
                 if (r >= toleranceSquared)
