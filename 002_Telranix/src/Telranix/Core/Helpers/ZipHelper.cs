@@ -37,7 +37,14 @@ namespace Telranix.Core.Helpers
 
                     Stream zipStream = zipFile.GetInputStream(zipEntry);
                     var contents = new byte[zipEntry.Size];
-                    zipStream.Read(contents, 0, contents.Length);
+                    int offset = 0;
+                    while (offset < contents.Length)
+                    {
+                        int read = zipStream.Read(contents, offset, contents.Length - offset);
+                        if (read <= 0)
+                            break;
+                        offset += read;
+                    }
                     return contents;
                 }
             }
@@ -122,7 +129,14 @@ namespace Telranix.Core.Helpers
 
             Stream zipStream = _zipFile.GetInputStream(zipEntry);
             var contents = new byte[zipEntry.Size];
-            zipStream.Read(contents, 0, contents.Length);
+            int offset = 0;
+            while (offset < contents.Length)
+            {
+                int read = zipStream.Read(contents, offset, contents.Length - offset);
+                if (read <= 0)
+                    break;
+                offset += read;
+            }
             return contents;
         }
 
