@@ -80,7 +80,7 @@ namespace Telranix.Core
         {
             // we use IntPtr for hIcon so we have to fix Marshalling
             public IntPtr hIcon;
-            public IntPtr iIcon;
+            public int iIcon;
             public uint dwAttributes;
 
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
