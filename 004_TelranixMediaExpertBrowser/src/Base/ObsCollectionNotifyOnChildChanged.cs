@@ -29,7 +29,7 @@ namespace Telranix.MediaExpert.Browser.Base
 
             // The base constructor copies the items without raising CollectionChanged, so they
             // must be hooked here.
-            Subscribe(items);
+            Subscribe(Items);
         }
 
         protected override void ClearItems()
