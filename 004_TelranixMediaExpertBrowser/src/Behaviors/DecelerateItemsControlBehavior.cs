@@ -70,6 +70,7 @@ namespace Telranix.MediaExpert.Browser.Behaviors
         protected override void OnDetaching()
         {
             base.OnDetaching();
+            AssociatedObject.Loaded -= HandleAssociatedObjectLoaded;
             // Disposes the wrapper that this behavior created and owns.
             if (_scrollInfoWrapper != null)
             {
