@@ -41,6 +41,7 @@ namespace Telranix.MediaExpert.Browser.Behaviors
 
         protected override void OnDetaching()
         {
+            AssociatedObject.Loaded -= HandleAssociatedObjectLoaded;
             base.OnDetaching();
             // Disposes the wrapper that this behavior created and owns.
             if (_scrollInfoWrapper != null)
