@@ -413,7 +413,7 @@ namespace Telranix.MediaExpert.Browser.Behaviors
 						e.Effects = DragDropEffects.Scroll;
 
 						//Top
-						var value = positionOrTopOrBottom == UIHelper.RelativeVerticalMousePosition.Top ? 1 : -1;
+						var value = positionOrTopOrBottom == UIHelper.RelativeVerticalMousePosition.Top ? -1 : 1;
 
 						scrollViewer.ScrollToVerticalOffset(scrollViewer.VerticalOffset + value);
 					}
