@@ -13,6 +13,7 @@ namespace Telranix.MediaExpert.Browser.Behaviors
     {
         private EventInfo _eventInfo;
         private object _source;
+        private Delegate _handler;
         public static readonly DependencyProperty EventNameProperty = DependencyProperty.Register("EventName", typeof(string), typeof(EventTrigger), new UIPropertyMetadata(new PropertyChangedCallback(EventTrigger.HandleEventChanged)));
         public static readonly DependencyProperty SourceProperty = DependencyProperty.Register("Source", typeof(object), typeof(EventTrigger), new UIPropertyMetadata(new PropertyChangedCallback(EventTrigger.HandleEventChanged)));
 
@@ -83,7 +84,9 @@ namespace Telranix.MediaExpert.Browser.Behaviors
             // The source is kept so that unsubscribing targets the object that was subscribed to,
             // even after Source changes.
             this._source = source;
-            eventInfo.AddEventHandler(source, new EventHandler(this.HandleEvent));
+            Delegate handler = Delegate.CreateDelegate(eventInfo.EventHandlerType, this, new EventHandler(this.HandleEvent).Method);
+            eventInfo.AddEventHandler(source, handler);
+            this._handler = handler;
             this._eventInfo = eventInfo;
         }
 
@@ -91,7 +94,8 @@ namespace Telranix.MediaExpert.Browser.Behaviors
         {
             if (this._eventInfo != null)
             {
-                this._eventInfo.RemoveEventHandler(this._source, new EventHandler(this.HandleEvent));
+                this._eventInfo.RemoveEventHandler(this._source, this._handler);
+                this._handler = null;
                 this._eventInfo = null;
                 this._source = null;
             }
