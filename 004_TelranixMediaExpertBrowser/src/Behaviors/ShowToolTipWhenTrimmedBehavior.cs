@@ -154,8 +154,8 @@ namespace Telranix.MediaExpert.Browser.Behaviors
 
     public string ToolTip
     {
-      get { return GetToolTip(AssociatedObject); }
-      set { SetToolTip(AssociatedObject, value); }
+      get { return (string)GetValue(ToolTipProperty); }
+      set { SetToolTip(this, value); }
     }
 
     public bool IsTextTrimmed
