@@ -149,7 +149,7 @@ namespace Telranix.MediaExpert.Browser.Caching
             var filepath = isNgp ? cacheItem.FilePathEdit: cacheItem.FilePath;
 
             CreateCacheFolderIfNotExists();
-            return new MediaCacheStream(new FileStream(filepath, FileMode.Open), cancellationToken);
+            return new MediaCacheStream(new FileStream(filepath, FileMode.Open, FileAccess.Read, FileShare.Read), cancellationToken);
         }
 
         public MediaCacheStream GetWriteStream(string cacheItemId, string extension, CancellationToken cancellationToken, bool isNgp = false)
