@@ -37,11 +37,12 @@ namespace Telranix.MediaExpert.Browser.Commands
 
             private void DoRefresh()
             {
-                foreach (var cmd in _commandQueue)
-                    cmd.EvaluateCanExecute();
-                // The set is cleared only after the loop. An override that invalidates a command
-                // while this loop runs would change the set during enumeration.
+                var commands = new List<BaseCommand>(_commandQueue);
+                // The set is cleared before the loop. A command invalidated while this loop runs
+                // is queued again and posts a new pass.
                 _commandQueue.Clear();
+                foreach (var cmd in commands)
+                    cmd.EvaluateCanExecute();
             }
 
             internal void QueueInvalidateCommand(BaseCommand command)
