@@ -78,15 +78,16 @@ namespace Telranix.MediaExpert.Browser.Controls
                     break;
 
                 case Key.Escape:
-                    IsEditing = false;
-
-                    // _originalText is set only when edit mode starts and is cleared here. A
+                    // _originalText is set only when edit mode starts and is cleared when edit
+                    // mode ends, so Text is restored before leaving edit mode. A
                     // second Escape, or an Escape outside edit mode, leaves Text alone.
                     if (_originalText != null)
                     {
                         Text = _originalText;
                         _originalText = null;
                     }
+
+                    IsEditing = false;
 
                     // Marked handled so the Escape that cancelled the edit does not route on to
                     // ancestors.
@@ -186,7 +187,10 @@ namespace Telranix.MediaExpert.Browser.Controls
                 c._originalText = c.Text ?? string.Empty;
                 // The text to restore is captured before the popup opens. A null Text is stored as
                 // empty, so null in _originalText always means nothing to restore.
-                c._popupPart.IsOpen = true;
+                if (c._popupPart != null)
+                {
+                    c._popupPart.IsOpen = true;
+                }
 
                 // Selecting all before focusing lets typing replace the whole text.
                 c._textBoxPart.SelectAll();
@@ -197,8 +201,8 @@ namespace Telranix.MediaExpert.Browser.Controls
                 // popup is closed automatically
                 // and changes to textblock are 
                 // saved automatically by binding
-                // so we don't have to do here
-                // anything
+                // so we only drop the text to restore
+                c._originalText = null;
             }
         }
         public string Text
