@@ -70,10 +70,11 @@ namespace Telranix.MediaExpert.Browser.Controls
                     IsEditing = true;
                     break;
                 case Key.Escape:
-                    // Editing ends and the original text is restored; marking the key handled
-                    // keeps Escape from reaching other handlers.
+                    // Editing ends and, if it was active, the original text is restored; marking
+                    // the key handled keeps Escape from reaching other handlers.
+                    if (IsEditing)
+                    { UndoTextChange(); }
                     IsEditing = false;
-                    UndoTextChange();
                     e.Handled = true;
                     break;
                 case Key.Return:
