@@ -111,7 +111,7 @@ namespace Telranix.MediaExpert.Browser.Controls
                 value.KeyDown += ( o, e ) =>
                 {
                     // if we have the focus and a key is Escape and we have a clear filter action defined
-                    if( value.IsFocused && e.Key == Key.Escape && ClearFilterCommand != null )
+                    if( value.IsKeyboardFocusWithin && e.Key == Key.Escape && ClearFilterCommand != null )
                         ClearFilterCommand.Execute(null);
                 };
 
