@@ -163,9 +163,9 @@ namespace Telranix.MediaExpert.Browser.Controls
                         }
                         else
                         {
-                            // The prefix test is a plain string test, so "(S)\Photo" also matches
-                            // "(S)\Photos".
-                            if (!ni.StartsWith(normalizedKey))
+                            // The prefix test needs a backslash after the key, so "(S)\Photo" does
+                            // not match "(S)\Photos".
+                            if (ni != normalizedKey && !ni.StartsWith(normalizedKey.TrimEnd('\\') + "\\"))
                             {
                                 continue;
                             }
@@ -177,7 +177,7 @@ namespace Telranix.MediaExpert.Browser.Controls
                     }
                     else
                     {
-                        if (!ni.StartsWith(normalizedKey))
+                        if (ni != normalizedKey && !ni.StartsWith(normalizedKey.TrimEnd('\\') + "\\"))
                         {
                             continue;
                         }
@@ -266,7 +266,7 @@ namespace Telranix.MediaExpert.Browser.Controls
                     }
                     else
                     {
-                        if (!ni.StartsWith(normalizedKey))
+                        if (ni != normalizedKey && !ni.StartsWith(normalizedKey.TrimEnd('\\') + "\\"))
                         {
                             continue;
                         }
@@ -274,7 +274,7 @@ namespace Telranix.MediaExpert.Browser.Controls
                 }
                 else
                 {
-                    if (!ni.StartsWith(normalizedKey))
+                    if (ni != normalizedKey && !ni.StartsWith(normalizedKey.TrimEnd('\\') + "\\"))
                     {
                         continue;
                     }
