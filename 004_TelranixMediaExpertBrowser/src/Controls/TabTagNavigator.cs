@@ -45,6 +45,10 @@ namespace Telranix.MediaExpert.Browser.Controls
         {
             // Only word items nested under letter items are considered. The list is built before
             // the dialog, so the deletion set is fixed at the moment the user is asked.
+            if (NavigatorChild == null)
+            {
+                return;
+            }
             TagNavigatorWordItem[] tagsNavitemsToErase = NavigatorChild.Items.OfType<TagNavigatorLetterItem>().SelectMany(a => a.Items.OfType<TagNavigatorWordItem>()).Where(a => a.MediaGroup != null && a.MediaGroup.MediaCount == 0 && a.MediaGroup.Key != null).ToArray();
             // With nothing to delete, no dialog is shown.
             if (tagsNavitemsToErase.Length == 0)
