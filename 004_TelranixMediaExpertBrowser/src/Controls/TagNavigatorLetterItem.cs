@@ -60,7 +60,8 @@ namespace Telranix.MediaExpert.Browser.Controls
                 return;
             }
 
-            var group = (MediaGroup) collectionView.GetItemAt(0);
+            var wordItem = (TagNavigatorWordItem) collectionView.GetItemAt(0);
+            var group = wordItem.MediaGroup;
 
             group.NavigateCommand.Execute(obj);
         }
