@@ -78,7 +78,7 @@ namespace Telranix.MediaExpert.Browser.Controls
                     if (deltaOffset > 0)
                     {
                         // Pins only while part of the child is still below the scroll line.
-                        if ((childOffset + child.DesiredSize.Height) > scrollOffset)
+                        if ((childOffset + childInfo.RealDesiredHeight) > scrollOffset)
                         {
                             rect.Y = scrollOffset;
                             double remainingSize = childInfo.RealDesiredHeight - deltaOffset;
