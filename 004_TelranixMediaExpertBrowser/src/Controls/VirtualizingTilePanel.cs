@@ -1170,7 +1170,7 @@ namespace Telranix.MediaExpert.Browser.Controls
             {
                 var g = array[i];
 
-                if (g.Content != group)
+                if (g.Content != group || _groupElements.Contains(g))
                 {
                     continue;
                 }
@@ -1604,6 +1604,11 @@ namespace Telranix.MediaExpert.Browser.Controls
                                     break;
 
                                 case Key.Up: // Go to the item above (same column/above row)
+                                    if (_groupElements.Count == 0)
+                                    {
+                                        index = Math.Max(0, index - Math.Max(1, _childrenPerRow));
+                                        break;
+                                    }
                                     var currentRow = GetRowIndexFromChildIndex(index);
                                     var availableRows = GetRowCount();
 
@@ -1630,6 +1635,11 @@ namespace Telranix.MediaExpert.Browser.Controls
                                     break;
 
                                 case Key.Down: // Go to the item below (same column/below row)
+                                    if (_groupElements.Count == 0)
+                                    {
+                                        index = Math.Min(listBoxParent.Items.Count - 1, index + Math.Max(1, _childrenPerRow));
+                                        break;
+                                    }
                                     var currentRow2 = GetRowIndexFromChildIndex(index);
                                     var availableRows2 = GetRowCount();
 
