@@ -19,6 +19,8 @@ namespace Telranix.MediaExpert.Browser.Converters
 
             foreach (var item in values)
             {
+                if (item == null) continue;
+
                 if (item.GetType() == typeof(bool))
                 {
                     if ((bool)item) continue;
