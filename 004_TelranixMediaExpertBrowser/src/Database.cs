@@ -231,6 +231,7 @@ namespace Telranix.MediaExpert.Browser {
                 engine.CreateDatabase();
             }
 
+            try {
             var script = GetDatabaseScript();
             using (SqlCeConnection conn = new SqlCeConnection(connectionString)) {
                 using (SqlCeCommand command = conn.CreateCommand()) {
@@ -253,6 +254,11 @@ namespace Telranix.MediaExpert.Browser {
                         }
                     }
                 }
+            }
+            } catch {
+                // A half-built file would be taken as an existing database on the next call.
+                File.Delete(AppEnvironment.DatabaseApplicationFileName);
+                throw;
             }
 
             // A fresh schema is already current, so the version is recorded to keep updates from
