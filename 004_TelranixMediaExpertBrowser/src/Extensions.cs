@@ -19,10 +19,10 @@ namespace Telranix.MediaExpert.Browser
         /// <returns>The string with accents removed.</returns>
         public static string RemoveAccent(this string value)
         {
-            // Encodes with the ISO-8859-8 code page and reads the bytes back as UTF-8; characters
-            // outside ASCII map to single bytes that UTF-8 may not read as the same letters.
+            // Encodes with the ISO-8859-8 code page and reads the bytes back with the same code page;
+            // accented letters map to their base letters while the code page's own characters round-trip.
             byte[] tempBytes = Encoding.GetEncoding("ISO-8859-8").GetBytes(value);
-            return Encoding.UTF8.GetString(tempBytes);
+            return Encoding.GetEncoding("ISO-8859-8").GetString(tempBytes);
         }
 
         /// <summary>    
