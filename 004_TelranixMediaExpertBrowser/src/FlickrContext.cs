@@ -36,8 +36,7 @@ namespace Telranix.MediaExpert.Browser
 
         /// <summary>
         /// Reuses a cached frob if there is one. A stored token is checked again; otherwise a token
-        /// is requested for the frob. A result with no token leaves IsSigningIn true and does not
-        /// raise a completion.
+        /// is requested for the frob. A result with no token is reported as a failed sign-in.
         /// </summary>
         private void DoSignIn()
         {
@@ -69,6 +68,10 @@ namespace Telranix.MediaExpert.Browser
                                 Dispatcher.Invoke(DispatcherPriority.Normal, (Action) GetAlbums);
                                 NotifyCompleted(true);
                             }
+                            else
+                            {
+                                isFailed = true;
+                            }
                         }
                         catch (FlickrException exception)
                         {
@@ -85,7 +88,7 @@ namespace Telranix.MediaExpert.Browser
                             return;
                         }
 
-                        // Only Flickr and web errors reach this point. They clear the user and the
+                        // Flickr and web errors, and a result with no token, reach this point. They clear the user and the
                         // stored token so the next sign-in starts over.
                         User = null;
                         Settings.Token = null;
@@ -196,6 +199,9 @@ namespace Telranix.MediaExpert.Browser
             }
 
             Authentication = null;
+            FlickrApi.AuthToken = null;
+            _frob = null;
+            Albums = null;
             User = null;
             Settings.Token = null;
             IsSignedIn = false;
