@@ -77,6 +77,10 @@ namespace Telranix.MediaExpert.Browser.Helpers
             {
                 SignInError = Resources.TooMuchLoginRequestRetryIn5Minutes; 
             }
+            catch (Exception ex)
+            {
+                SignInError = ex.Message;
+            }
             NotifyCompleted(isSignedIn);
         }
 
