@@ -27,7 +27,7 @@ namespace Telranix.MediaExpert.Browser.Helpers
             {
                 if (element == parent)
                 {
-                    return parent.Items[parent.Items.Count - 1];
+                    return (parent.Items.Count > 0) ? parent.Items[parent.Items.Count - 1] : null;
                 }
                 object item = parent.ItemContainerGenerator.ItemFromContainer((DependencyObject) element);
                 if (item != DependencyProperty.UnsetValue)
