@@ -58,11 +58,15 @@ namespace Telranix.MediaExpert.Browser.Indexing
                 if (index < 0)
                 {
                     index = ~index;
-                    // A parent added after one of its children does not remove the child. The
-                    // child stays as a redundant entry.
+                    // A parent added after some of its children removes them, so no entry is
+                    // covered by another one.
                     if (!IsParentDirectoryAtIndex(index, directory))
                     {
                         _subDirectories.Insert(index, directory);
+                        while ((index + 1 < _subDirectories.Count) && _subDirectories[index + 1].StartsWith(directory, StringComparison.OrdinalIgnoreCase))
+                        {
+                            _subDirectories.RemoveAt(index + 1);
+                        }
                     }
                 }
             }
