@@ -132,11 +132,10 @@ namespace Telranix.MediaExpert.Browser.Indexing
 				_keywordMetadataReader.ReadMeadata(Media, metadata);
 				_personMetadataReader.ReadMeadata(Media, metadata);
 			}
-			if(result.Bitmap == null)
+			if(result.Bitmap != null)
 			{
-				return;
+				MediaSource.ThumbnailDatabase.SaveThumbnail(Media, result.Bitmap);
 			}
-			MediaSource.ThumbnailDatabase.SaveThumbnail(Media, result.Bitmap);
 			// A preview-only decode leaves MetadataDone false so a full decode follows later.
 			if(!result.IsPreviewOnly)
 			{
