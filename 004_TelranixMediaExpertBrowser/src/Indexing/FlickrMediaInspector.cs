@@ -213,6 +213,7 @@ this._flickrApi.PhotosSetMeta(this._photoId, base.Media.Title ?? string.Empty, b
 // A null keyword list is sent as an empty tag list. Null title and comment are sent as empty
 // strings.
 this._flickrApi.PhotosSetTags(this._photoId, (from k in base.Media.KeywordData.Keywords ?? new KeywordTag[0]
+where k != null
 select k.Word).ToArray());
 this._photoInfo = this._flickrApi.PhotosGetInfo(this._photoId);
 return true;
@@ -240,10 +241,10 @@ if ("Large".Equals(size.Label, StringComparison.OrdinalIgnoreCase))
 {
 base.Media.PixelWidth = size.Width;
 base.Media.PixelHeight = size.Height;
-break;
+return;
 }
 }
-// The last size in the collection always determines the stored dimensions. An empty collection
+// Without a Large entry, the last size in the collection determines the stored dimensions. An empty collection
 // gives a new Size().
 Size size2 = photoSizeCollection.LastOrDefault<Size>() ?? new Size();
 base.Media.PixelWidth = size2.Width;
