@@ -78,8 +78,14 @@ namespace FlickrNet
     }
 
     public class PhotosetCollection : Collection<Photoset> { }
-    public class PhotoCollection : Collection<Photo> { }
-    public class PhotosetPhotoCollection : Collection<Photo> { }
+    public abstract class PagedPhotoCollection : Collection<Photo>
+    {
+        public int Pages { get; set; }
+        public int PerPage { get; set; }
+    }
+
+    public class PhotoCollection : PagedPhotoCollection { }
+    public class PhotosetPhotoCollection : PagedPhotoCollection { }
     public class ExifTagCollection : Collection<ExifTag> { }
     public class SizeCollection : Collection<Size> { }
 
@@ -105,9 +111,11 @@ namespace FlickrNet
         public PhotosetCollection PhotosetsGetList() { throw NotSignedIn(); }
         public PhotosetCollection PhotosetsGetList(string userId) { throw NotSignedIn(); }
         public PhotosetPhotoCollection PhotosetsGetPhotos(string photosetId) { throw NotSignedIn(); }
+        public PhotosetPhotoCollection PhotosetsGetPhotos(string photosetId, int page, int perPage) { throw NotSignedIn(); }
         public void PhotosetsAddPhoto(string photosetId, string photoId) { throw NotSignedIn(); }
         public Photoset PhotosetsCreate(string title, string description, string primaryPhotoId) { throw NotSignedIn(); }
         public PhotoCollection PhotosGetNotInSet() { throw NotSignedIn(); }
+        public PhotoCollection PhotosGetNotInSet(int page, int perPage) { throw NotSignedIn(); }
         public PhotoInfo PhotosGetInfo(string photoId) { throw NotSignedIn(); }
         public ExifTagCollection PhotosGetExif(string photoId) { throw NotSignedIn(); }
         public SizeCollection PhotosGetSizes(string photoId) { throw NotSignedIn(); }

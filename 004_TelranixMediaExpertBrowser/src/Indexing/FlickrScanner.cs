@@ -107,10 +107,15 @@ namespace Telranix.MediaExpert.Browser.Indexing
 			if (photoCollection.Count == 0 || _isDisposed) return;
 
 			String directory = _user.UserName;
-			foreach (Photo photo in photoCollection)
+			for (int page = 1; ; page++)
 			{
-				if (_isDisposed) return;
-				CreateOrUpdateRecord(photo, directory);
+				if (page > 1) photoCollection = _flickrApi.PhotosGetNotInSet(page, photoCollection.PerPage);
+				foreach (Photo photo in photoCollection)
+				{
+					if (_isDisposed) return;
+					CreateOrUpdateRecord(photo, directory);
+				}
+				if (page >= photoCollection.Pages || _isDisposed) break;
 			}
 		}
 
@@ -128,10 +133,15 @@ namespace Telranix.MediaExpert.Browser.Indexing
 										: (Properties.Resources.Contacts + '\\' + username + '\\' + photoset.Title);
 
 					PhotosetPhotoCollection photos = _flickrApi.PhotosetsGetPhotos(photoset.PhotosetId);
-					foreach (Photo photo in photos)
+					for (int page = 1; ; page++)
 					{
-						if (_isDisposed) return;
-						CreateOrUpdateRecord(photo, path);
+						if (page > 1) photos = _flickrApi.PhotosetsGetPhotos(photoset.PhotosetId, page, photos.PerPage);
+						foreach (Photo photo in photos)
+						{
+							if (_isDisposed) return;
+							CreateOrUpdateRecord(photo, path);
+						}
+						if (page >= photos.Pages || _isDisposed) break;
 					}
 				}
 			}
