@@ -467,7 +467,7 @@ namespace Telranix.MediaExpert.Browser.Indexing {
             if(keywords == null || keywords.Length == 0) {
                 metadata.RemoveQuery("System.Keywords");
             } else {
-                metadata.SetQuery("System.Keywords", keywords.Select(k => k.Word).ToArray());
+                metadata.SetQuery("System.Keywords", keywords.Where(k => k != null).Select(k => k.Word).ToArray());
             }
         }
 
@@ -612,7 +612,7 @@ namespace Telranix.MediaExpert.Browser.Indexing {
 
                 _writer.Write(keywords.Length);
                 for(int i = 0; i < keywords.Length; i++) {
-                    _writer.Write(keywords[i].Id);
+                    _writer.Write(keywords[i] == null ? 0L : keywords[i].Id);
                 }
                 _writer.Flush();
                 updater.KeywordData.Value = media.KeywordData.DatabaseData = _stream.ToArray();
