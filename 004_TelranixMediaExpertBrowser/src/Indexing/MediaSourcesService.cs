@@ -585,9 +585,9 @@ namespace Telranix.MediaExpert.Browser.Indexing
 		{
 			string root = source.Name;
 			// Prefix match on the drive root, case-insensitive. Example: the root "D:\" matches
-			// the library folder "D:\Photos\". An empty Name matches every folder.
+			// the library folder "D:\Photos\". An empty Name matches no folder.
 			return from f in MediaSourcesService.PicturesLibraryFolders
-			where f.Path.StartsWith(root, StringComparison.OrdinalIgnoreCase)
+			where !string.IsNullOrEmpty(root) && f.Path.StartsWith(root, StringComparison.OrdinalIgnoreCase)
 			select f.Path;
 		}
 
