@@ -157,7 +157,10 @@ namespace Google.GData.Extensions
         public ExifMake Make { get; set; }
         public ExifModel Model { get; set; }
     }
+}
 
+namespace Google.GData.Extensions.MediaRss
+{
     public class MediaThumbnail
     {
         public string Url { get; set; }
@@ -206,6 +209,7 @@ namespace Google.GData.Photos
 {
     using Google.GData.Client;
     using Google.GData.Extensions;
+    using Google.GData.Extensions.MediaRss;
 
     public class PicasaEntry : AtomEntry
     {

@@ -276,6 +276,7 @@ namespace Telranix.MediaExpert.Browser.Indexing
             {
                 foreach (KeywordTag tag in keywords)
                 {
+                    if (tag == null) continue;
                     _stringBuilder.Append(tag.Word);
                     _stringBuilder.Append(',');
                 }
@@ -284,13 +285,16 @@ namespace Telranix.MediaExpert.Browser.Indexing
                 if (_stringBuilder.Length > 0)
                     _stringBuilder.Length -= 1; // Remove last , if any
 
+                if (_photoInfo.Media.Keywords == null)
+                    _photoInfo.Media.Keywords = new Google.GData.Extensions.MediaRss.MediaKeywords();
                 _photoInfo.Media.Keywords.Value = _stringBuilder.ToString();
                 // The builder is shared by every write, so it is emptied after each use.
                 _stringBuilder.Length = 0;
             }
             else
             {
-                _photoInfo.Media.Keywords.Value = null;
+                if (_photoInfo.Media.Keywords != null)
+                    _photoInfo.Media.Keywords.Value = null;
             }
             
 
