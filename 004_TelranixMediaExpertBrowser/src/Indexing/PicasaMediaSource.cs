@@ -324,8 +324,8 @@ namespace Telranix.MediaExpert.Browser.Indexing
             // list is trimmed off, e.g. "" becomes "12345".
             setting.Folders += "," + albumId;
             _connectionContext.Settings.Folders = _connectionContext.Settings.Folders.TrimStart(new[] { ',' });
-            var picasaSetting = Database.PicasaSettings.FirstOrDefault();
-            // Copies the list onto the first stored setting row and persists it; this row is
+            var picasaSetting = Database.PicasaSettings.FirstOrDefault(fs => fs.SourceId == Source.Id);
+            // Copies the list onto this source's stored setting row and persists it; this row is
             // assumed to exist.
             picasaSetting.Folders = _connectionContext.Settings.Folders;
             Database.SaveChanges();
