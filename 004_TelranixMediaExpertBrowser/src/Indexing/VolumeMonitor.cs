@@ -68,9 +68,8 @@ namespace Telranix.MediaExpert.Browser.Indexing
                 throw new NullReferenceException("window");
             _window = window;
 
-            // Before the window is loaded its handle may not exist yet, so hooking waits for
-            // SourceInitialized.
-            if (!_window.IsLoaded)
+            // While the window has no handle yet, hooking waits for SourceInitialized.
+            if (new WindowInteropHelper(_window).Handle == IntPtr.Zero)
             {
                 _window.SourceInitialized += OnWindowSourceInitialized;
                 return;
