@@ -96,11 +96,11 @@ namespace Telranix.MediaExpert.Browser.Organizing
 				Add(filter);
 			}
 
-			// Repeats what InsertItem already did; the -= counterpart removes one of the two
-			// handlers on removal.
+			// Repeats what InsertItem already did, keeping a single handler per filter.
 			for (var i = Count - 1; i > -1; i--)
 			{
 				var filter = this[i];
+				filter.PropertyChanged -= HandleItemPropertyChanged;
 				filter.PropertyChanged += HandleItemPropertyChanged;
 				filter.IsCollection = true;
 				filter.FilterSource = this;
@@ -126,18 +126,21 @@ namespace Telranix.MediaExpert.Browser.Organizing
 				return;
 			}
 
-			_database.Refresh(RefreshMode.StoreWins, this);
+			_database.Refresh(RefreshMode.StoreWins, this.Where(f => !f.IsPreset));
 			IsEditing = false;
 		}
 
 		protected override void ClearItems()
 		{
-			// Presets are passed to DeleteObject as well, and the save follows only once every
+			// Only user filters are passed to DeleteObject, and the save follows only once every
 			// item is detached.
 			for (var i = Count - 1; i > -1; i--)
 			{
 				var filter = this[i];
-				_database.DeleteObject(filter);
+				if (!filter.IsPreset)
+				{
+					_database.DeleteObject(filter);
+				}
 				filter.FilterSource = null;
 				filter.PropertyChanged -= HandleItemPropertyChanged;
 				filter.IsCollection = false;
