@@ -266,12 +266,12 @@ namespace Telranix.MediaExpert.Browser.Organizing
 				// reported in place of a delete.
 				if (ReferenceEquals(_deletedElementInstance, instance) && EqualityComparer.Equals(_deletedKey, key))
 				{
-					if (group != null)
+					if (group != null && instance.Media.Id != -1)
 					{
 						group.MediaCount++;
 						UpdateStats(instance, group, StatsMergeAction.Add, isSelected);
 					}
-					// Instances whose Media.Id is -1 still count toward the group on a move, but
+					// Instances whose Media.Id is -1 are not counted toward the group on a move, and
 					// no item notification is raised for them.
 					if (instance.Media.Id != -1)
 					{
@@ -287,6 +287,7 @@ namespace Telranix.MediaExpert.Browser.Organizing
 				// deletion first. Without this, the old group would keep a stale item until the
 				// dispatcher runs.
 				CleanDeletedElementInstance();
+				group = GetGroup(key);
 			}
 			// A group is created on demand. A null from OnCreateGroup means the key gets no group
 			// and the instance is ignored.
@@ -317,7 +318,7 @@ namespace Telranix.MediaExpert.Browser.Organizing
 			_deletedElementInstance = instance;
 			_deletedKey = SelectKey(instance);
 			var group = GetGroup(_deletedKey);
-			if (group != null)
+			if (group != null && instance.Media.Id != -1)
 			{
 				// Counts and stats drop at once, but the Remove notification and any removal of an
 				// empty group wait for the cleanup. This lets an immediate re-add be recognised as
@@ -517,10 +518,10 @@ namespace Telranix.MediaExpert.Browser.Organizing
 				}
 				else if (ReferenceEquals(_deletedElementInstance, instance) && _deletedKeys.Remove(key))
 				{
-					group.MediaCount++;
-					UpdateStats(instance, group, StatsMergeAction.Add, isSelected);
 					if (instance.Media.Id == -1)
 						continue;
+					group.MediaCount++;
+					UpdateStats(instance, group, StatsMergeAction.Add, isSelected);
 					var item = new MediaItem(instance, group);
 					OnMediaItemCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, item));
 					OnMediaItemCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, item));
@@ -549,8 +550,11 @@ namespace Telranix.MediaExpert.Browser.Organizing
 				var group = GetGroup(key);
 				if (group != null)
 				{
-					group.MediaCount--;
-					UpdateStats(instance, group, StatsMergeAction.Remove, isSelected);
+					if (instance.Media.Id != -1)
+					{
+						group.MediaCount--;
+						UpdateStats(instance, group, StatsMergeAction.Remove, isSelected);
+					}
 					// Only keys that had a group are recorded, because the cleanup dereferences
 					// the group for each recorded key.
 					_deletedKeys.Add(key);
