@@ -121,8 +121,8 @@ namespace Telranix.MediaExpert.Browser.Organizing
 				return false;
 			}
 
-			// Words from the item text have accents removed before lookup; the search words
-			// themselves are used as typed.
+			// Words from the item text have accents removed before lookup, as the search words
+			// were when they were prepared.
 			var words = WholeWordRegex.Split(matchingString.RemoveAccent());
 
 			for (var i = words.Length - 1; i > -1; i--)
@@ -468,7 +468,7 @@ namespace Telranix.MediaExpert.Browser.Organizing
 
 			for (var i = keywords.Length - 1; i > -1; i--)
 			{
-				if (_wordComparison(keywords[i].Word))
+				if (keywords[i] != null && _wordComparison(keywords[i].Word))
 				{
 					return true;
 				}
@@ -519,7 +519,7 @@ namespace Telranix.MediaExpert.Browser.Organizing
 
 			// Empty parts from consecutive separators are dropped; text made only of separators
 			// leaves an empty word set that no item matches.
-			var words = WholeWordRegex.Split(Filter.Text).Where(s => !String.IsNullOrEmpty(s));
+			var words = WholeWordRegex.Split(Filter.Text.RemoveAccent()).Where(s => !String.IsNullOrEmpty(s));
 
 			// Duplicate words are merged ignoring case, so "Sun sun" needs only one match when all
 			// words are required.
