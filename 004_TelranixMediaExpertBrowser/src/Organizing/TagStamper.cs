@@ -132,9 +132,9 @@ namespace Telranix.MediaExpert.Browser.Organizing
                     var adornerDecorator = window.FindName("AdornerDecorator") as AdornerDecorator;
                     if (adornerDecorator != null)
                     {
-                        // Converted to screen coordinates before being used as the adorner's
+                        // Taken relative to the adorned decorator before being used as the adorner's
                         // starting offset.
-                        Point initialPosition = window.PointToScreen(Mouse.GetPosition(window));
+                        Point initialPosition = Mouse.GetPosition(adornerDecorator);
                         AdornerLayer adornerLayer = AdornerLayer.GetAdornerLayer(adornerDecorator);
 
                         tagStamper.TagStamperAdorner = new TagStamperAdorner(adornerDecorator, adornerLayer, tagStamper.TagsToDisplayInAdorner, tagStamper.TagStamperTemplate, initialPosition);
