@@ -100,7 +100,7 @@ namespace Telranix.MediaExpert.Browser.Scripts
 								// from media elements.
 								modifiedDic.Add(id.ToString(), null);
 							}
-							else if (trim.Length == keyword.Length)
+							else if (trim.Length == keyword.Length && !trimmedDic.ContainsKey(trim))
 							{
 								trimmedDic.Add(trim, id);
 							}
