@@ -14,6 +14,7 @@ namespace Telranix.MediaExpert.Browser.Scripts
 	{
 		private SqlCeCommand _command;
 		private SqlCeConnection _connection;
+		private bool _keywordsConverted;
 
 		private void ConvertKeywords()
 		{
@@ -72,6 +73,7 @@ namespace Telranix.MediaExpert.Browser.Scripts
 						}
 					}
 				}
+				_keywordsConverted = true;
 			}
 			catch
 			{
@@ -110,7 +112,10 @@ namespace Telranix.MediaExpert.Browser.Scripts
 					command.ExecuteSafe(@"ALTER TABLE [MediaElement] ADD COLUMN [KeywordData] VARBINARY(4000) NULL");
 					// Keywords must be converted before that column is dropped below.
 					ConvertKeywords();
-					command.ExecuteSafe(@"ALTER TABLE [MediaElement] DROP COLUMN [Keywords]");
+					if (_keywordsConverted)
+					{
+						command.ExecuteSafe(@"ALTER TABLE [MediaElement] DROP COLUMN [Keywords]");
+					}
 					command.ExecuteSafe(@"CREATE TABLE [PersonTag] ([Id] BIGINT NOT NULL, [Name] NVARCHAR(4000) NOT NULL)");
 					command.ExecuteSafe(@"ALTER TABLE [PersonTag] ADD CONSTRAINT [PK_PersonTag] PRIMARY KEY ([Id])");
 					command.ExecuteSafe(@"CREATE UNIQUE INDEX [UQ__PersonTag__00000000000004D4] ON [PersonTag] ([Id] ASC)");
