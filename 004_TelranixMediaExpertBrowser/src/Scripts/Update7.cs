@@ -11,7 +11,7 @@ namespace Telranix.MediaExpert.Browser.Scripts
 				using (SqlCeCommand command = connection.CreateCommand())
 				{
 					// Errors are ignored, so a column that already exists does not fail the step.
-					command.ExecuteSafe(@"ALTER TABLE [ScanPictureLibrary] ADD COLUMN [AppSetting] BIT NOT NULL DEFAULT 0");
+					command.ExecuteSafe(@"ALTER TABLE [AppSetting] ADD COLUMN [ScanPictureLibrary] BIT NOT NULL DEFAULT 0");
 				}
 			}
 		}
