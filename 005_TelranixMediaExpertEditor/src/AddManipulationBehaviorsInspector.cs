@@ -122,6 +122,7 @@ namespace Telranix.MediaExpert.Editor
 
 				bindings.Add(new Binding
 				{
+					Converter = NotConverter.Default,
 					Path = new PropertyPath("(0).(1)", Element.ChildProperty, OutlineText.IsEditingProperty),
 					Source = args.Element,
 				});
