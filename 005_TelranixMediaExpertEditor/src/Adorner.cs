@@ -131,12 +131,12 @@ namespace Telranix.MediaExpert.Editor
 			Matrix m = d.Value;
 
 			var existingTransform = inverseTransform as MatrixTransform;
-			// A mutable MatrixTransform is updated in place so no new Transform is allocated on
-			// each layout pass; a frozen or missing one is replaced instead.
+			// A mutable MatrixTransform has its matrix read directly; a frozen or missing one
+			// is read through its value instead. Either way RenderTransform is replaced.
 			if (existingTransform != null && !existingTransform.IsFrozen)
 			{
 				m.Prepend(existingTransform.Matrix);
-				existingTransform.Matrix = m;
+				RenderTransform = new MatrixTransform(m);
 			}
 			else
 			{
