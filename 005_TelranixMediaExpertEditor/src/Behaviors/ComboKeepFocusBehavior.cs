@@ -22,7 +22,7 @@ namespace Telranix.MediaExpert.Editor.Behaviors
 		{
 			// Only the first focus holder is kept, so focus moving inside the combo does not
 			// overwrite it.
-			if (_inputElement != null) return;
+			if (_inputElement != null && AssociatedObject.IsKeyboardFocusWithin) return;
 			// Keyboard.FocusedElement is still the previous element during the preview event, so
 			// this captures where focus came from.
 			_inputElement = Keyboard.FocusedElement;
