@@ -475,7 +475,7 @@ namespace Telranix.MediaExpert.Editor.Behaviors
 			if (dropPosition == DropPosition.Group)
 			{
 				//allow single notes to be merged in an group - NOT decorators
-				if (data is DecoratorBase || dropOnElement is DecoratorBase)
+				if (data is DecoratorBase || dropOnElement is DecoratorBase || data == dropOnElement)
 				{
 					return false;
 				}
@@ -683,7 +683,7 @@ namespace Telranix.MediaExpert.Editor.Behaviors
 						// Scroll is reported only while the vertical scroll bar is visible.
 						e.Effects = DragDropEffects.Scroll;
 
-						double direction = position == UIHelper.RelativeVerticalMousePosition.Top ? 1 : -1;
+						double direction = position == UIHelper.RelativeVerticalMousePosition.Top ? -1 : 1;
 						// The offset moves one unit per step. That is one item under logical
 						// scrolling, otherwise one device-independent pixel.
 						scrollViewer.ScrollToVerticalOffset(scrollViewer.VerticalOffset + direction);
