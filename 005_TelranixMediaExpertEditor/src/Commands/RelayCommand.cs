@@ -49,7 +49,7 @@ namespace Telranix.MediaExpert.Editor.Commands
 		public bool CanExecute(object parameter)
 		{
 			if (_canExecute != null)
-				return _canExecute((T)parameter) && _isExecutable;
+				return _canExecute(parameter == null ? default(T) : (T)parameter) && _isExecutable;
 
 			return _isExecutable;
 		}
