@@ -19,6 +19,9 @@ namespace Telranix.MediaExpert.Editor.Controls
         private double _geometryWidth;
         private double _hardness;
         private bool _isDirty;
+        private volatile int _renderVersion;
+        [ThreadStatic]
+        private static int _workerRenderVersion;
         private double _rotationAngle;
         private bool _useGeometryRatio;
         private bool _useInputGeometry;
@@ -39,9 +42,10 @@ namespace Telranix.MediaExpert.Editor.Controls
         private void BeginRender()
         {
             // The flag is cleared before the worker starts. Any setter that runs after this point
-            // sets it again and queues a fresh BeginRender, which lets the running render detect
-            // that it is stale.
+            // sets it again and queues a fresh BeginRender. Each render also gets its own version
+            // number, which lets a running render detect that a newer one has started.
             _isDirty = false;
+            var version = ++_renderVersion;
 
             // With no geometry, or a zero size, there is nothing to draw, so the old results are
             // cleared and Completed is still raised so listeners are not left waiting.
@@ -54,9 +58,13 @@ namespace Telranix.MediaExpert.Editor.Controls
             }
 
             // Each render gets its own low-priority background thread. A newer render may overlap
-            // an older one, and only the one that finishes while the flag is still clear publishes
-            // its result.
-            var thread = new Thread(RenderDispatch)
+            // an older one, and only the latest one that finishes while the flag is still clear
+            // publishes its result.
+            var thread = new Thread(() =>
+                {
+                    _workerRenderVersion = version;
+                    RenderDispatch();
+                })
             {
                 IsBackground = true,
                 Name = "HardnessRenderer",
@@ -106,6 +114,7 @@ namespace Telranix.MediaExpert.Editor.Controls
         {
             Geometry geometry = null;
             BitmapSource image = null;
+            var version = _workerRenderVersion;
 
             if (_geometry != null)
             {
@@ -120,7 +129,7 @@ namespace Telranix.MediaExpert.Editor.Controls
 
             // Parameters changed during the render, so the result is dropped and the newer
             // BeginRender will produce the current one.
-            if (_isDirty)
+            if (_isDirty || version != _renderVersion)
             {
                 Dispatcher.CurrentDispatcher.BeginInvokeShutdown(DispatcherPriority.Normal);
                 return;
@@ -132,7 +141,7 @@ namespace Telranix.MediaExpert.Editor.Controls
                     {
                         // The flag is checked again on the UI thread, because a setter may have
                         // run after the worker's check and before this callback.
-                        if (_isDirty)
+                        if (_isDirty || version != _renderVersion)
                         {
                             return;
                         }
