@@ -151,8 +151,8 @@ namespace Telranix.MediaExpert.Editor.Controls
                 try
                 {
                     // The loop runs backwards because SetIsSelected can fire callbacks. The guard
-                    // flag stops them from changing the list, and the list is cleared once at the
-                    // end.
+                    // flag stops them from changing the list, and the unselected headers are
+                    // removed from it once at the end.
                     for (int i = _treeView._selectedItems.Count - 1; i > -1; i--)
                     {
                         if (skipItem != _treeView._selectedItems[i])
@@ -161,7 +161,7 @@ namespace Telranix.MediaExpert.Editor.Controls
                         }
                     }
 
-                    _treeView._selectedItems.Clear();
+                    _treeView._selectedItems.RemoveAll(item => item != skipItem);
                 }
                 finally
                 {
