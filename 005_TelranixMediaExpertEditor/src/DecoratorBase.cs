@@ -937,6 +937,10 @@ namespace Telranix.MediaExpert.Editor
 					}
 					else
 					{
+						if (this._internalOutput != null)
+						{
+							base.RemoveVisualChild(this._internalOutput);
+						}
 						base.AddVisualChild(value);
 						this._childCount = ((this._maskPresenter == null) ? 1 : 2);
 					}
