@@ -41,7 +41,7 @@ namespace Telranix.MediaExpert.Editor
 					if (index != 0)
 					{
 						// The parent item is actually redefined here
-						collection[index - 1].SetParent(sender, senderChild);
+						collection[index - 1].SetParent(decorator, senderChild);
 						break;
 					}
 					sender = decorator;
