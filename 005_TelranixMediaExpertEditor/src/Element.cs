@@ -613,11 +613,15 @@ namespace Telranix.MediaExpert.Editor
                 else
                 {
                     // This reads the bound copy of the text geometry. It may be null until
-                    // OutlineText produces one, and Freeze on null would then throw.
+                    // OutlineText produces one, and Freeze is then skipped.
                     geometry = (Geometry)GetValue(TextGeometryProperty);
                 }
 
-                geometry.Freeze();
+                if (geometry != null)
+                {
+                    geometry.Freeze();
+                }
+
                 _element.Geometry = geometry;
             }
 
