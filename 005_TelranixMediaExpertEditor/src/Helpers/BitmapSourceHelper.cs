@@ -230,11 +230,13 @@ namespace Telranix.MediaExpert.Editor.Helpers
                 return bitmapSource.Palette.Colors[pixels[0]];
             }
             {
-                // The fallback assumes a 32-bit BGRA byte layout; other formats fill only part of
-                // the buffer or fail on the stride.
+                // The fallback reads a 32-bit BGRA byte layout; other formats are converted first.
+                var source = bitmapSource;
+                if (source.Format != PixelFormats.Bgra32 && source.Format != PixelFormats.Pbgra32)
+                    source = new FormatConvertedBitmap(source, PixelFormats.Bgra32, null, 0);
                 var pixels = new byte[4];
-                int stride = (bitmapSource.PixelWidth * bitmapSource.Format.BitsPerPixel + 7) / 8;
-                bitmapSource.CopyPixels(new Int32Rect((int)position.X, (int)position.Y, 1, 1), pixels, stride, 0);
+                int stride = (source.PixelWidth * source.Format.BitsPerPixel + 7) / 8;
+                source.CopyPixels(new Int32Rect((int)position.X, (int)position.Y, 1, 1), pixels, stride, 0);
                 return Color.FromArgb(pixels[3], pixels[2], pixels[1], pixels[0]);
             }
         }
