@@ -53,7 +53,11 @@ namespace Telranix.MediaExpert.Editor.Helpers
 
         private static bool Equals(RadialGradientBrush x, RadialGradientBrush y)
         {
-            return EqualsInternal(x, y);
+            return EqualsInternal(x, y)
+                   && x.Center == y.Center
+                   && x.GradientOrigin == y.GradientOrigin
+                   && x.RadiusX == y.RadiusX
+                   && x.RadiusY == y.RadiusY;
         }
 
         /// <summary>
