@@ -834,8 +834,8 @@ namespace Telranix.MediaExpert.Editor.Helpers
                 //Comparing element order of each indivual element.
                 for (int i = 0; i < compareCount; i++)
                 {
-                    int zOrder      = x.ZOrders[i];
-                    int zOrderToTest = zOrder.CompareTo(y.ZOrders[i]);
+                    int zOrder      = x.ZOrders[x.ZOrders.Count - 1 - i];
+                    int zOrderToTest = zOrder.CompareTo(y.ZOrders[y.ZOrders.Count - 1 - i]);
                     if (zOrderToTest != 0)
                         return zOrderToTest;
                 }
