@@ -41,7 +41,8 @@ namespace Telranix.MediaExpert.Editor.Helpers
                         break;
 
                     case Stretch.UniformToFill:
-                        scaleX = scaleY = Math.Max(scaleX, scaleY);
+                        if (!double.IsPositiveInfinity(availableSize.Width) && !double.IsPositiveInfinity(availableSize.Height))
+                            scaleX = scaleY = Math.Max(scaleX, scaleY);
                         break;
 
                     case Stretch.Fill:
