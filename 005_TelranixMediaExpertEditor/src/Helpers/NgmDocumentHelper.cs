@@ -371,10 +371,10 @@ namespace Telranix.MediaExpert.Editor.Helpers
                                 // since they've already been written out. So we'll just skip
                                 // to the end.
                                 reader.Skip();
+                                writer.WriteEndObject();
 
                                 if (reader.IsEof)
                                 {
-                                    writer.WriteEndObject();
                                     break;
                                 }
 
@@ -382,6 +382,7 @@ namespace Telranix.MediaExpert.Editor.Helpers
                                 {
                                     reader.Skip();
                                 }
+                                stack.Pop();
                                 hasCurrentNode = true;
                             }
                             else
