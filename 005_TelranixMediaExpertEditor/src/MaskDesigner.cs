@@ -106,7 +106,8 @@ namespace Telranix.MediaExpert.Editor
             Decorator = null;
 
             // Undoes the hit test restriction from activation.
-            Document.ForEachChildElement(e => e.ContentPresenter.IsHitTestVisible = true);
+            if (Document != null)
+                Document.ForEachChildElement(e => e.ContentPresenter.IsHitTestVisible = true);
 
             var designer = DocumentDesigner.Current;
             // The document designer is reattached with this designer's editor context.
@@ -123,6 +124,8 @@ namespace Telranix.MediaExpert.Editor
         {
             base.OnDocumentChanged(oldValue, newValue);
             // Mask editing is tied to one document, so a document change ends it.
+            if (IsAttached && oldValue != null)
+                oldValue.ForEachChildElement(e => e.ContentPresenter.IsHitTestVisible = true);
             Detach();
         }
 
