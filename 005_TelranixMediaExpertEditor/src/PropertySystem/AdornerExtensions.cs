@@ -261,6 +261,7 @@ namespace Telranix.MediaExpert.Editor.PropertySystem
         /// </summary>
         internal void Activate(FrameworkElement adornedElement)
         {
+            Desactivate();
             AdornedElement = adornedElement;
             DataTemplate template = Template;
             if (template == null)
