@@ -269,9 +269,9 @@ namespace Telranix.MediaExpert.Editor.PropertySystem
                 for (var i = properties.Count - 1; i > -1; --i)
                 {
                     var dependencyProperty = properties[i].DependencyProperty;
-                    // Local pushes the context's values into the object; any other source pulls
+                    // Context pushes the context's values into the object; any other source pulls
                     // the object's values into the context.
-                    if (source == PropertyValueSource.Local)
+                    if (source == PropertyValueSource.Context)
                     {
                         bindableObject.SetValue(dependencyProperty, GetValue(dependencyProperty));
                     }
@@ -313,9 +313,10 @@ namespace Telranix.MediaExpert.Editor.PropertySystem
             for (var i = _boundProperties.Count - 1; i > -1; --i)
             {
                 // Removes the object from every property and drops any property left with no
-                // objects; their views are not removed from Views here.
+                // objects, together with its view in Views.
                 if (((BoundObjectCollection) _boundProperties[i].BoundObjects).Remove(boundObject) && _boundProperties[i].BoundObjects.Count == 0)
                 {
+                    _views.Remove(_boundProperties[i].PropertyView);
                     _boundProperties.RemoveAt(i);
                 }
             }
