@@ -88,7 +88,8 @@ namespace Telranix.MediaExpert.Editor.PropertySystem
                     // Given metadata wins. Otherwise metadata is built from DefaultValue, and a
                     // null DefaultValue gets plain PropertyMetadata.
                     if (DependencyProperty == null)
-                        DependencyProperty = DependencyProperty.RegisterAttached(PropertyName, PropertyType, OwnerType,
+                        DependencyProperty = DependencyProperty.RegisterAttached(OwnerType == typeof (PropertyEntry) ? key : PropertyName,
+                                                                                 PropertyType, OwnerType,
                                                                                  _propertyMetadata ??
                                                                                  (DefaultValue == null
                                                                                       ? new PropertyMetadata()
