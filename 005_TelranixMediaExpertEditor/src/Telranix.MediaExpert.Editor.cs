@@ -196,13 +196,13 @@ namespace Telranix.MediaExpert.Editor
             {
                 var range = floodFillRangeQueue.Dequeue();
 
-                if (!r.Contains(range.StartX, range.Y))
+                if (!r.Contains(new Rect(range.StartX, range.Y, 1, 1)))
                 {
-                    r.Union(new Point(range.StartX, range.Y));
+                    r.Union(new Rect(range.StartX, range.Y, 1, 1));
                 }
-                if (!r.Contains(range.EndX, range.Y))
+                if (!r.Contains(new Rect(range.EndX, range.Y, 1, 1)))
                 {
-                    r.Union(new Point(range.EndX, range.Y));
+                    r.Union(new Rect(range.EndX, range.Y, 1, 1));
                 }
 
                 int xpy = bitmapWidth * (range.Y + 1) + range.StartX;
@@ -571,6 +571,7 @@ namespace Telranix.MediaExpert.Editor.ToolsCanvas
             renderer.Fill = canvas.Fill;
             renderer.Hardness = canvas.Hardness;
             renderer.Geometry = canvas.Geometry;
+            canvas.UpdateSpacing();
         }
 
         protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
