@@ -247,11 +247,12 @@ namespace Telranix.MediaExpert.Editor.ToolsCanvas
             }
 
             /// <summary>
-            /// Re-arms the first-point skip for every new stroke.
+            /// Re-arms the first-point skip and clears the reference colour for every new stroke.
             /// </summary>
             protected override void OnStylusDown(RawStylusInput rawStylusInput)
             {
                 _shouldRenderFirstPoint = _canvas.IsActive;
+                _lastPixelColor = null;
                 base.OnStylusDown(rawStylusInput);
             }
         }
