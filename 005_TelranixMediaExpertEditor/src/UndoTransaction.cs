@@ -109,6 +109,12 @@ namespace Telranix.MediaExpert.Editor
                 }
             }
 
+            // A new key during undo is dropped too, since Undo is still enumerating the units.
+            if (_isUndoing)
+            {
+                return;
+            }
+
             // Dictionary order is not guaranteed, so undo and redo should not depend on the order
             // in which units apply.
             _units[key] = item;
@@ -159,8 +165,8 @@ namespace Telranix.MediaExpert.Editor
                 return;
             }
 
-            // Marked disposed before undoing, so units raised by the undo are accepted by Add and
-            // then cleared.
+            // Marked disposed before undoing; units raised by the undo are accepted by Add and
+            // dropped.
             IsCancelled = true;
             IsDisposed = true;
             Undo();
