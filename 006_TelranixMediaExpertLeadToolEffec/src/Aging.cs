@@ -25,6 +25,7 @@ namespace Telranix.MediaExpert.LeadToolEffects
         public Aging()
         {
             DisplayInfo.SetDisplayName(this, Resources.AgingDisplayName);
+            HandleSepiaColorChanged(this, new DependencyPropertyChangedEventArgs(SepiaColorProperty, null, SepiaColor));
         }
 
         protected override void OnApplyEffect(LeadToolImage image)
@@ -34,9 +35,8 @@ namespace Telranix.MediaExpert.LeadToolEffects
             switch ((int)EraType)
             {
                 case 0:
-                    // Gray factors come from SepiaColor through HandleSepiaColorChanged. They stay
-                    // 0 until that color changes, since the default value does not raise the
-                    // callback.
+                    // Gray factors come from SepiaColor through HandleSepiaColorChanged. The
+                    // constructor computes them for the default color.
                     ConvertToColoredGrayCommand command = new ConvertToColoredGrayCommand(300, 590, 110, 132, -12, -296)
                     {
                         RedGrayFactor = _sepiaRedGrayFactor,
@@ -73,6 +73,7 @@ namespace Telranix.MediaExpert.LeadToolEffects
                 PitsDensity = (int)Math.Max(0, Dust - 3),
                 DustDensity = (int) Math.Min(3, Dust),
                 Flags =
+                    AgingCommandFlags.AddDust |
                     AgingCommandFlags.AddPits |
                     AgingCommandFlags.SelectAddedPits,
                 MaximumPitSize = 5
@@ -102,7 +103,7 @@ namespace Telranix.MediaExpert.LeadToolEffects
                         new UIPropertyMetadata(80.0));
 
         /// <summary>
-        /// The callback runs only when the color changes, so the gray factors start at 0.
+        /// The callback runs only when the color changes, so the constructor computes the gray factors for the default.
         /// </summary>
         public static readonly DependencyProperty SepiaColorProperty =
                 DependencyProperty.Register("SepiaColor", typeof(System.Windows.Media.Color), typeof(Aging), 

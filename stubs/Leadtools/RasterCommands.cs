@@ -607,7 +607,7 @@ namespace Leadtools.ImageProcessing.Effects
 namespace Leadtools.ImageProcessing.SpecialEffects
 {
     [Flags]
-    public enum AgingCommandFlags { None = 0, AddPits = 0x10, SelectAddedPits = 0x40 }
+    public enum AgingCommandFlags { None = 0, AddDust = 0x4, AddPits = 0x10, SelectAddedPits = 0x40 }
 
     public class AgingCommand : RasterCommand
     {
@@ -616,7 +616,7 @@ namespace Leadtools.ImageProcessing.SpecialEffects
         public int MaximumPitSize { get; set; }
         public AgingCommandFlags Flags { get; set; }
 
-        /// <summary>Dark specks of dust (DustDensity per ten thousand pixels) and, with AddPits, light pits of
+        /// <summary>With AddDust, dark specks of dust (DustDensity per ten thousand pixels) and, with AddPits, light pits of
         /// up to MaximumPitSize pixels (PitsDensity per hundred thousand pixels).</summary>
         internal override void Apply(RasterImage image)
         {
@@ -625,11 +625,12 @@ namespace Leadtools.ImageProcessing.SpecialEffects
             var random = new Random(0);
             byte[] data = GetPixels(img);
             long pixels = (long)width * height;
-            for (long n = pixels * DustDensity / 10000; n > 0; n--)
-            {
-                int i = (random.Next(height) * width + random.Next(width)) * 4;
-                SetColor(data, i, data[i] / 3, data[i + 1] / 3, data[i + 2] / 3, data[i + 3]);
-            }
+            if ((Flags & AgingCommandFlags.AddDust) != 0)
+                for (long n = pixels * DustDensity / 10000; n > 0; n--)
+                {
+                    int i = (random.Next(height) * width + random.Next(width)) * 4;
+                    SetColor(data, i, data[i] / 3, data[i + 1] / 3, data[i + 2] / 3, data[i + 3]);
+                }
             if ((Flags & AgingCommandFlags.AddPits) != 0)
                 for (long n = pixels * PitsDensity / 100000; n > 0; n--)
                 {
