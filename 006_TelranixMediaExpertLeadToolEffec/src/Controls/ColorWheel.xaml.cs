@@ -31,6 +31,7 @@ namespace Telranix.MediaExpert.LeadToolEffects.Controls
         private void HandleMouseDown(object sender, MouseButtonEventArgs e)
         {
             _isMouseDown = true;
+            Mouse.Capture(sender as IInputElement);
             // A press picks a colour at once, without waiting for a move.
             HandleMouseMove(sender, e);
         }
@@ -46,17 +47,20 @@ namespace Telranix.MediaExpert.LeadToolEffects.Controls
         private void HandleMouseUp(object sender, MouseButtonEventArgs e)
         {
             _isMouseDown = false;
+            Mouse.Capture(null);
         }
 
         private void UpdateAnglePosition(Point point)
         {
             var imgsrc = (BitmapSource)ColorImage.Source;
-            if(point.X >= imgsrc.PixelWidth || point.Y >= imgsrc.PixelHeight)
+            int px = (int)(point.X*imgsrc.Width/CanvImage.Width);
+            int py = (int)(point.Y*imgsrc.Height/CanvImage.Height);
+            if(point.X < 0 || point.Y < 0 || px >= imgsrc.PixelWidth || py >= imgsrc.PixelHeight)
                 return;
             // The canvas point is mapped to an image pixel by the ratio of image size to canvas
             // size. For example, an image 200 wide on the 100-wide canvas maps X 50 to pixel 100.
-            var cb = new CroppedBitmap(imgsrc, new Int32Rect((int)(point.X*imgsrc.Width/CanvImage.Width),
-                                                             (int)(point.Y*imgsrc.Height/CanvImage.Height), 1, 1));
+            var cb = new CroppedBitmap(imgsrc, new Int32Rect(px,
+                                                             py, 1, 1));
             var arr = new byte[4];
             // The bytes are read as blue, green, red, so the image is taken to be in a 32-bit BGR
             // byte order.
@@ -85,11 +89,11 @@ namespace Telranix.MediaExpert.LeadToolEffects.Controls
                 int red = arr[2];
                 int gres = arr[1];
                 int blue = arr[0];
-                // Black makes r zero, and pure blue makes the alpha denominator zero. The angles
-                // are then NaN.
+                // Black makes r zero, and pure blue makes the alpha denominator zero. Atan2 then
+                // gives zero for the undefined angle.
                 double r = System.Math.Sqrt(red * red + gres * gres + blue * blue);
-                double beta = System.Math.Acos(blue / r);
-                double alpha = System.Math.Acos(red / System.Math.Sqrt(red * red + gres * gres));
+                double beta = System.Math.Atan2(System.Math.Sqrt(red * red + gres * gres), blue);
+                double alpha = System.Math.Atan2(gres, red);
                 // Multiplying radians by 360/PI gives twice the angle in degrees. For white,
                 // blue/r is 1/sqrt(3), which gives 54.74 degrees, doubled to 109.47. Alpha comes
                 // to 45 doubled to 90. So any grey yields 0 for both angles.
