@@ -1469,6 +1469,7 @@ namespace Telranix.MediaExpert.Print
                 else if (Collate)
                     imgPos = n % _images.Count;
                 BitmapSource bitmapsrc = _images.ElementAt(imgPos).Image;
+                cell.AQPrintImage = _images.ElementAt(imgPos);
                 cell.CellHeader.MouseLeftButtonDown += curPage.TextBoxMouseDoubleClick;
                 cell.CellLegend.MouseLeftButtonDown += curPage.TextBoxMouseDoubleClick;
                 cell.CellFooter.MouseLeftButtonDown += curPage.TextBoxMouseDoubleClick;
@@ -1602,7 +1603,10 @@ namespace Telranix.MediaExpert.Print
                 size = _images.Count;
             int totalPerPage = _column * _row;
             if (totalPerPage <= 0)      //in case DivideByZeroException
+            {
+                _buildingFormat = false;
                 return 0;
+            }
             // Rounds up. For example, 7 cells at 6 per page needs 2 pages.
             int countPages = size / totalPerPage;
             if (size % totalPerPage != 0)
@@ -1880,15 +1884,15 @@ namespace Telranix.MediaExpert.Print
                 FileType fileType;
                 if (!string.IsNullOrEmpty(fileExtension) && fileTypes.TryGetValue(fileExtension, out fileType))
                 {
-                    var fileSource = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read, 8192);
-                    FileTypeThumbnailMetadataResult ftr = fileType.LoadThumbnailMetadata(fileSource, true);
-                    fileSource.Close();
-                    fileSource.Dispose();
+                    FileTypeThumbnailMetadataResult ftr;
+                    using (var fileSource = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read, 8192))
+                        ftr = fileType.LoadThumbnailMetadata(fileSource, true);
 
                     AQPrintImage result = ImportImage(filename, ftr.Thumbnail, Metadata.FromBitmapMetadata(ftr.Metadata));
                     result.IsThumbnail = true;
                     return result;
                 }
+                extTest = false;
             }
             catch
             {
@@ -1971,12 +1975,12 @@ namespace Telranix.MediaExpert.Print
                 {
                     tmpBmpImage.BeginInit();
                     tmpBmpImage.CacheOption = BitmapCacheOption.OnLoad;
-                    FileStream fileSource = new FileStream(aqImage.FileName, FileMode.Open, FileAccess.Read, FileShare.Read, 8192);
-                    tmpBmpImage.StreamSource = fileSource;
-                    tmpBmpImage.EndInit();
-                    tmpBmpImage.Freeze();
-                    fileSource.Close();
-                    fileSource.Dispose();
+                    using (FileStream fileSource = new FileStream(aqImage.FileName, FileMode.Open, FileAccess.Read, FileShare.Read, 8192))
+                    {
+                        tmpBmpImage.StreamSource = fileSource;
+                        tmpBmpImage.EndInit();
+                        tmpBmpImage.Freeze();
+                    }
                 }
                 catch (Exception)
                 {
