@@ -436,9 +436,11 @@ namespace Telranix.MediaExpert.Print
 
           // Only a resolution with positive X and Y that differs from the earlier one counts as a
           // change. A driver that reports no resolution leaves the current selection alone.
-          if ((CurrentTicket.PageResolution.X != null && CurrentTicket.PageResolution.X > 0 &&
+          if ((CurrentTicket.PageResolution != null &&
+               CurrentTicket.PageResolution.X != null && CurrentTicket.PageResolution.X > 0 &&
                CurrentTicket.PageResolution.Y != null && CurrentTicket.PageResolution.Y > 0) &&
-              (oldPageResolution.X != CurrentTicket.PageResolution.X ||
+              (oldPageResolution == null ||
+               oldPageResolution.X != CurrentTicket.PageResolution.X ||
                oldPageResolution.Y != CurrentTicket.PageResolution.Y))
           {
             var eventArgs = new RoutedPropertyChangedEventArgs<PageResolution>(
@@ -499,7 +501,8 @@ namespace Telranix.MediaExpert.Print
     public void Print(MainWindow mainWindow)
     {
       // These handlers mark every dispatcher exception as handled for the whole application while
-      // a job runs. They are removed only in the completed and cancelled callbacks.
+      // a job runs. They are removed in the completed and cancelled callbacks, or at once when
+      // starting the job fails.
       Application.Current.DispatcherUnhandledException += HandlePinterDispatcherUnhandledException;
       Dispatcher.UnhandledException += HandlePinterUnhandledException;
       try
@@ -523,8 +526,17 @@ namespace Telranix.MediaExpert.Print
         // cancelled callbacks.
         _xpsDocumentWriter.WriteAsync(document);
       }
-      catch
+      catch (Exception)
       {
+        Application.Current.DispatcherUnhandledException -= HandlePinterDispatcherUnhandledException;
+        Dispatcher.UnhandledException -= HandlePinterUnhandledException;
+        if (_mainWindow != null)
+        {
+          _mainWindow.ButtonPrint.Visibility = Visibility.Visible;
+          _mainWindow.PrintingProgressBar.Visibility = Visibility.Hidden;
+        }
+        Helper.GetService<IMessageDialogService>().Show("Can't print the document", "",
+          MessageBoxButton.OK, MessageBoxImage.None, MessageBoxResult.OK);
       }
     }
 
@@ -539,18 +551,13 @@ namespace Telranix.MediaExpert.Print
     {
       var doc = CreateFixedDocument();
 
-      // Building stops at the first page that throws, and the document keeps the pages before it.
+      // Building stops at the first page that throws, and the exception is passed to the caller.
       // An element that already has a parent panel makes the child add throw, which ends the loop.
       foreach (var currentIndex in _uiPages)
-        try
-        {
-          var page = CreateImagePageContent(pq, currentIndex);
-          doc.Pages.Add(page);
-        }
-        catch
-        {
-          break;
-        }
+      {
+        var page = CreateImagePageContent(pq, currentIndex);
+        doc.Pages.Add(page);
+      }
 
       return doc;
     }
@@ -802,7 +809,7 @@ namespace Telranix.MediaExpert.Print
         }
 
         // When nothing matched the ticket, the first entry becomes current.
-        if (_currentResolution == null)
+        if (_currentResolution == null || !_pageResolutions.Contains(_currentResolution))
           _currentResolution = _pageResolutions.ElementAt(0);
 
         // The default printer registers itself with Factory. Factory must be set before Printer is
