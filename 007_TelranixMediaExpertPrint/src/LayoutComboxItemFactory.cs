@@ -102,10 +102,10 @@ namespace Telranix.MediaExpert.Print
              g.Transform = matrix1;
              g.CompositingQuality = System.Drawing.Drawing2D.CompositingQuality.HighQuality;
              rect = new Rectangle();
-             rect.X = 0;
-             rect.Y = 0;
-             rect.Width = bmpRotated.Width;
-             rect.Height = bmpRotated.Height;
+             rect.X = (bmpRotated.Width - _thumbnail.Width) / 2;
+             rect.Y = (bmpRotated.Height - _thumbnail.Height) / 2;
+             rect.Width = _thumbnail.Width;
+             rect.Height = _thumbnail.Height;
              
              g.DrawImage(_thumbnail, rect, 0, 0, _thumbnail.Width, _thumbnail.Height,
              GraphicsUnit.Pixel, null);
@@ -130,12 +130,22 @@ namespace Telranix.MediaExpert.Print
             BmpBitmapEncoder encoder = new BmpBitmapEncoder();
             encoder.Frames.Add(BitmapFrame.Create(bitmapImage));
             encoder.Save(stream);
-            var bitmap = new Bitmap(stream);
+            Bitmap bitmap;
+            using (var loaded = new Bitmap(stream))
+            {
+                bitmap = new Bitmap(loaded);
+            }
             if (_thumbnail != null)
             {
                 _thumbnail.Dispose();
             }
             _thumbnail = bitmap;
+            if (_thumbnailRotated != null)
+            {
+                _thumbnailRotated.Dispose();
+                _thumbnailRotated = null;
+            }
+            CreateVerticalThumbnail();
             stream.Close();
             stream.Dispose();
         }
@@ -152,7 +162,11 @@ namespace Telranix.MediaExpert.Print
             BmpBitmapEncoder encoder = new BmpBitmapEncoder();
             encoder.Frames.Add(BitmapFrame.Create(image));
             encoder.Save(stream);
-            var bitmap = new Bitmap(stream);
+            Bitmap bitmap;
+            using (var loaded = new Bitmap(stream))
+            {
+                bitmap = new Bitmap(loaded);
+            }
             stream.Close();
             stream.Dispose();
             return bitmap;
@@ -174,7 +188,11 @@ namespace Telranix.MediaExpert.Print
             PngBitmapEncoder encoder = new PngBitmapEncoder();
             encoder.Frames.Add(BitmapFrame.Create(image));
             encoder.Save(stream);
-            var bitmap = new Bitmap(stream);
+            Bitmap bitmap;
+            using (var loaded = new Bitmap(stream))
+            {
+                bitmap = new Bitmap(loaded);
+            }
             stream.Close();
             stream.Dispose();
             return bitmap;
