@@ -165,7 +165,10 @@ namespace Telranix.MediaExpert.Viewer
                     CanRotate = cached.CanRotate
                 };
             
-            Photos.Add(newPhoto);
+            lock (Locker)
+            {
+                Photos.Add(newPhoto);
+            }
 
             // The focused photo's image is sent right away, before the rest of the gallery is
             // linked.
@@ -245,7 +248,7 @@ namespace Telranix.MediaExpert.Viewer
 
                 // Only the first match becomes the focus; any later match is built as an ordinary
                 // photo below.
-                if (!found && (photo.Filename==FocusFilename || photo.Id==FocusId))
+                if (!found && (photo.Filename==FocusFilename || (FocusId >= 0 && photo.Id==FocusId)))
                 {
                     FocusFileIndex = nCount;
                     found = true;
@@ -266,17 +269,20 @@ namespace Telranix.MediaExpert.Viewer
                                 CanRotate = photo.CanRotate
                             };
 
-                    if (found)
+                    lock (Locker)
                     {
-                        Photos.Add(p2);
-                    }
-                    else
-                    {
-                        // Before the focus is found, Photos holds only the default photo, at its
-                        // end. Inserting just before the last element keeps the earlier photos in
-                        // front of it in folder order. For example, after A and B the list is A,
-                        // B, focus.
-                        Photos.Insert(Photos.Count - 1, p2);
+                        if (found)
+                        {
+                            Photos.Add(p2);
+                        }
+                        else
+                        {
+                            // Before the focus is found, Photos holds only the default photo, at its
+                            // end. Inserting just before the last element keeps the earlier photos in
+                            // front of it in folder order. For example, after A and B the list is A,
+                            // B, focus.
+                            Photos.Insert(Photos.Count - 1, p2);
+                        }
                     }
                 }
 
@@ -366,7 +372,10 @@ namespace Telranix.MediaExpert.Viewer
                     {
                         Receiver.OnPhotoThumbnailObtained(photo);
                     }
-                    Photos.RemoveAt(idx);
+                    lock (Locker)
+                    {
+                        Photos.RemoveAt(idx);
+                    }
                 }
             }
         }
@@ -616,15 +625,18 @@ namespace Telranix.MediaExpert.Viewer
                         // find images that has the biggest reference count and load that 
                         var refMax = 0;
                         Photo refPhoto = null;
-                        foreach (var object1 in Photos)
+                        lock (Locker)
                         {
-                            var photo = (Photo)object1;
-
-                            var refCount = photo.GetLoadingRefercence();
-                            if (refCount > refMax)
+                            foreach (var object1 in Photos)
                             {
-                                refMax = refCount;
-                                refPhoto = photo;
+                                var photo = (Photo)object1;
+
+                                var refCount = photo.GetLoadingRefercence();
+                                if (refCount > refMax)
+                                {
+                                    refMax = refCount;
+                                    refPhoto = photo;
+                                }
                             }
                         }
 
