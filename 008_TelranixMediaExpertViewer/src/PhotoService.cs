@@ -382,9 +382,13 @@ namespace Telranix.MediaExpert.Viewer
 			// Image data validation is turned off, so the size and property tags are read without
 			// validating the pixel data.
 			FileStream fs = File.OpenRead(filename);
+			System.Drawing.Image image = null;
+			System.Drawing.Imaging.PropertyItem thumbpi;
+			try
+			{
 
 			// Read the exif data
-			var image = System.Drawing.Image.FromStream(fs, false, false);
+			image = System.Drawing.Image.FromStream(fs, false, false);
 
 			// Width and height are set before any tag is checked, so the photo is updated even
 			// when null is returned for a missing thumbnail.
@@ -416,7 +420,7 @@ namespace Telranix.MediaExpert.Viewer
 			}
 
 			// Get the thumbnail item
-			System.Drawing.Imaging.PropertyItem thumbpi = image.GetPropertyItem(0x501B);
+			thumbpi = image.GetPropertyItem(0x501B);
 
 
 			// The file and the image are released here. After this point only the property item's
@@ -425,6 +429,13 @@ namespace Telranix.MediaExpert.Viewer
 			fs.Dispose();
 
 			image.Dispose();
+			}
+			finally
+			{
+				fs.Dispose();
+				if (image != null)
+					image.Dispose();
+			}
 
 			// Create a memory stream for encoded thumbnail
 			MemoryStream ms = new MemoryStream(thumbpi.Value.Length);
