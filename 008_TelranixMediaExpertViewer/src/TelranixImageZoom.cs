@@ -49,6 +49,7 @@ namespace Telranix.MediaExpert.Viewer
         private readonly RotateTransform _transRotate;
         private readonly TransformGroup _transGroup;
         private PhotoZoomModes _mode;
+        private int _animationGeneration;
         public TelranixImageZoom()
         {       
 
@@ -769,17 +770,18 @@ namespace Telranix.MediaExpert.Viewer
         private void DoAnimation(double targetZoom, double transformX, double transformY)
         {
             Storyboard firstStoryboard = new Storyboard();
+            int generation = ++_animationGeneration;
 
             DoubleAnimationUsingKeyFrames translateXAni = new DoubleAnimationUsingKeyFrames();
-            translateXAni.Completed += OnTranslateXAnimationCompleted;
+            translateXAni.Completed += (s, e) => { if (generation == _animationGeneration) OnTranslateXAnimationCompleted(s, e); };
             LinearDoubleKeyFrame translateXAniKey = new LinearDoubleKeyFrame();
 
             DoubleAnimationUsingKeyFrames translateYAni = new DoubleAnimationUsingKeyFrames();
-            translateYAni.Completed += OnTranslateYAnimationCompleted;
+            translateYAni.Completed += (s, e) => { if (generation == _animationGeneration) OnTranslateYAnimationCompleted(s, e); };
 
             LinearDoubleKeyFrame translateYAniKey = new LinearDoubleKeyFrame();
             DoubleAnimationUsingKeyFrames zoomAni = new DoubleAnimationUsingKeyFrames();
-            zoomAni.Completed += OnZoomAnimationCompleted;
+            zoomAni.Completed += (s, e) => { if (generation == _animationGeneration) OnZoomAnimationCompleted(s, e); };
             LinearDoubleKeyFrame zoomAniKey = new LinearDoubleKeyFrame();
 
             translateXAni.KeyFrames.Add(translateXAniKey);
