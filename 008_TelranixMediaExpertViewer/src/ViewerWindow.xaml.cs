@@ -238,8 +238,9 @@ namespace Telranix.MediaExpert.Viewer
                 if (!imgRect.IsEmpty)
                 {
                     // The image rectangle is relative to the maximized window, so it is shifted by
-                    // the monitor's left edge to get screen coordinates.
+                    // the working area's left and top edges to get screen coordinates.
                     imgRect.X += screen.WorkingArea.Left; // screens placement
+                    imgRect.Y += screen.WorkingArea.Top;
 
                     // image could be smaller than minwidth/height
                     imageViewer.TranslateX = imageViewer.TranslateY = 0; 
@@ -748,11 +749,9 @@ namespace Telranix.MediaExpert.Viewer
 
                 Point ptScreenMouse = e.GetPosition(imageContainer);
 
-                int delta = global::System.Windows.Forms.SystemInformation.MouseWheelScrollDelta;
-
                 // Only the sign of ticks is used; one zoom step per event, anchored at the mouse
                 // position.
-                int ticks = e.Delta / delta;
+                int ticks = Math.Sign(e.Delta);
 
                 if (ticks > 0)
                 {
