@@ -719,7 +719,7 @@ namespace Telranix.AldeTro.Data
 
             // Each pass takes one group of five '#' marks holding four alternatives and keeps the
             // first one that is not empty. For example, "Hi #Sir#Madam###!" gives "Hi Sir!". The
-            // loop repeats until no '#' is left, because each pass removes the five marks it used.
+            // loop repeats until fewer than five '#' are left; those stay in the text.
             var i = text.IndexOf('#');
             while (i != -1)
             {
@@ -727,6 +727,7 @@ namespace Telranix.AldeTro.Data
                 var i3 = text.IndexOf('#', i2 + 1);
                 var i4 = text.IndexOf('#', i3 + 1);
                 var i5 = text.IndexOf('#', i4 + 1);
+                if (i2 == -1 || i3 == -1 || i4 == -1 || i5 == -1) break;
 
                 // The four alternatives are the texts between marks one and two, two and three,
                 // three and four, and four and five. An empty slot, such as "##", counts as no
