@@ -284,16 +284,9 @@ namespace Telranix.AldeTro.Data
             rbb.Union(gr_back.RenderTransform.TransformBounds(rc));
             double oldMinX = rbb.X, oldMaxX = rbb.Right;
 
-            // Only the shadow that is actually drawn counts toward the bounds. Inside never adds
-            // gr_behind_back to the canvas, but its bounds are still used here.
-            if (side == PreviewSide.Inside)
-            {
-                rbb.Union(gr_behind_back.RenderTransform.TransformBounds(rc2));
-            }
-            else
-            {
-                rbb.Union(gr_behind_front.RenderTransform.TransformBounds(rc2));
-            }
+            // Only the front shadow counts toward the bounds; gr_behind_back, which Inside never
+            // adds to the canvas, does not.
+            rbb.Union(gr_behind_front.RenderTransform.TransformBounds(rc2));
 
             // multx is how far the shadow sticks out past the panels on one side: to the right for
             // Back, to the left otherwise. Adding it to the width keeps the panels placed the same
