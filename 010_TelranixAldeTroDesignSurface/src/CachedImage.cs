@@ -26,7 +26,7 @@ namespace Telranix.AldeTro.DesignSurface
 			{
 				this.EnsureHash();
 				StringBuilder stringBuilder = new StringBuilder(this._md5Hash.Length);
-				for (int i = 0; i < this._md5Hash.Length - 1; i++)
+				for (int i = 0; i < this._md5Hash.Length; i++)
 				{
 					stringBuilder.Append(this._md5Hash[i].ToString("X2"));
 				}
