@@ -55,6 +55,7 @@ namespace Telranix.AldeTro.DesignSurface.Commands
             {
                 var selset = SceneViewModel.ElementSelectionSet;
                 var selected = new List<Base2DElement>();
+                var primary = selset.PrimarySelection;
                 // The selection is copied first because the next line clears it.
                 var els = new List<SceneElement>(selset.Selection);
 
@@ -81,7 +82,7 @@ namespace Telranix.AldeTro.DesignSurface.Commands
                     }
                 }
 
-                var targetpath = selset.PrimarySelection as PathElement;
+                var targetpath = primary as PathElement;
                 // If the primary selection is not a path, the first collected path becomes the
                 // target.
                 if (targetpath == null)
