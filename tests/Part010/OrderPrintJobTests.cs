@@ -36,6 +36,13 @@ namespace BRAVATRO.Tests
         }
 
         [Fact]
+        public void ToUrlParameters_EscapesLoginAndPassword()
+        {
+            var job = new OrderPrintJobCommand("ann&co", "p=1 &x", "42");
+            Assert.Equal("login=ann%26co&password=p%3D1%20%26x&productId=42", job.ToUrlParameters());
+        }
+
+        [Fact]
         public void IsValid_NeedsLoginAndPassword()
         {
             string error;

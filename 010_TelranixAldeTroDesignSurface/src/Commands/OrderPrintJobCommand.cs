@@ -104,7 +104,7 @@ namespace Telranix.AldeTro.DesignSurface.Commands
 
         public string ToUrlParameters()
         {
-            return string.Format("login={0}&password={1}&productId={2}",Login,Password, ProductId);
+            return string.Format("login={0}&password={1}&productId={2}",Uri.EscapeDataString(Login ?? ""),Uri.EscapeDataString(Password ?? ""), ProductId);
         }
 
         public override string ToString()
