@@ -21,7 +21,7 @@ namespace Telranix.AldeTro.DesignSurface.Commands
 		{
 			if ( !base.CanExecute( parameter ) )
 				return false;
-			return base.SceneViewModel.ElementSelectionSet.Count >= 3;
+			return base.SceneViewModel.ElementSelectionSet.Count > 0;
 		}
 
 		public sealed override void Execute( object parameter )
