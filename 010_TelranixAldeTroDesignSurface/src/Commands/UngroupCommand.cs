@@ -87,7 +87,7 @@ namespace Telranix.AldeTro.DesignSurface.Commands
                             tran.AddUndoUnit(new DocumentNodeCollectionChangeUndoUnit(SceneViewModel, g.DocumentNode, n, child.DocumentNode, null));
 
                             // Add undo unit for inserting
-                            tran.AddUndoUnit(new DocumentNodeCollectionChangeUndoUnit(SceneViewModel, SceneViewModel.ActiveSceneInsertionPoint.DocumentNode, parent + n, null, child.DocumentNode));
+                            tran.AddUndoUnit(new DocumentNodeCollectionChangeUndoUnit(SceneViewModel, SceneViewModel.ActiveSceneInsertionPoint.DocumentNode, parent + children.IndexOf(child), null, child.DocumentNode));
 
                             // Add to new selection
                             newSelection.Add(child);
