@@ -59,7 +59,12 @@ namespace Telranix.AldeTro.DesignSurface.Commands
             using (FileStream fs = new FileStream(outname, FileMode.Create))
             {
                 byte[] data = new byte[stm.Length];
-                stm.Read(data, 0, data.Length);
+                int offset = 0;
+                int read;
+                while (offset < data.Length && (read = stm.Read(data, offset, data.Length - offset)) > 0)
+                {
+                    offset += read;
+                }
 
                 // The file name must parse as a GUID or the constructor throws FormatException.
                 // The "N" format gives 32 hex digits with no dashes, which become 16 key bytes at
