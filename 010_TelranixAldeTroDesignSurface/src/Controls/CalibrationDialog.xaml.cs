@@ -409,13 +409,16 @@ namespace Telranix.AldeTro.DesignSurface.Controls
 		{
 			// Values are copied onto the live object rather than replacing it, so the instance
 			// held by PrintSettings gets the old values back.
-			PrintQueueCalibration calibration = GetCalibration(_printSettings.CurrentPrintQueue.FullName);
-            PrintQueueCalibration oldCalibration = _oldCalibrations[_printSettings.CurrentPrintQueue.FullName];
+			foreach (KeyValuePair<string, PrintQueueCalibration> entry in _oldCalibrations)
+			{
+				PrintQueueCalibration calibration = PrintSettings.GetCalibration(entry.Key);
+				PrintQueueCalibration oldCalibration = entry.Value;
 
-            calibration.IsLetter = oldCalibration.IsLetter;
-            calibration.RenderedMargin = oldCalibration.RenderedMargin;
-            calibration.MeasuredMargin = oldCalibration.MeasuredMargin;
-            calibration.PrinterFullName = oldCalibration.PrinterFullName;
+				calibration.IsLetter = oldCalibration.IsLetter;
+				calibration.RenderedMargin = oldCalibration.RenderedMargin;
+				calibration.MeasuredMargin = oldCalibration.MeasuredMargin;
+				calibration.PrinterFullName = oldCalibration.PrinterFullName;
+			}
 
 			this.DialogResult = false;
 		}
