@@ -38,6 +38,10 @@ namespace Telranix.AldeTro.DesignSurface.Models
                             {
                                 _content = r.Result.Content;
                             }
+                            else
+                            {
+                                _content = string.Empty;
+                            }
                             Update(link);
                         }
                         else
