@@ -185,7 +185,12 @@ namespace Telranix.AldeTro.DesignSurface
 					{
 						using (Stream stream2 = current.GetStream())
 						{
-							base.RootNode = (XamlReader.Load(stream2) as RootDocumentNode);
+							MemoryStream xamlStream = new MemoryStream();
+							stream2.CopyTo(xamlStream);
+							xamlStream.Position = 0L;
+							PrintDocument.ValidateXamlTypes(xamlStream);
+							xamlStream.Position = 0L;
+							base.RootNode = (XamlReader.Load(xamlStream) as RootDocumentNode);
 							int paperKindId = (base.RootNode as RootDocumentNode).PaperKindId;
 							this.PaperKind = fileManager.GetFile<FSPaperKind>("database://paperkinds/" + paperKindId).Result.PaperKind;
 							this.PaperOrientation = ((!(base.RootNode as RootDocumentNode).IsLandscape) ? PaperOrientation.Portrait : PaperOrientation.Landscape);
@@ -257,6 +262,35 @@ namespace Telranix.AldeTro.DesignSurface
 					}
 				}
 			}
+		}
+
+		private static void ValidateXamlTypes(Stream stream)
+		{
+			using (System.Xml.XmlReader xmlReader = System.Xml.XmlReader.Create(stream, new System.Xml.XmlReaderSettings { CloseInput = false }))
+			using (System.Xaml.XamlXmlReader xamlReader = new System.Xaml.XamlXmlReader(xmlReader))
+			{
+				while (xamlReader.Read())
+				{
+					if (xamlReader.NodeType == System.Xaml.XamlNodeType.StartObject && !PrintDocument.IsAllowedXamlType(xamlReader.Type.UnderlyingType))
+					{
+						throw new InvalidDataException("The document contains an unsupported element.");
+					}
+				}
+			}
+		}
+
+		private static bool IsAllowedXamlType(Type type)
+		{
+			if (type == null)
+			{
+				return false;
+			}
+			if (type.IsValueType || type == typeof(string) || type == typeof(Version) || type == typeof(CompositeTransform))
+			{
+				return true;
+			}
+			string ns = type.Namespace ?? string.Empty;
+			return ns == "Telranix" || ns.StartsWith("Telranix.") || ns == "System.Windows.Markup" || ns == "System.Windows.Media" || ns == "System.Windows.Media.Effects" || ns == "System.Collections.Generic" || ns == "System.Collections.ObjectModel";
 		}
 
 		protected override void SaveCore(Stream stream)
