@@ -52,7 +52,7 @@ namespace Telranix.AldeTro.DesignSurface.Tools.Behaviors
 			PointCollection pointCollection = GeometryHelper.Simplify(_points, FittingDistanceTolerance / ActiveView.Zoom, 10);
 			if (pointCollection.Count >= 4)
 			{
-				isClosed = (pointCollection[0].DistanceSquared(pointCollection[pointCollection.Count - 1]) <= CloseDistance / ActiveView.Zoom);
+				isClosed = (pointCollection[0].DistanceSquared(pointCollection[pointCollection.Count - 1]) <= CloseDistance / (ActiveView.Zoom * ActiveView.Zoom));
 			}
 			PathGeometry pathGeometry = GeometryHelper.GetPathGeometryFromCatmullRomSpline(pointCollection, 0.16666666666666666, isClosed);
 			if (!pathGeometry.Bounds.IsEmpty)
