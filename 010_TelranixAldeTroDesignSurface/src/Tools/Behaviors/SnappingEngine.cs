@@ -31,7 +31,7 @@ namespace Telranix.AldeTro.DesignSurface.Tools.Behaviors
 
         public Vector SnapPoint(Point point)
         {
-            return SnapPoint(point, EdgeFlags.NoEdge);
+            return SnapPoint(point, EdgeFlags.All);
         }
 
         public bool IsStarted
