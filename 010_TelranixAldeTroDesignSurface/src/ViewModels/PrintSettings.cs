@@ -650,7 +650,7 @@ namespace Telranix.AldeTro.DesignSurface.ViewModels
             }
             if (capabilities.PageBorderlessCapability.Contains(PageBorderless.Borderless))
             {
-                ticket.PageBorderless = PageBorderless.Borderless;       
+                ticket.PageBorderless = IsBorderless ? PageBorderless.Borderless : PageBorderless.None;       
             }
             if (capabilities.PageScalingFactorRange != null)
             {
