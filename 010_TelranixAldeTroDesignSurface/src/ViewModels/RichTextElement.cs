@@ -48,7 +48,7 @@ namespace Telranix.AldeTro.DesignSurface.ViewModels
                     RichTextDocumentNode.Xaml = value;
                     OnPropertyChanged("Xaml");
 
-                    if (!IsEditing)
+                    if (!IsEditing && _richTextBox != null)
                     {
 
                         _richTextBox.Document = XamlReader.Parse(value) as FlowDocument;
