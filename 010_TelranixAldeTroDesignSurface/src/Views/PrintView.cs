@@ -29,6 +29,7 @@ namespace Telranix.AldeTro.DesignSurface.Views
 	public class PrintView : SceneView
 	{
 		private List<RichTextAdorner> _adorners = new List<RichTextAdorner>( );
+		private List<RichTextBox> _pendingRichTexts = new List<RichTextBox>( );
 
 		#region Construction
 
@@ -142,6 +143,12 @@ namespace Telranix.AldeTro.DesignSurface.Views
 				GetAdornerLayer( adorner.AdornedElement ).Remove( adorner );
 			}
 			_adorners.Clear( );
+			foreach ( RichTextBox pending in _pendingRichTexts )
+			{
+				pending.Loaded -= rtb_Loaded;
+				pending.Tag = null;
+			}
+			_pendingRichTexts.Clear( );
 
 			foreach ( SceneElement element in ViewModel.ElementSelectionSet.Selection )
 			{
@@ -162,6 +169,7 @@ namespace Telranix.AldeTro.DesignSurface.Views
 						// Use of loaded event to link editing element with template container
 						richText.Loaded += rtb_Loaded;
 						richText.Tag = element;
+						_pendingRichTexts.Add( richText );
 					}
 				}
 			}
@@ -174,6 +182,7 @@ namespace Telranix.AldeTro.DesignSurface.Views
 			// Runs once per deferral. Tag is cleared so the element is not held. If there is still
 			// no container, no adorner is added.
 			richText.Loaded -= rtb_Loaded;
+			_pendingRichTexts.Remove( richText );
 			RichTextElement editingElement = richText.Tag as RichTextElement;
 			richText.Tag = null;
 			ContentControl container = richText.Parent as ContentControl;
