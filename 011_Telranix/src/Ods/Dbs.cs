@@ -30,7 +30,7 @@ namespace Ods
         public const int ERROR_FILE_NOT_FOUND = 2;
         public const int ERROR_ACCESS_DENIED = 5;
 
-        [DllImport("user32.dll", SetLastError = true, CharSet = CharSet.Unicode, ExactSpelling = true, CallingConvention = CallingConvention.Cdecl)]
+        [DllImport("user32.dll", SetLastError = true, CharSet = CharSet.Unicode, ExactSpelling = true, CallingConvention = CallingConvention.StdCall)]
         private static extern IntPtr FindWindowW([MarshalAs(UnmanagedType.LPTStr)] string lpszClassName, [MarshalAs(UnmanagedType.LPTStr)] string lpszWindowName);
 
         [DllImport("user32.dll", SetLastError = true)]
