@@ -58,7 +58,7 @@ namespace BRAVATRO.Shell.AldeTro.Models
                     }
                     else
                     {
-                        _parent = new FileSystemListerDirectory(this._fileManager, base.Path.Substring(0, num2), this._searchPattern, this._flags, null, null);
+                        _parent = new FileSystemListerDirectory(this._fileManager, (num2 == -1) ? null : base.Path.Substring(0, num2), this._searchPattern, this._flags, null, null);
                     }
                     // This second assignment always replaces the one just made: with a separator
                     // the parent is the text before the last separator, otherwise the root.
