@@ -1170,10 +1170,11 @@ namespace BRAVATRO.Shell.AldeTro.ViewModels
 
 		/// <summary>
 		/// Save-then-continue requests wait in these fields and are run by Save's completion
-		/// callback once the document is written. A non-zero paper kind id or a non-null stream
+		/// callback once the document is written. A set new-request flag or a non-null stream
 		/// marks a request as pending.
 		/// </summary>
 		private int _saveAndNewPaperKindId;
+		private bool _saveAndNewPending;
 		private bool _saveAndNewLandscape;
 		private Stream _saveAndOpenStream;
 		private string _saveAndOpenFilename;
@@ -1188,6 +1189,7 @@ namespace BRAVATRO.Shell.AldeTro.ViewModels
 		private void SaveAndNew(int paperKindId, bool landscape)
 		{
 			_saveAndNewPaperKindId = paperKindId;
+			_saveAndNewPending = true;
 			_saveAndNewLandscape = landscape;
 			Save(ActiveDocument.Path, false);
 		}
@@ -1236,10 +1238,11 @@ namespace BRAVATRO.Shell.AldeTro.ViewModels
 				ActiveDocument.GenerateThumbnails(() =>
 				{
 					ActiveDocument.Save();
-					if (_saveAndNewPaperKindId != 0)
+					if (_saveAndNewPending)
 					{
 						New(_saveAndNewPaperKindId, _saveAndNewLandscape);
 						_saveAndNewPaperKindId = 0;
+						_saveAndNewPending = false;
 					}
 					else if (_saveAndOpenStream != null)
 					{
@@ -1257,10 +1260,11 @@ namespace BRAVATRO.Shell.AldeTro.ViewModels
 					{
 						ActiveDocument.Path = dlg.FileName;
 						ActiveDocument.Save();
-						if (_saveAndNewPaperKindId != 0)
+						if (_saveAndNewPending)
 						{
 							New(_saveAndNewPaperKindId, _saveAndNewLandscape);
 							_saveAndNewPaperKindId = 0;
+							_saveAndNewPending = false;
 						}
 						else if (_saveAndOpenStream != null)
 						{
@@ -1274,6 +1278,7 @@ namespace BRAVATRO.Shell.AldeTro.ViewModels
 					// Cancelling the dialog drops any pending new or open request so it cannot run
 					// on a later save.
 					_saveAndNewPaperKindId = 0;
+					_saveAndNewPending = false;
 					_saveAndOpenStream = null;
 				}
 			}
