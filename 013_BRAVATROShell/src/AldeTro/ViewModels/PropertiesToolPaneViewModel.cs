@@ -104,6 +104,14 @@ namespace BRAVATRO.Shell.AldeTro.ViewModels
             if (_viewService != null)
             {
                 _viewService.ActiveViewChanged -= viewService_ActiveViewChanged;
+                PrintView pView = _viewService.ActiveView as PrintView;
+                if (pView != null && _mainPaneViewModel != null)
+                {
+                    (pView.ViewModel as Telranix.DesignSurface.SceneViewModel).SelectionChanged -= OnSelectionChanged;
+                    _mainPaneViewModel.ToolManager.ActiveToolChanged -= ToolManager_ActiveToolChanged;
+                    PropertyGrid.CollectionChanged -= PropertyGrid_CollectionChanged;
+                    PropertyGrid.PropertyChanged -= PropertyGrid_PropertyChanged;
+                }
                 _viewService = null;
             }
 
