@@ -184,6 +184,7 @@ namespace BRAVATRO.Shell.AldeTro.Views
             if (e.PropertyName == "IsInPrintMode")
             {
                 this.ToolVisibility = _viewModel.IsInPrintMode ? Visibility.Collapsed : Visibility.Visible;
+                this.RefreshButtonStates();
             }
                
           
@@ -202,6 +203,11 @@ namespace BRAVATRO.Shell.AldeTro.Views
             // the next view.
             if (e.OldView != null)
             {
+                // The slider is detached from the view here and reattached only after its new
+                // range and value are set. Range changes that coerce Value therefore never push a
+                // zoom into the new view.
+                ZoomSlider.ValueChanged -= new RoutedPropertyChangedEventHandler<double>(ZoomSlider_ValueChanged);
+
                 ZoomSlider.Minimum = 0;
                 ZoomSlider.Maximum = 1;
                 ZoomSlider.Value = 1;
@@ -216,11 +222,6 @@ namespace BRAVATRO.Shell.AldeTro.Views
                 {
                     ((ZoomViewer)((PrintPreviewView)e.OldView).Artboard).ZoomChanged -= new ZoomChangedEventHandler(Artboard_ZoomChanged);
                 }
-
-                // The slider is detached from the view here and reattached only after its new
-                // range and value are set. Range changes that coerce Value therefore never push a
-                // zoom into the new view.
-                ZoomSlider.ValueChanged -= new RoutedPropertyChangedEventHandler<double>(ZoomSlider_ValueChanged);
             }
 
             if (e.NewView != null)
