@@ -228,12 +228,8 @@ namespace BRAVATRO.Shell.Browser
             if (_cancellationTokenSource != null)
             {
                 _cancellationTokenSource.Cancel();
-                if (_worker != null)
-                {
-                    // Waits for the worker to notice cancellation; it checks only between items,
-                    // so the current image finishes first.
-                    _worker.Join();
-                }
+                // The worker checks cancellation only between items and stops on its own,
+                // without closing the pane.
             }
             Close();
         }
@@ -263,7 +259,7 @@ namespace BRAVATRO.Shell.Browser
             foreach (var item in _items)
             {
                 // On cancellation the worker returns without closing the pane, because
-                // HandleCancelCommand closes it after Join.
+                // HandleCancelCommand closes it.
                 if (_token.IsCancellationRequested)
                 {
                     return;
@@ -308,7 +304,18 @@ namespace BRAVATRO.Shell.Browser
                 // instead of being decoded.
                 if (_size.Width == 0 || _size.Height == 0)
                 {
-                    File.Copy(fullledBitmapSourceFilename, filename , true);
+                    try
+                    {
+                        File.Copy(fullledBitmapSourceFilename, filename , true);
+                    }
+                    catch (IOException)
+                    {
+                        continue;
+                    }
+                    catch (UnauthorizedAccessException)
+                    {
+                        continue;
+                    }
                 }
                 else
                 {
@@ -329,6 +336,14 @@ namespace BRAVATRO.Shell.Browser
                     {
                         continue;
                     }
+                    catch (IOException)
+                    {
+                        continue;
+                    }
+                    catch (UnauthorizedAccessException)
+                    {
+                        continue;
+                    }
                     
                     var bitmapSource = fileTypeArgs.BitmapSource;
 
@@ -336,6 +351,8 @@ namespace BRAVATRO.Shell.Browser
 
                     // OpenOrCreate followed by SetLength(0) truncates an existing file inside the
                     // guard, so Rollback can restore it if Save throws.
+                    try
+                    {
                     using (var stream = new FileStream(filename, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None))
                     {
                         var guard = FileWriteSafeGuard.Create(filename, stream);
@@ -359,6 +376,15 @@ namespace BRAVATRO.Shell.Browser
                                 guard.Rollback(stream);
                             }
                         }
+                    }
+                    }
+                    catch (IOException)
+                    {
+                        continue;
+                    }
+                    catch (UnauthorizedAccessException)
+                    {
+                        continue;
                     }
                 }
                 // In the folder case files are only saved to disk and nothing is attached.
@@ -395,7 +421,13 @@ namespace BRAVATRO.Shell.Browser
             }
           
             // Posted after the folder prompt, so Close runs once that prompt has been dealt with.
-            Dispatcher.BeginInvoke(new Action(Close));
+            Dispatcher.BeginInvoke(new Action(() =>
+            {
+                if (!_token.IsCancellationRequested)
+                {
+                    Close();
+                }
+            }));
         }
 
         private void SetWarningMessage()
