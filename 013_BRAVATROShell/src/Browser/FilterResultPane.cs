@@ -162,9 +162,10 @@ namespace BRAVATRO.Shell.Browser
                 ((INotifyCollectionChanged)newMediaView).CollectionChanged += resultPane.HandleMediaViewCollectionChanged;
             }
 
-            // Recomputes the counts right away for the new view. The handler only reads MediaView,
-            // so passing newView as the sender does not affect the result.
+            // Recomputes the counts right away for the new view. The total handler only reads MediaView,
+            // so passing newView as the sender does not affect its result; the match count is read from newView.
             resultPane.HandleMediaViewCollectionChanged(newView, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+            resultPane.HandleCollectionViewChanged(newView, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }
 
         public int ResultCount
