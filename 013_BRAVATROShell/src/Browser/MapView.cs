@@ -13,8 +13,8 @@ namespace BRAVATRO.Shell.Browser {
     /// </summary>
     public class MapView : Control {
         static MapView() {
-            // The style key is overridden for MediaList here, not for MapView.
-            DefaultStyleKeyProperty.OverrideMetadata(typeof(MediaList), new FrameworkPropertyMetadata(typeof(MediaList)));
+            // The style key is overridden for MapView here.
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(MapView), new FrameworkPropertyMetadata(typeof(MapView)));
         }
 
         public MapView() {
