@@ -210,7 +210,7 @@ namespace BRAVATRO.Shell.Browser
         /// </summary>
         private void HandleMouseEnter(object sender, MouseEventArgs e)
         {
-            if (TagStamper.IsActive)
+            if (TagStamper != null && TagStamper.IsActive && TagStamper.TagStamperAdorner != null)
             {
                 TagStamper.TagStamperAdorner.Visibility = Visibility.Visible;
             }
@@ -218,7 +218,7 @@ namespace BRAVATRO.Shell.Browser
 
         private void HandleMouseLeave(object sender, MouseEventArgs e)
         {
-            if (TagStamper.IsActive && TagStamper.TagStamperAdorner != null)
+            if (TagStamper != null && TagStamper.IsActive && TagStamper.TagStamperAdorner != null)
             {
                 TagStamper.TagStamperAdorner.Visibility = Visibility.Hidden;
             }
@@ -226,7 +226,7 @@ namespace BRAVATRO.Shell.Browser
 
         private void HandleMouseMove(object sender, MouseEventArgs e)
         {
-            if (TagStamper.IsActive)
+            if (TagStamper != null && TagStamper.IsActive && TagStamper.TagStamperAdorner != null)
             {
                 // Positions are taken relative to the main window, the space the adorner is placed
                 // in.
@@ -268,6 +268,10 @@ namespace BRAVATRO.Shell.Browser
         {
             // Stopped first so the timer fires once per burst of changes.
             _timer.Stop();
+            if (ShellSettingsService == null)
+            {
+                return;
+            }
             ShellSettingsService.Settings.SelectedMediaSummaryPaneHeight = (decimal)SelectedMediaSummaryPaneHeight;
             ShellSettingsService.Save();
         }
@@ -336,6 +340,10 @@ namespace BRAVATRO.Shell.Browser
                 return;
             }
             _selectedMediaProperties.Visibility = value ? Visibility.Visible : Visibility.Collapsed;
+            if (ShellSettingsService == null)
+            {
+                return;
+            }
 
             ShellSettingsService.Settings.IsSelectedMediaSummaryPaneVisible = (_selectedMediaProperties.Visibility == Visibility.Visible);
             ShellSettingsService.Save();
