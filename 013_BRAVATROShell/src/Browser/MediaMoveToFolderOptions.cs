@@ -76,7 +76,7 @@ namespace BRAVATRO.Shell.Browser {
 
         public static readonly DependencyProperty InvalidPathProperty =
             DependencyProperty.Register("InvalidPath", typeof (bool), typeof (MediaMoveToFolderOptions),
-                                        new UIPropertyMetadata(null));
+                                        new UIPropertyMetadata(false));
 
         public bool InvalidPath {
             get { return (bool) GetValue(InvalidPathProperty); }
