@@ -112,6 +112,9 @@ namespace BRAVATRO.Shell.Browser
 
 		private void HandleShowSearchOptionsCommand(object obj)
 		{
+			if (MediaView == null)
+				return;
+
 			var searchOptions = new SearchOptions
 				{
 					Filter						= MediaView.Filter ?? new Telranix.MediaExpert.Browser.Filter(),
