@@ -470,7 +470,11 @@ namespace BRAVATRO.Shell.Commands
             {
                 CloseDownloadNoticePane();
                 if (string.IsNullOrEmpty(filename))
+                {
+                    Editor.EditorContext.Current.Editor.Artboard.FastImage = null;
+                    _isLock = false;
                     return;
+                }
 
                 try
                 {
