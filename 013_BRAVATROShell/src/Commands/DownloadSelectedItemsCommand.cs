@@ -51,24 +51,29 @@ namespace BRAVATRO.Shell.Commands
         protected override void OnExecute(object parameter)
         {
             // Reset before any early return; if the selection is empty or has no online items, the
-            // event is never set.
+            // event is set at once.
             DownloadFinishedEvent = parameter as AutoResetEvent;
             if(DownloadFinishedEvent != null)
                 DownloadFinishedEvent.Reset();
             _downloadedItems = new List<ProjectItem>();
             _itemsToDownload = new List<ProjectItem>();
             var selectedItems = MediaView.SelectedItems;
-            if (selectedItems == null)
+            if (selectedItems == null || !selectedItems.Any())
+            {
+                if(DownloadFinishedEvent != null)
+                    DownloadFinishedEvent.Set();
                 return;
-            if (!selectedItems.Any())
-                return;
+            }
 
             // Only runs when at least one selected item comes from an online source.
             if (selectedItems.Count(item => item.MediaSource.Source.IsOnline) <= 0) 
+            {
+                if(DownloadFinishedEvent != null)
+                    DownloadFinishedEvent.Set();
                 return;
+            }
 
-            // Like printing, this walks the whole current project collection rather than the
-            // selection.
+            // Like printing, this covers only the project items of the current selection.
             IdentifyElementInstancesToDownload();
             if(_itemsToDownload.Count > 0)
             {
@@ -149,7 +154,8 @@ namespace BRAVATRO.Shell.Commands
         private void IdentifyElementInstancesToDownload()
         {
             var pic = ProjectItemCollection.Current;
-            foreach(var pi in pic)
+            var selected = MediaView.SelectedItems;
+            foreach(var pi in pic.Where(p => selected.Contains(p.ElementInstance)))
             {
                 if(pi.IsDownloaded)
                     _downloadedItems.Add(pi);
