@@ -41,7 +41,8 @@ namespace BRAVATRO.Shell.Commands
             {
                 // Items already in the target folder are skipped, so a move onto itself cannot
                 // delete the file.
-                if(element.Filepath.First() == destination)
+                if(string.Equals(element.Filepath.First().TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar),
+                   destination.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar), StringComparison.OrdinalIgnoreCase))
                     continue;
 
                 var targetFilepath = Path.Combine(destination, element.Filename);
