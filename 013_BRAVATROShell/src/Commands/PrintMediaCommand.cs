@@ -118,8 +118,8 @@ namespace BRAVATRO.Shell.Commands
             }
             else // otherwise wait for the batch to download
             {
-                // Sorting uses the whole current project collection rather than the selection, so
-                // project items outside the selection are fetched and printed too.
+                // Sorting covers only the project items of the current selection, so nothing outside
+                // the selection is fetched or printed.
                 IdentifyElementInstancesToDownload();
                 if(_itemsToDownload.Count > 0)
                 {
@@ -183,7 +183,8 @@ namespace BRAVATRO.Shell.Commands
         private void IdentifyElementInstancesToDownload()
         {
             var pic = ProjectItemCollection.Current;
-            foreach(var pi in pic)
+            var selected = MediaView.SelectedItems;
+            foreach(var pi in pic.Where(p => selected.Contains(p.ElementInstance)))
             {
                 if(pi.IsDownloaded)
                     _downloadedItems.Add(pi);
