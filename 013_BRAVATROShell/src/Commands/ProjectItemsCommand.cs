@@ -277,6 +277,7 @@ namespace BRAVATRO.Shell.Commands
 
       var projectItemCollection = ProjectItemCollection.Current;
       var projectItems = projectItemCollection.Where(i => i.ElementInstance == null).ToList();
+      FilterProjectItems(projectItems);
 
       foreach (var projectItem in projectItems)
       {
