@@ -75,7 +75,8 @@ namespace BRAVATRO.Shell.Controls
             Document documentValue = (Document)e.NewValue;
             // Layout is invalidated first so the size follows the new document even when it is
             // cleared.
-            viewer.InvalidateArrange();
+            viewer.InvalidateMeasure();
+            viewer.InvalidateVisual();
 
             if (documentValue == null)
             {
