@@ -15,7 +15,7 @@ namespace BRAVATRO.Shell.Controls
 	{
 
 		public static readonly DependencyProperty DropDownContextMenuProperty = DependencyProperty.Register("DropDownContextMenu", typeof(ContextMenu), typeof(DropDownButton), new UIPropertyMetadata(HandleDropDownContextMenuChanged));
-		public static readonly DependencyProperty DropDownPopupProperty = DependencyProperty.Register("Popup", typeof(Popup), typeof(DropDownButton), new UIPropertyMetadata(HandleDropDownPopupChanged));
+		public static readonly DependencyProperty DropDownPopupProperty = DependencyProperty.Register("DropDownPopup", typeof(Popup), typeof(DropDownButton), new UIPropertyMetadata(HandleDropDownPopupChanged));
 
 		private Window _mainWindow;
 		static DropDownButton()
