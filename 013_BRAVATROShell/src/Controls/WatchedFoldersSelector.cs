@@ -203,7 +203,7 @@ namespace BRAVATRO.Shell.Controls
             WatchedFolders.Add(new PriorityFolder
             {
                 Id = Guid.NewGuid(),
-                Index = WatchedFolders.Count + 1,
+                Index = WatchedFolders.Select(f => f.Index).DefaultIfEmpty(0).Max() + 1,
                 Path = currentDirectory.FullName
             });
         }
