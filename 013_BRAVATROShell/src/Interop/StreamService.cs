@@ -108,19 +108,32 @@ namespace BRAVATRO.Shell.Interop
 				{
 					Action callback = () =>
 					{
-						var fileType = FileTypesService.Current.GetFileType(typeof(PngFileType));
-						var path = item.GetFullBitmapSourceFilename(fileType);
-						if (!string.IsNullOrEmpty(path))
+						try
 						{
-							// Returns an open file stream; the caller receives ownership. With no
-							// path the result stays Stream.Null.
-							stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);
+							var fileType = FileTypesService.Current.GetFileType(typeof(PngFileType));
+							var path = item.GetFullBitmapSourceFilename(fileType);
+							if (!string.IsNullOrEmpty(path))
+							{
+								// Returns an open file stream; the caller receives ownership. With no
+								// path, or a file that cannot be opened, the result stays Stream.Null.
+								stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);
+							}
 						}
-
-                        lock (syncRoot)
-                        {
-                            Monitor.Pulse(syncRoot);
-                        }
+						catch (IOException)
+						{
+							stream = Stream.Null;
+						}
+						catch (UnauthorizedAccessException)
+						{
+							stream = Stream.Null;
+						}
+						finally
+						{
+							lock (syncRoot)
+							{
+								Monitor.Pulse(syncRoot);
+							}
+						}
                     };
 
                     Application.Current.Dispatcher.BeginInvoke(uiThreadAction = new Action(() =>
