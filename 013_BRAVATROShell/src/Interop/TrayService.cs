@@ -20,6 +20,7 @@ namespace BRAVATRO.Shell.Interop
     #region Fields
 
     private ITrayChangeCallback _callback;
+    private int _subscribed;
     /// <summary>
     /// Static count of subscribed sessions across all instances; read by HasClientConnected.
     /// </summary>
@@ -143,9 +144,10 @@ namespace BRAVATRO.Shell.Interop
 
     public void Subscribe()
     {
-      // Subscribe and Unsubscribe are not paired per session: Dispose and communication failures
-      // also call Unsubscribe, so the count can fall more than once for one client.
-      Interlocked.Increment(ref _connected);
+      // Subscribe and Unsubscribe are paired per session by a flag: Dispose and communication failures
+      // also call Unsubscribe, but the count falls only once for one client.
+      if (Interlocked.Exchange(ref _subscribed, 1) == 0)
+        Interlocked.Increment(ref _connected);
       _callback = OperationContext.Current.GetCallbackChannel<ITrayChangeCallback>();
       ProjectItemCollection collection = ProjectItemCollection.Current;
       // Removing before adding keeps a repeated Subscribe from attaching the handlers twice.
@@ -161,7 +163,8 @@ namespace BRAVATRO.Shell.Interop
       collection.DelayedItemChanged -= HandleProjectItemChanged;
       collection.DelayedCollectionChanged -= HandleProjectItemCollectionChanged;
       _callback = null;
-      Interlocked.Decrement(ref _connected);
+      if (Interlocked.Exchange(ref _subscribed, 0) == 1)
+        Interlocked.Decrement(ref _connected);
     }
 
     #endregion
