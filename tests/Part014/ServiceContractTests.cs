@@ -41,14 +41,14 @@ namespace BRAVATRO.Tests
 
             Assert.Equal(2, page.Page);
             Assert.Equal(10, page.PerPage);
-            Assert.Equal(2, page.Pages);
+            Assert.Equal(3, page.Pages);   // the last page holds the remaining 5
             Assert.Equal("BothSides", page.Items.Single().Zones.Single().Side);
 
             // A start between page boundaries doubles the page size.
             var offPage = new StorageCollection<PaperKindDTO>(15, 10, 25, new PaperKindDTO[0]);
             Assert.Equal(0, offPage.Page);
             Assert.Equal(20, offPage.PerPage);
-            Assert.Equal(1, offPage.Pages);
+            Assert.Equal(2, offPage.Pages);
         }
     }
 }

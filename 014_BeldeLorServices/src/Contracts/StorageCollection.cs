@@ -60,9 +60,9 @@ namespace BeldeLor.Services.Contracts
             Total = totalCount;
             Page = currentPageIndex;
             PerPage = retrievedItemCount;
-            // Whole pages only, since the remainder is subtracted before dividing. For example,
-            // Total 25 and PerPage 10 give Pages 2.
-            Pages = (Total - (Total % retrievedItemCount)) / retrievedItemCount;
+            // Whole pages plus one for any remainder. For example,
+            // Total 25 and PerPage 10 give Pages 3.
+            Pages = (Total - (Total % retrievedItemCount)) / retrievedItemCount + (Total % retrievedItemCount > 0 ? 1 : 0);
             // items is stored as given, so a lazy sequence is only evaluated when it is
             // serialized.
             Items = items;
