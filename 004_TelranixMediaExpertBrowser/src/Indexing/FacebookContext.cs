@@ -254,6 +254,8 @@ namespace Telranix.MediaExpert.Browser.Indexing
 
             var session = new DesktopSession(ApiKey, _extendedPermissions);
             session.Logout(Settings.Token);
+            FacebookApp = null;
+            Albums = null;
             User = null;
             IsSignedIn = false;
             Settings.Token = null;
