@@ -269,15 +269,15 @@ namespace Telranix.MediaExpert.Browser.Indexing
         }
 
         /// <summary>
-        /// Returns the first entry whose FullPath is a case-insensitive string prefix of path. No
-        /// separator check is made, so "C:\Pics" also matches "C:\Pictures2". Returns null when
-        /// nothing matches.
+        /// Returns the first entry whose FullPath, followed by a backslash, is a case-insensitive
+        /// prefix of path, so "C:\Pics" does not match "C:\Pics2". Returns null when nothing
+        /// matches.
         /// </summary>
         internal static UserSpecialFolder GetUserSpecialFolder(string path)
         {
             for (var index = UserEnvironmentSpecialFolders.Length - 1; index > -1; index--)
             {
-                if (path.StartsWith(UserEnvironmentSpecialFolders[index].FullPath, StringComparison.OrdinalIgnoreCase))
+                if (path.StartsWith(UserEnvironmentSpecialFolders[index].FullPath.TrimEnd('\\') + '\\', StringComparison.OrdinalIgnoreCase))
                 {
                     return UserEnvironmentSpecialFolders[index];
                 }
