@@ -48,7 +48,9 @@ namespace Telranix.MediaExpert.Browser.Helpers
 					case Stretch.Uniform:
                         scaleX = scaleY = Math.Min( scaleX, scaleY ); break;
 					case Stretch.UniformToFill:
-                        scaleX = scaleY = Math.Max( scaleX, scaleY ); break;
+                        if ( !double.IsPositiveInfinity( availableSize.Width ) && !double.IsPositiveInfinity( availableSize.Height ) )
+                            scaleX = scaleY = Math.Max( scaleX, scaleY );
+                        break;
 					case Stretch.Fill: default: break;
 				}
 
