@@ -885,6 +885,7 @@ namespace Telranix.AldeTro.CloudData {
                 var nextnexti = text.IndexOf('#', nexti + 1);
                 var nextnextnexti = text.IndexOf('#', nextnexti + 1);
                 var nextnextnextnexti = text.IndexOf('#', nextnextnexti + 1);
+                if (nexti == -1 || nextnexti == -1 || nextnextnexti == -1 || nextnextnextnexti == -1) break;
 
                 var values = new[] { text.Substring(i + 1, nexti - i - 1), text.Substring(nexti + 1, nextnexti - nexti - 1), text.Substring(nextnexti + 1, nextnextnexti - nextnexti - 1), text.Substring(nextnextnexti + 1, nextnextnextnexti - nextnextnexti - 1) };
                 int j;
@@ -895,8 +896,7 @@ namespace Telranix.AldeTro.CloudData {
                 }
                 // Each #a#b#c#d# group is replaced by its first non-empty value. For "x#A##B#C#y"
                 // the result is "xAy". When all four are empty, j reaches 4 and indexing values
-                // throws. A group must have all five '#' marks, otherwise a negative IndexOf
-                // result makes Substring throw.
+                // throws. Marks left over that cannot make a group of five stay in the text.
                 text = string.Format("{0}{1}{2}", text.Substring(0, i), values[j], text.Substring(nextnextnextnexti + 1));
                 i = text.IndexOf('#');
             }
