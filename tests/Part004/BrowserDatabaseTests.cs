@@ -70,6 +70,7 @@ namespace BRAVATRO.Tests
 
             Assert.Equal(9L, Convert.ToInt64(Scalar("SELECT [Value] FROM [Version]")));
             Assert.Equal(0L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM [AppSetting] WHERE [IsMaximized] = 1")));
+            Assert.Equal(0L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM [AppSetting] WHERE [ScanPictureLibrary] = 1")));
             Assert.Null(Scalar("SELECT [Folders] FROM [PicasaSetting]"));
             Assert.Throws<SqlCeException>(() => Scalar("SELECT COUNT(*) FROM [SendPhotosSetting]"));
 
@@ -120,6 +121,33 @@ namespace BRAVATRO.Tests
         }
 
         [Fact]
+        public void UpgradeStep1_KeepsKeywordsThatDifferOnlyInCase()
+        {
+            using (var engine = new SqlCeEngine(AppEnvironment.DatabaseConnectionString))
+                engine.CreateDatabase();
+            new Update1().Run();
+            Scalar("INSERT INTO [Keyword] ([Id],[Word]) VALUES (1,'Sunset')");
+            Scalar("INSERT INTO [Keyword] ([Id],[Word]) VALUES (2,'sunset')");
+            Scalar("INSERT INTO [Keyword] ([Id],[Word]) VALUES (3,' Beach')");
+            Scalar("INSERT INTO [MediaElement] ([Id],[SourceId],[FileSize],[FileCreateTime],[FileModifiedTime],[HasThumbnail],[PixelHeight],[PixelWidth],[Rating],[Keywords]) VALUES (1,'" + Guid.NewGuid() + "',0,0,0,0,0,0,0,';2;3;')");
+
+            typeof(Update1).GetMethod("TrimKeywords", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new Update1(), null);
+
+            Assert.Equal(2L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM [Keyword]")));
+            Assert.Equal(";1;3;", Scalar("SELECT [Keywords] FROM [MediaElement] WHERE [Id] = 1"));
+        }
+
+        [Fact]
+        public void DirectorySet_ParentAddedAfterItsChildCoversTheChildsSiblings()
+        {
+            var set = new DirectorySet();
+            set.Add(@"C:\Photos\2010", true);
+            set.Add(@"C:\Photos", true);
+            set.Freeze();
+            Assert.True(set.Contains(@"C:\Photos\2011"));
+        }
+
+        [Fact]
         public void MediaCache_KeepsAWrittenItemUntilItIsRemoved()
         {
             var cache = new Telranix.MediaExpert.Browser.Caching.CacheService();
@@ -138,6 +166,13 @@ namespace BRAVATRO.Tests
             cache.Remove("7");
             Assert.False(cache.Exists("7"));
             Assert.False(File.Exists(path));
+        }
+
+        [Fact]
+        public void RemoveAccent_KeepsTheLettersOfItsCodePage()
+        {
+            // The search filter compares words through RemoveAccent, so Hebrew words must survive it.
+            Assert.Equal("\u05E9\u05DC\u05D5\u05DD", "\u05E9\u05DC\u05D5\u05DD".RemoveAccent());
         }
     }
 }
