@@ -83,37 +83,37 @@ namespace Telranix.AldeTro.DesignSurface
 			(base.RootNode as RootDocumentNode).IsLandscape = (this.PaperOrientation == PaperOrientation.Landscape);
 			PageDocumentNode pageDocumentNode = DocumentNodeFactory.CreateInstance(typeof(PageDocumentNode)) as PageDocumentNode;
 			base.RootNode.Children.Add(pageDocumentNode);
-			int num = 0;
+			int zoneIndex = 0;
 			DbZoneCollection zones = this.PaperKind.GetZones(this.PaperOrientation, false);
-			bool flag = zones.Count == 3 && zones[0].Side == PaperSide.Front && zones[1].Side == PaperSide.Back && zones[2].Side == PaperSide.Front;
-			bool flag2 = zones.Count >= 3;
-			int num2 = 0;
-			int num3 = 0;
+			bool isFrontInsideBack = zones.Count == 3 && zones[0].Side == PaperSide.Front && zones[1].Side == PaperSide.Back && zones[2].Side == PaperSide.Front;
+			bool numberCaptions = zones.Count >= 3;
+			int frontCount = 0;
+			int backCount = 0;
 			using (List<DbZone>.Enumerator enumerator = zones.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{
-					DbZone current = enumerator.Current;
-					if (current.Side == PaperSide.Front)
+					DbZone zone = enumerator.Current;
+					if (zone.Side == PaperSide.Front)
 					{
-						num2++;
+						frontCount++;
 					}
 					else
 					{
-						num3++;
+						backCount++;
 					}
 					ZoneDocumentNode zoneDocumentNode = DocumentNodeFactory.CreateInstance(typeof(ZoneDocumentNode)) as ZoneDocumentNode;
 					pageDocumentNode.Children.Add(zoneDocumentNode);
-					zoneDocumentNode.Width = current.Size.Width;
-					zoneDocumentNode.Height = current.Size.Height;
+					zoneDocumentNode.Width = zone.Size.Width;
+					zoneDocumentNode.Height = zone.Size.Height;
 					pageDocumentNode.Width = zoneDocumentNode.Width;
 					pageDocumentNode.Height = zoneDocumentNode.Height;
-					zoneDocumentNode.BleedArea = current.Bleed;
-					zoneDocumentNode.SafeArea = current.SafeArea;
-					zoneDocumentNode.IsBackSide = (current.Side == PaperSide.Back);
-					if (flag)
+					zoneDocumentNode.BleedArea = zone.Bleed;
+					zoneDocumentNode.SafeArea = zone.SafeArea;
+					zoneDocumentNode.IsBackSide = (zone.Side == PaperSide.Back);
+					if (isFrontInsideBack)
 					{
-						switch (num)
+						switch (zoneIndex)
 						{
 						case 0:
 							zoneDocumentNode.Caption = StringTable.Zone_Front;
@@ -126,35 +126,33 @@ namespace Telranix.AldeTro.DesignSurface
 							break;
 						}
 					}
-					else if (flag2)
+					else if (numberCaptions)
 					{
 						if (zoneDocumentNode.IsBackSide)
 						{
-							zoneDocumentNode.Caption = string.Format("{0} {1}", StringTable.Zone_Back, num3);
+							zoneDocumentNode.Caption = string.Format("{0} {1}", StringTable.Zone_Back, backCount);
 						}
 						else
 						{
-							zoneDocumentNode.Caption = string.Format("{0} {1}", StringTable.Zone_Front, num2);
+							zoneDocumentNode.Caption = string.Format("{0} {1}", StringTable.Zone_Front, frontCount);
 						}
 					}
 					else
 					{
-						zoneDocumentNode.Caption = ((current.Side == PaperSide.Front) ? StringTable.Zone_Front : StringTable.Zone_Back);
+						zoneDocumentNode.Caption = ((zone.Side == PaperSide.Front) ? StringTable.Zone_Front : StringTable.Zone_Back);
 					}
-					foreach (double current2 in current.HorizontalFolds)
+					foreach (double fold in zone.HorizontalFolds)
 					{
-						double snapLine = current2;
-						zoneDocumentNode.HorizontalSnapLines.Add(snapLine);
+						zoneDocumentNode.HorizontalSnapLines.Add(fold);
 					}
-					foreach (double current3 in current.VerticalFolds)
+					foreach (double fold in zone.VerticalFolds)
 					{
-						double snapLine2 = current3;
-						zoneDocumentNode.VerticalSnapLines.Add(snapLine2);
+						zoneDocumentNode.VerticalSnapLines.Add(fold);
 					}
-					zoneDocumentNode.CropMask = current.CropMask;
-					zoneDocumentNode.BleedAreaMask = current.BleedMask;
-					zoneDocumentNode.SafeAreaMask = current.SafeAreaMask;
-					num++;
+					zoneDocumentNode.CropMask = zone.CropMask;
+					zoneDocumentNode.BleedAreaMask = zone.BleedMask;
+					zoneDocumentNode.SafeAreaMask = zone.SafeAreaMask;
+					zoneIndex++;
 				}
 			}
 		}
@@ -194,30 +192,30 @@ namespace Telranix.AldeTro.DesignSurface
 							int paperKindId = (base.RootNode as RootDocumentNode).PaperKindId;
 							this.PaperKind = fileManager.GetFile<FSPaperKind>("database://paperkinds/" + paperKindId).Result.PaperKind;
 							this.PaperOrientation = ((!(base.RootNode as RootDocumentNode).IsLandscape) ? PaperOrientation.Portrait : PaperOrientation.Landscape);
-							int num = 0;
+							int zoneIndex = 0;
 							DbZoneCollection zones = this.PaperKind.GetZones(this.PaperOrientation, false);
-							bool flag = zones.Count == 3 && zones[0].Side == PaperSide.Front && zones[1].Side == PaperSide.Back && zones[2].Side == PaperSide.Front;
-							bool flag2 = zones.Count >= 3;
-							int num2 = 0;
-							int num3 = 0;
+							bool isFrontInsideBack = zones.Count == 3 && zones[0].Side == PaperSide.Front && zones[1].Side == PaperSide.Back && zones[2].Side == PaperSide.Front;
+							bool numberCaptions = zones.Count >= 3;
+							int frontCount = 0;
+							int backCount = 0;
 							using (List<DbZone>.Enumerator enumerator2 = zones.GetEnumerator())
 							{
 								while (enumerator2.MoveNext())
 								{
-									DbZone current2 = enumerator2.Current;
-									ZoneDocumentNode zoneDocumentNode = base.RootNode.Children[0].Children[num] as ZoneDocumentNode;
-									zoneDocumentNode.IsBackSide = (current2.Side == PaperSide.Back);
+									DbZone zone = enumerator2.Current;
+									ZoneDocumentNode zoneDocumentNode = base.RootNode.Children[0].Children[zoneIndex] as ZoneDocumentNode;
+									zoneDocumentNode.IsBackSide = (zone.Side == PaperSide.Back);
 									if (zoneDocumentNode.IsBackSide)
 									{
-										num3++;
+										backCount++;
 									}
 									else
 									{
-										num2++;
+										frontCount++;
 									}
-									if (flag)
+									if (isFrontInsideBack)
 									{
-										switch (num)
+										switch (zoneIndex)
 										{
 										case 0:
 											zoneDocumentNode.Caption = StringTable.Zone_Front;
@@ -230,30 +228,30 @@ namespace Telranix.AldeTro.DesignSurface
 											break;
 										}
 									}
-									else if (flag2)
+									else if (numberCaptions)
 									{
 										if (zoneDocumentNode.IsBackSide)
 										{
-											zoneDocumentNode.Caption = string.Format("{0} {1}", StringTable.Zone_Back, num3);
+											zoneDocumentNode.Caption = string.Format("{0} {1}", StringTable.Zone_Back, backCount);
 										}
 										else
 										{
-											zoneDocumentNode.Caption = string.Format("{0} {1}", StringTable.Zone_Front, num2);
+											zoneDocumentNode.Caption = string.Format("{0} {1}", StringTable.Zone_Front, frontCount);
 										}
 									}
 									else
 									{
-										zoneDocumentNode.Caption = ((current2.Side == PaperSide.Front) ? StringTable.Zone_Front : StringTable.Zone_Back);
+										zoneDocumentNode.Caption = ((zone.Side == PaperSide.Front) ? StringTable.Zone_Front : StringTable.Zone_Back);
 									}
-									num++;
+									zoneIndex++;
 								}
 							}
 						}
 					}
 					else if (current.Uri.OriginalString.StartsWith("/image_"))
 					{
-						int num4 = current.Uri.OriginalString.LastIndexOf('.');
-						string value = current.Uri.OriginalString.Substring(7, num4 - 7);
+						int dotIndex = current.Uri.OriginalString.LastIndexOf('.');
+						string value = current.Uri.OriginalString.Substring(7, dotIndex - 7);
 						int.Parse(value);
 						using (Stream stream3 = current.GetStream())
 						{
@@ -299,7 +297,7 @@ namespace Telranix.AldeTro.DesignSurface
 			using (Package package = Package.Open(stream, FileMode.Create))
 			{
 				FileManager fileManager = base.DesignerContext.GetService(typeof(FileManager)) as FileManager;
-				int num = -1;
+				int lastStoredIndex = -1;
 				IEnumerable<ImageDocumentNode> enumerable = 
 					from i in base.RootNode.GetDescendants().OfType<ImageDocumentNode>()
 					where i.Path.StartsWith("file") || i.Path.StartsWith("package")
@@ -309,16 +307,16 @@ namespace Telranix.AldeTro.DesignSurface
 					FileSystemResult<FSPhoto> file = fileManager.GetFile<FSPhoto>(current.Path);
 					if (!file.HasError)
 					{
-						string text = current.Path.Substring(current.Path.LastIndexOf('.') + 1);
+						string extension = current.Path.Substring(current.Path.LastIndexOf('.') + 1);
 						byte[] data = file.Result.GetData();
-						int num2 = embededImageCache.Add(data);
-						current.Path = string.Format("package{0}image_{1}.{2}", FileSystem.VolumeSeparator, num2 + 1, text);
-						if (num2 > num)
+						int imageIndex = embededImageCache.Add(data);
+						current.Path = string.Format("package{0}image_{1}.{2}", FileSystem.VolumeSeparator, imageIndex + 1, extension);
+						if (imageIndex > lastStoredIndex)
 						{
-							num = num2;
-							Uri uri = PackUriHelper.CreatePartUri(new Uri(string.Format("image_{0}.{1}", num2 + 1, text), UriKind.Relative));
+							lastStoredIndex = imageIndex;
+							Uri uri = PackUriHelper.CreatePartUri(new Uri(string.Format("image_{0}.{1}", imageIndex + 1, extension), UriKind.Relative));
 							string contentType = "image/jpeg";
-							switch (text)
+							switch (extension)
 							{
 							case "png":
 								contentType = "image/png";
@@ -359,9 +357,9 @@ namespace Telranix.AldeTro.DesignSurface
 						{
 							JpegBitmapEncoder jpegBitmapEncoder = new JpegBitmapEncoder();
 							WriteableBitmap writeableBitmap = new WriteableBitmap(BitmapFrame.Create(this._thumbnails[i]));
-							int num3 = writeableBitmap.PixelWidth * 4;
-							int[] array = new int[writeableBitmap.PixelHeight * num3];
-							writeableBitmap.CopyPixels(array, num3, 0);
+							int stride = writeableBitmap.PixelWidth * 4;
+							int[] pixels = new int[writeableBitmap.PixelHeight * stride];
+							writeableBitmap.CopyPixels(pixels, stride, 0);
 							jpegBitmapEncoder.Frames.Add(BitmapFrame.Create(writeableBitmap));
 							jpegBitmapEncoder.Save(stream4);
 						}
