@@ -58,13 +58,13 @@ namespace Telranix.MediaExpert.Browser.Converters {
             // The parameter must be a string; "SortAscending" or "SortDescending" sorts a copy,
             // any other text keeps the input order.
             if (parameter != null) {
-                string str2 = (string)parameter;
-                if (str2 == "SortAscending") {
+                string sortMode = (string)parameter;
+                if (sortMode == "SortAscending") {
                     // String.CompareTo compares using the current culture, not the converter's
                     // culture argument.
                     lst.Sort((obj1, obj2) => obj1.CompareTo(obj2));
                 }
-                if (str2 == "SortDescending") {
+                if (sortMode == "SortDescending") {
                     lst.Sort((obj1, obj2) => obj2.CompareTo(obj1));
                 }
             }
