@@ -471,10 +471,9 @@ namespace Telranix.MediaExpert.Browser.Indexing
 				// Saved per item, so a failure part way through keeps the sources that were
 				// already stored.
 				this.Database.SaveChanges();
-				Source s = current;
 				// Only sources whose Uri was not in the list taken before this pass are reported
 				// as newly arrived.
-				if (!oldSources.Any((Source os) => os.Uri == s.Uri))
+				if (!oldSources.Any((Source os) => os.Uri == current.Uri))
 				{
 					sources.Add(current);
 				}
@@ -516,8 +515,7 @@ namespace Telranix.MediaExpert.Browser.Indexing
 			select source)
 			{
 				this.Database.SaveChanges();
-				Source s = current;
-				if (!oldSources.Any((Source os) => os.Uri == s.Uri))
+				if (!oldSources.Any((Source os) => os.Uri == current.Uri))
 				{
 					sources.Add(current);
 				}
@@ -556,12 +554,12 @@ namespace Telranix.MediaExpert.Browser.Indexing
 
 		private void EnsureSources()
 		{
-			List<Source> list = new List<Source>(this.Database.Sources);
-			List<Source> oldSources = new List<Source>(list);
-			List<Source> list2 = new List<Source>();
-			list2.AddRange(this.EnsureDrivesSources(oldSources));
-			list2.AddRange(this.EnsureOnlinesSources(oldSources));
-			foreach (Source current in list)
+			List<Source> storedSources = new List<Source>(this.Database.Sources);
+			List<Source> oldSources = new List<Source>(storedSources);
+			List<Source> arrivedSources = new List<Source>();
+			arrivedSources.AddRange(this.EnsureDrivesSources(oldSources));
+			arrivedSources.AddRange(this.EnsureOnlinesSources(oldSources));
+			foreach (Source current in storedSources)
 			{
 				// Stored online sources that were not rebuilt above are still listed. Offline
 				// drive sources are listed only when their drive is ready.
@@ -575,9 +573,9 @@ namespace Telranix.MediaExpert.Browser.Indexing
 			{
 				return;
 			}
-			foreach (Source current2 in list2)
+			foreach (Source arrived in arrivedSources)
 			{
-				this.SourceArrived(this, new SourceManipulationEventArgs(current2));
+				this.SourceArrived(this, new SourceManipulationEventArgs(arrived));
 			}
 		}
 
@@ -758,10 +756,10 @@ namespace Telranix.MediaExpert.Browser.Indexing
 
 		public void SetExcludedFolders(Source source, IEnumerable<ExcludedFolder> newFolders)
 		{
-			List<ExcludedFolder> list = source.ExcludedFolders.ToList<ExcludedFolder>();
-			List<ExcludedFolder> list2 = (from p in newFolders
+			List<ExcludedFolder> foldersToDelete = source.ExcludedFolders.ToList<ExcludedFolder>();
+			List<ExcludedFolder> orderedNewFolders = (from p in newFolders
 			select p).OrderBy((ExcludedFolder p) => p.Path).ToList<ExcludedFolder>();
-			foreach (ExcludedFolder current in list2)
+			foreach (ExcludedFolder current in orderedNewFolders)
 			{
 				if (!source.ExcludedFolders.Contains(current))
 				{
@@ -769,24 +767,24 @@ namespace Telranix.MediaExpert.Browser.Indexing
 				}
 				else
 				{
-					list.Remove(current);
+					foldersToDelete.Remove(current);
 				}
 			}
-			foreach (ExcludedFolder current2 in list)
+			foreach (ExcludedFolder folder in foldersToDelete)
 			{
-				source.ExcludedFolders.Remove(current2);
-				this.Database.DeleteObject(current2);
+				source.ExcludedFolders.Remove(folder);
+				this.Database.DeleteObject(folder);
 			}
 		}
 
 		public void SetPriorityFolders(Source source, IEnumerable<PriorityFolder> newFolders)
 		{
-			List<PriorityFolder> list = source.ObservablePriorityFolders.ToList<PriorityFolder>();
-			List<PriorityFolder> list2 = (from p in newFolders
+			List<PriorityFolder> foldersToDelete = source.ObservablePriorityFolders.ToList<PriorityFolder>();
+			List<PriorityFolder> orderedNewFolders = (from p in newFolders
 			select p).OrderBy((PriorityFolder p) => p.Index).ToList<PriorityFolder>();
-			for (int i = 0; i < list2.Count; i++)
+			for (int i = 0; i < orderedNewFolders.Count; i++)
 			{
-				PriorityFolder priorityFolder = list2[i];
+				PriorityFolder priorityFolder = orderedNewFolders[i];
 				if (!source.ObservablePriorityFolders.Contains(priorityFolder))
 				{
 					priorityFolder.Index = i;
@@ -794,13 +792,13 @@ namespace Telranix.MediaExpert.Browser.Indexing
 				}
 				else
 				{
-					list.Remove(priorityFolder);
+					foldersToDelete.Remove(priorityFolder);
 				}
 			}
-			foreach (PriorityFolder current in list)
+			foreach (PriorityFolder folder in foldersToDelete)
 			{
-				source.ObservablePriorityFolders.Remove(current);
-				this.Database.DeleteObject(current);
+				source.ObservablePriorityFolders.Remove(folder);
+				this.Database.DeleteObject(folder);
 			}
 		}
 
@@ -914,12 +912,12 @@ namespace Telranix.MediaExpert.Browser.Indexing
 		private static void HandleIsSuspendedChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
 		{
 			MediaSourcesService mediaSourcesService = (MediaSourcesService)o;
-			bool flag = (bool)e.NewValue;
+			bool isSuspended = (bool)e.NewValue;
 			// The inspector queue is paused together with the scanners. Suspending keeps the
 			// scanners in the view and drops the UI work they have queued. Resuming rebuilds the
 			// source list, then starts every source.
-			MediaInspectorQueue.IsSuspended = flag;
-			if (flag)
+			MediaInspectorQueue.IsSuspended = isSuspended;
+			if (isSuspended)
 			{
 				mediaSourcesService.StopSources(false);
 				foreach (Source source in mediaSourcesService.Sources)
