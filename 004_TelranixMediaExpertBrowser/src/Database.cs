@@ -418,13 +418,13 @@ namespace Telranix.MediaExpert.Browser {
                     // FileMode.Create truncates the target, so the whole file is replaced by the
                     // shadow content.
                     using (FileStream fsw = new FileStream(fsg.Filename, FileMode.Create, FileAccess.Write)) {
-                        int num;
+                        int bytesRead;
                         do {
-                            num = fsr.Read(buffer, 0, buffer.Length);
-                            if (num > 0) {
-                                fsw.Write(buffer, 0, num);
+                            bytesRead = fsr.Read(buffer, 0, buffer.Length);
+                            if (bytesRead > 0) {
+                                fsw.Write(buffer, 0, bytesRead);
                             }
-                        } while (num > 0);
+                        } while (bytesRead > 0);
                     }
                 }
 
