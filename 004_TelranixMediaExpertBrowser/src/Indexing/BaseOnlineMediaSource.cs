@@ -43,17 +43,17 @@ using (WebResponse webResponse = webRequest.GetResponse())
 {
 if (webResponse != null)
 {
-byte[] array = new byte[4096];
-int num;
+byte[] buffer = new byte[4096];
+int bytesRead;
 using (Stream responseStream = webResponse.GetResponseStream())
 {
 if (responseStream == null)
 {
 return;
 }
-while (!writeStream.IsCancelled && (num = responseStream.Read(array, 0, array.Length)) > 0)
+while (!writeStream.IsCancelled && (bytesRead = responseStream.Read(buffer, 0, buffer.Length)) > 0)
 {
-writeStream.Write(array, 0, num);
+writeStream.Write(buffer, 0, bytesRead);
 }
 writeStream.MarkAsCompleted();
 }
