@@ -146,10 +146,10 @@ namespace Telranix.MediaExpert.Browser.Indexing
 
 		protected override void OnLoad()
 		{
-			int num;
-			while(!LoadActionArgs.Cancellation.IsCancellationRequested && (num = _fileStream.Read(_buffer, 0, _buffer.Length)) > 0)
+			int bytesRead;
+			while(!LoadActionArgs.Cancellation.IsCancellationRequested && (bytesRead = _fileStream.Read(_buffer, 0, _buffer.Length)) > 0)
 			{
-				LoadActionArgs.InputStream.Write(_buffer, 0, num);
+				LoadActionArgs.InputStream.Write(_buffer, 0, bytesRead);
 			}
 			if(!LoadActionArgs.Cancellation.IsCancellationRequested)
 			{
@@ -258,10 +258,10 @@ namespace Telranix.MediaExpert.Browser.Indexing
 			// The old content is truncated first, so an output stream shorter than the file leaves
 			// no trailing bytes.
 			_fileStream.SetLength(0L);
-			int num;
-			while(!SaveActionArgs.Cancellation.IsCancellationRequested && (num = SaveActionArgs.OutputStream.Read(_buffer, 0, _buffer.Length)) > 0)
+			int bytesRead;
+			while(!SaveActionArgs.Cancellation.IsCancellationRequested && (bytesRead = SaveActionArgs.OutputStream.Read(_buffer, 0, _buffer.Length)) > 0)
 			{
-				_fileStream.Write(_buffer, 0, num);
+				_fileStream.Write(_buffer, 0, bytesRead);
 			}
 			_fileStream.Flush(true);
 			_fileStream.Position = 0L;
