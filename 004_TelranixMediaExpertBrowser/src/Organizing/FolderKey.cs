@@ -39,7 +39,7 @@ namespace Telranix.MediaExpert.Browser.Organizing
 
         public int CompareTo(FolderKey other)
         {
-            int num;
+            int comparison;
             // Online sources sort after offline ones, and online sources are further ordered by
             // drive type.
             if (this.MediaSource.Source.IsOnline)
@@ -48,9 +48,9 @@ namespace Telranix.MediaExpert.Browser.Organizing
                 {
                     return 1;
                 }
-                if ((num = this.MediaSource.Source.DriveType - other.MediaSource.Source.DriveType) != 0)
+                if ((comparison = this.MediaSource.Source.DriveType - other.MediaSource.Source.DriveType) != 0)
                 {
-                    return num;
+                    return comparison;
                 }
             }
             else if (other.MediaSource.Source.IsOnline)
@@ -58,9 +58,9 @@ namespace Telranix.MediaExpert.Browser.Organizing
                 return -1;
             }
 
-            if ((num = StringComparer.OrdinalIgnoreCase.Compare(this.MediaSource.Source.Name, other.MediaSource.Source.Name)) != 0)
+            if ((comparison = StringComparer.OrdinalIgnoreCase.Compare(this.MediaSource.Source.Name, other.MediaSource.Source.Name)) != 0)
             {
-                return num;
+                return comparison;
             }
 
             // Keys with a friendly path sort before keys without one on the same source name.
@@ -76,13 +76,13 @@ namespace Telranix.MediaExpert.Browser.Organizing
                 return -1;
             }
 
-            if ((num = StringComparer.OrdinalIgnoreCase.Compare(this.FriendlyPath, other.FriendlyPath)) == 0)
+            if ((comparison = StringComparer.OrdinalIgnoreCase.Compare(this.FriendlyPath, other.FriendlyPath)) == 0)
             {
                 // Tie-break by source hash so different sources with the same name and friendly
                 // path rarely compare equal; equal hashes still return 0.
-                num = this.MediaSource.GetHashCode().CompareTo(other.MediaSource.GetHashCode());
+                comparison = this.MediaSource.GetHashCode().CompareTo(other.MediaSource.GetHashCode());
             }
-            return num;
+            return comparison;
         }
 
         public override int GetHashCode()
