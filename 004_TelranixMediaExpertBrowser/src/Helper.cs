@@ -189,8 +189,8 @@ namespace Telranix.MediaExpert.Browser.Helpers
 			if ( destination == null ) throw new ArgumentNullException( "destination" );
 			// Moves the last min(count, Count) items from the end; they are added to the
 			// destination in reverse order.
-			int num = Math.Min( count, source.Count );
-			for ( int i = source.Count - num - 1, j = source.Count - 1; j > i; j-- )
+			int moveCount = Math.Min( count, source.Count );
+			for ( int i = source.Count - moveCount - 1, j = source.Count - 1; j > i; j-- )
 			{
 				destination.Add( source[ j ] );
 				source.RemoveAt( j );
@@ -225,8 +225,8 @@ namespace Telranix.MediaExpert.Browser.Helpers
 		{
 			// Whole seconds since year 1; the result has Kind Unspecified, so the original Kind is
 			// dropped.
-			long num = ( long )TimeSpan.FromTicks( date.Ticks ).TotalSeconds;
-			return new DateTime( num * 10000000L );
+			long seconds = ( long )TimeSpan.FromTicks( date.Ticks ).TotalSeconds;
+			return new DateTime( seconds * 10000000L );
 		}
 		
 		public static bool GetAutoShowToolTip( DependencyObject obj )
