@@ -275,8 +275,8 @@ namespace Telranix.MediaExpert.Browser.Behaviors
 		{
 			if (value1 == value2)
 				return true;
-			var num = Math.Abs(value1 - value2);
-			return num <= 1;
+			var difference = Math.Abs(value1 - value2);
+			return difference <= 1;
 		}
 
 		/// <summary>
