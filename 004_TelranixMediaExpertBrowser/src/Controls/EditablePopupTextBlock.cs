@@ -166,10 +166,10 @@ namespace Telranix.MediaExpert.Browser.Controls
         private static void HandleIsEditingChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
             var c = (EditablePopupTextBlock)o;
-            var octl = (bool)e.OldValue;
-            var ctl = (bool)e.NewValue;
+            var wasEditing = (bool)e.OldValue;
+            var isEditing = (bool)e.NewValue;
 
-            if (octl == ctl || c._textBoxPart == null)
+            if (wasEditing == isEditing || c._textBoxPart == null)
             {
                 // old value == new value
                 // or
@@ -178,7 +178,7 @@ namespace Telranix.MediaExpert.Browser.Controls
                 return;
             }
 
-            if (ctl)
+            if (isEditing)
             {
                 // textblock was in view mode before
                 // and is now changed to edit mode
