@@ -114,14 +114,14 @@ namespace Telranix.MediaExpert.Browser.Helpers
                 var albumFeed = PicasaApi.Query(albumQuery);
                 foreach (AtomEntry entry in albumFeed.Entries)
                 {
-                    var picasaentry = (PicasaEntry)entry;
-                    string title = picasaentry.Title.Text;
+                    var picasaEntry = (PicasaEntry)entry;
+                    string title = picasaEntry.Title.Text;
                     // The album id is the last segment of the entry URI; for ".../albumid/123" it
                     // is "123".
-                    string[] id = (entry.Id.Uri.ToString().Split('/'));
-                    string idd = id.LastOrDefault();
+                    string[] segments = (entry.Id.Uri.ToString().Split('/'));
+                    string albumId = segments.LastOrDefault();
 
-                    var albumAccessor = new AlbumAccessor(picasaentry);
+                    var albumAccessor = new AlbumAccessor(picasaEntry);
 
                     string access = albumAccessor.Access;
                     string userid = PicasaHelper.GetUserId(PicasaApi);
@@ -131,9 +131,9 @@ namespace Telranix.MediaExpert.Browser.Helpers
                     {
                         var album = new PicasaAlbum
                         {
-                            Id = idd, 
+                            Id = albumId, 
                             Name = title + " (" + access + ")", 
-                            IsChecked = albumFeedFilter != null && albumFeedFilter.Contains(idd)
+                            IsChecked = albumFeedFilter != null && albumFeedFilter.Contains(albumId)
                         };
 
                         Albums.Add(album);
