@@ -241,8 +241,8 @@ if(albumExists)
 			','
 		});
 		// Requires a FlickrSetting row for this source.
-		FlickrSetting objflickrSetting = this.Database.FlickrSettings.Where((FlickrSetting it) => it.SourceId == this.Source.Id).FirstOrDefault<FlickrSetting>();
-		objflickrSetting.Folders = this._connectionContext.Settings.Folders;
+		FlickrSetting flickrSetting = this.Database.FlickrSettings.Where((FlickrSetting it) => it.SourceId == this.Source.Id).FirstOrDefault<FlickrSetting>();
+		flickrSetting.Folders = this._connectionContext.Settings.Folders;
 		this.Database.SaveChanges();
 	}
 
