@@ -34,9 +34,9 @@ namespace Telranix.MediaExpert.Browser.Converters {
             } else if (size > (MbValue * Threashold)) {
                 format = Resources.MBSize;
                 divider = MbValue;
-            } else if (size > (1024 * Threashold)) {
+            } else if (size > (KbValue * Threashold)) {
                 format = Resources.KBSize;
-                divider = 1024;
+                divider = KbValue;
             } else {
                 format = Resources.ByteSize;
                 divider = 1;
