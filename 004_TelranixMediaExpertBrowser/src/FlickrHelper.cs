@@ -51,8 +51,7 @@ namespace Telranix.MediaExpert.Browser
         internal static string GetPhotoId(this string uri)
         {
             string[] paths = uri.Split(new[] {'/'});
-            string photoId = paths[paths.Length - 2];
-            return photoId;
+            return paths[paths.Length - 2];
         }
 
         #endregion
