@@ -79,8 +79,7 @@ namespace Telranix.MediaExpert.Browser.Indexing
                 string albumName = obj.name;
                 if (albumName == selectedFolderName)
                 {
-                    string albumId = obj.id;
-                    return albumId;
+                    return obj.id;
                 }
             }
             return null;
