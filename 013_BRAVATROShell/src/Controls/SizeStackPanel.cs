@@ -14,21 +14,21 @@ namespace BRAVATRO.Shell.Controls
         protected override Size ArrangeOverride(Size finalSize)
         {
             double x = 0D;
-            bool flag = false;
-            Size[] rectArray = new Size[base.Children.Count];
+            bool overflowed = false;
+            Size[] sizes = new Size[base.Children.Count];
             // Walk from the far end when RemoveDirection is First so the last children keep their
             // space and the first ones are dropped.
             int index = (RemoveDirection == RemoveDirection.First) ? (base.Children.Count - 1) : 0;
-            int num3 = (RemoveDirection == RemoveDirection.First) ? -1 : 1;
+            int step = (RemoveDirection == RemoveDirection.First) ? -1 : 1;
             while ((index > -1) && (index < base.Children.Count))
             {
                 UIElement element = base.Children[index];
                 Size desiredSize = new Size(element.DesiredSize.Width, finalSize.Height);
-                double num4 = x + desiredSize.Width;
+                double right = x + desiredSize.Width;
                 // Once one child overflows, every later child in walk order is hidden too, even a
                 // narrower one that would still fit.
-                flag |= num4 > finalSize.Width;
-                if (flag)
+                overflowed |= right > finalSize.Width;
+                if (overflowed)
                 {
                     // A hidden child is still arranged, at zero width, so it takes no space but
                     // stays in the visual tree.
@@ -36,19 +36,19 @@ namespace BRAVATRO.Shell.Controls
                 }
                 else
                 {
-                    x = num4;
+                    x = right;
                 }
-                rectArray[index] = desiredSize;
-                index += num3;
+                sizes[index] = desiredSize;
+                index += step;
             }
             // Second pass places children in their real order, packing the visible widths left to
             // right; e.g. widths 40, 0, 30 put them at x 0, 40, 40.
             x = 0D;
-            for (index = 0; index < rectArray.Length; index++)
+            for (index = 0; index < sizes.Length; index++)
             {
-                Size rect = rectArray[index];
-                base.Children[index].Arrange(new Rect(x, 0D, rect.Width, rect.Height));
-                x += rect.Width;
+                Size size = sizes[index];
+                base.Children[index].Arrange(new Rect(x, 0D, size.Width, size.Height));
+                x += size.Width;
             }
             // Width is the sum of visible widths, not finalSize.Width.
             return new Size(x, finalSize.Height);
@@ -57,7 +57,7 @@ namespace BRAVATRO.Shell.Controls
         protected override Size MeasureOverride(Size availableSize)
         {
             double x = 0D;
-            double a = 0D;
+            double maxHeight = 0D;
             var collection = Children.Cast<FrameworkElement>();
             if (RemoveDirection == RemoveDirection.First)
             {
@@ -69,17 +69,17 @@ namespace BRAVATRO.Shell.Controls
                 // their previous DesiredSize.
                 element.Measure(availableSize);
                 Size desiredSize = element.DesiredSize;
-                double num3 = x + desiredSize.Width;
+                double right = x + desiredSize.Width;
                 // Uses >= here but > in ArrangeOverride, so a child that exactly fills the
                 // remaining width is left out of the measured size yet still shown at arrange.
-                if (num3 >= availableSize.Width)
+                if (right >= availableSize.Width)
                 {
                     break;
                 }
-                x = num3;
-                a = Math.Max(a, desiredSize.Height);
+                x = right;
+                maxHeight = Math.Max(maxHeight, desiredSize.Height);
             }
-            return new Size(x, a);
+            return new Size(x, maxHeight);
         }
 
         #endregion ()
