@@ -50,21 +50,21 @@ namespace BRAVATRO.Shell.AldeTro.Models
                 {
                     // Parent is built from the path text only when none was given; children
                     // created by PopulateSubEntries already receive this directory as parent.
-                    int num = base.Path.LastIndexOf(FileSystem.DirectorySeparator);
-                    int num2 = base.Path.IndexOf(FileSystem.VolumeSeparator);
-                    if ((num != -1) && (num != (num2 + 2)))
+                    int lastSeparator = base.Path.LastIndexOf(FileSystem.DirectorySeparator);
+                    int volumeSeparator = base.Path.IndexOf(FileSystem.VolumeSeparator);
+                    if ((lastSeparator != -1) && (lastSeparator != (volumeSeparator + 2)))
                     {
-                        _parent = new FileSystemListerDirectory(this._fileManager, base.Path.Substring(0, num), this._searchPattern, this._flags, null, null);
+                        _parent = new FileSystemListerDirectory(this._fileManager, base.Path.Substring(0, lastSeparator), this._searchPattern, this._flags, null, null);
                     }
                     else
                     {
-                        _parent = new FileSystemListerDirectory(this._fileManager, (num2 == -1) ? null : base.Path.Substring(0, num2), this._searchPattern, this._flags, null, null);
+                        _parent = new FileSystemListerDirectory(this._fileManager, (volumeSeparator == -1) ? null : base.Path.Substring(0, volumeSeparator), this._searchPattern, this._flags, null, null);
                     }
                     // This second assignment always replaces the one just made: with a separator
                     // the parent is the text before the last separator, otherwise the root.
-                    if (num != -1)
+                    if (lastSeparator != -1)
                     {
-                        _parent = new FileSystemListerDirectory(this._fileManager, base.Path.Substring(0, num), this._searchPattern, this._flags, null, null);
+                        _parent = new FileSystemListerDirectory(this._fileManager, base.Path.Substring(0, lastSeparator), this._searchPattern, this._flags, null, null);
                     }
                     else
                     {
