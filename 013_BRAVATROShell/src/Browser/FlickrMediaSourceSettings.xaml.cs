@@ -57,7 +57,7 @@ namespace BRAVATRO.Shell.Browser {
         protected override ConnectionContext CreateConnectionContext() {
             ConnectionContext = new FlickrContext(Settings);
 
-            var currentConnectionContext = (FlickrMediaSource)(object)Source.MediaSource;
+            var currentConnectionContext = (FlickrMediaSource)Source.MediaSource;
             var currentFlickContext = currentConnectionContext == null ? null : currentConnectionContext.ConnectionContext;
             if (currentFlickContext != null && currentFlickContext.IsSignedIn) {
                 ConnectionContext.LoadFrom(currentFlickContext);
@@ -107,7 +107,7 @@ namespace BRAVATRO.Shell.Browser {
                 MediaSourcesService.RemoveSource(Source);
             } else {
                 var newMediaSource = false;
-                var fMediaSource = (FlickrMediaSource)(object)Source.MediaSource;
+                var fMediaSource = (FlickrMediaSource)Source.MediaSource;
                 if (fMediaSource != null) {
                     var mediaSourceContext = fMediaSource.ConnectionContext;
                     var mediaSourceUser = mediaSourceContext == null ? null : mediaSourceContext.User;
