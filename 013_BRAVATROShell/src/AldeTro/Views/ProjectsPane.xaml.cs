@@ -27,14 +27,14 @@ namespace BRAVATRO.Shell.AldeTro.Views
         {
             var lister = ((Button)sender).DataContext as CommandViewModel;
             // The command's Child must be the file browser Lister that supplies the picked file.
-            var containdLister = (object)lister.Child as Lister;
+            var containedLister = lister.Child as Lister;
 
             // With no file picked, Apply does nothing.
-            if (containdLister.CurrentFile != null)
+            if (containedLister.CurrentFile != null)
             {
                 var mainPane = (MainPaneViewModel)DataContext;
                 // Opens the picked project by its path; the second argument is always true here.
-                mainPane.Open(containdLister.CurrentFile.Path, true);
+                mainPane.Open(containedLister.CurrentFile.Path, true);
             }
         }
     }
