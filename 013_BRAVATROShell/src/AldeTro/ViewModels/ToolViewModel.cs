@@ -127,23 +127,23 @@ namespace BRAVATRO.Shell.AldeTro.ViewModels {
 		/// Places one opened entry on the active zone. Entries that are not FileSystemListerEntry,
 		/// or are not an image, clipart or .txt file, add nothing and leave DropCount unchanged.
 		/// </summary>
-		private void HandleOpenFileCommand(IListerEntry obj) {
-			ZoneElement zoneModefier = _vm.ActiveSceneInsertionPoint as ZoneElement;
+		private void HandleOpenFileCommand(IListerEntry entry) {
+			ZoneElement zone = _vm.ActiveSceneInsertionPoint as ZoneElement;
 			// Items are placed in a 200 x 200 box centred in the zone. For an 800 x 600 zone the
 			// centre is (400, 300) and the box corner is (300, 200).
-			Size newImageUpperLeftCorner = new Size(200.0, 200.0);
-			Point point = new Point(zoneModefier.Width * 0.5, zoneModefier.Height * 0.5);
-			Point point2 = new Point(point.X - newImageUpperLeftCorner.Width * 0.5,
-									  point.Y - newImageUpperLeftCorner.Height * 0.5);
-			List<SceneElement> list = new List<SceneElement>();
-			List<IListerEntry> list2 = new List<IListerEntry>();
-			list2.Add(obj);
+			Size boxSize = new Size(200.0, 200.0);
+			Point zoneCentre = new Point(zone.Width * 0.5, zone.Height * 0.5);
+			Point boxCorner = new Point(zoneCentre.X - boxSize.Width * 0.5,
+									  zoneCentre.Y - boxSize.Height * 0.5);
+			List<SceneElement> createdElements = new List<SceneElement>();
+			List<IListerEntry> entries = new List<IListerEntry>();
+			entries.Add(entry);
 			// All nodes and the selection change are made inside one edit transaction, which is
 			// committed after the selection is set.
 			using (SceneEditTransaction sceneEditTransaction =
 				_vm.Document.CreateEditTransaction(Resources.PP_DropObjects)) {
 				SceneElement sceneElement = _vm.ActiveSceneInsertionPoint as ZoneElement;
-				foreach (IListerEntry current in list2) {
+				foreach (IListerEntry current in entries) {
 					FileSystemListerEntry fileSystemListerEntry = current as FileSystemListerEntry;
 					if (fileSystemListerEntry != null) {
 						if (fileSystemListerEntry.Path.IsImage()) {
@@ -151,9 +151,9 @@ namespace BRAVATRO.Shell.AldeTro.ViewModels {
 							// down. With DropCount 3 the corner is (360, 260). DropCount is reset
 							// to 0 each time the panel opens, so the stagger restarts then.
 							Rect rect = new Rect(
-								new Point(point2.X + (DropCount * newImageUpperLeftCorner.Width * 0.1),
-								point2.Y + (DropCount * newImageUpperLeftCorner.Height * 0.1)),
-								newImageUpperLeftCorner);
+								new Point(boxCorner.X + (DropCount * boxSize.Width * 0.1),
+								boxCorner.Y + (DropCount * boxSize.Height * 0.1)),
+								boxSize);
 							double width = 200d;
 							double height = 200d;
 							// A positive entry width selects the entry's own size as the shape to
@@ -168,7 +168,7 @@ namespace BRAVATRO.Shell.AldeTro.ViewModels {
 								sceneElement.ViewModel.CreateSceneNode(sceneElement,
 																		typeof(ImageDocumentNode),
 																		-1) as ImageElement;
-							list.Add(imageElement);
+							createdElements.Add(imageElement);
 							if (imageElement != null) {
 								// With Stretch.Uniform the bounds keep the source aspect ratio
 								// inside the staggered box.
@@ -189,41 +189,41 @@ namespace BRAVATRO.Shell.AldeTro.ViewModels {
 							// was created.
 							DropCount++;
 						} else if (fileSystemListerEntry.Path.IsClipart()) {
-							Rect rect2 = new Rect(
-								new Point(point2.X + (DropCount * newImageUpperLeftCorner.Width * 0.1),
-								point2.Y + (DropCount * newImageUpperLeftCorner.Height * 0.1)),
-								newImageUpperLeftCorner);
-							double width2 = 200d;
-							double height2 = 200d;
+							Rect rect = new Rect(
+								new Point(boxCorner.X + (DropCount * boxSize.Width * 0.1),
+								boxCorner.Y + (DropCount * boxSize.Height * 0.1)),
+								boxSize);
+							double width = 200d;
+							double height = 200d;
 							if (fileSystemListerEntry.Width > 0) {
-								width2 = fileSystemListerEntry.Width;
-								height2 = fileSystemListerEntry.Height;
+								width = fileSystemListerEntry.Width;
+								height = fileSystemListerEntry.Height;
 							}
 							MetafileElement metafileElement =
 								sceneElement.ViewModel.CreateSceneNode(sceneElement,
 																		typeof(MetafileDocumentNode),
 																		-1) as MetafileElement;
-							list.Add(metafileElement);
+							createdElements.Add(metafileElement);
 							if (metafileElement != null) {
-								Rect stretchedBounds2 =
-									Telranix.Core.BitmapHelper.GetStretchedBounds(rect2,
+								Rect stretchedBounds =
+									Telranix.Core.BitmapHelper.GetStretchedBounds(rect,
 																					new Rect(0,
 																					 0,
-																					 width2,
-																					 height2),
+																					 width,
+																					 height),
 																					Stretch.Uniform);
-								metafileElement.Width = stretchedBounds2.Width;
-								metafileElement.Height = stretchedBounds2.Height;
-								metafileElement.TranslateX = stretchedBounds2.X;
-								metafileElement.TranslateY = stretchedBounds2.Y;
+								metafileElement.Width = stretchedBounds.Width;
+								metafileElement.Height = stretchedBounds.Height;
+								metafileElement.TranslateX = stretchedBounds.X;
+								metafileElement.TranslateY = stretchedBounds.Y;
 								metafileElement.Path = fileSystemListerEntry.Path;
 							}
 							DropCount++;
 						} else if (fileSystemListerEntry.Path.EndsWith(".txt")) {
-							Rect rect3 = new Rect(
-								new Point(point2.X + (DropCount * newImageUpperLeftCorner.Width * 0.1),
-										   point2.Y + (DropCount * newImageUpperLeftCorner.Height * 0.1)),
-								newImageUpperLeftCorner);
+							Rect rect = new Rect(
+								new Point(boxCorner.X + (DropCount * boxSize.Width * 0.1),
+										   boxCorner.Y + (DropCount * boxSize.Height * 0.1)),
+								boxSize);
 							TextBlock textBlock = new TextBlock();
 							textBlock.Text = fileSystemListerEntry.Copyright;
 							bool addTitle = true;
@@ -237,25 +237,25 @@ namespace BRAVATRO.Shell.AldeTro.ViewModels {
 							// height. The 10 added to the width brings it back to the 200 box
 							// width.
 							textBlock.Measure(new Size(190, double.PositiveInfinity));
-							double width3 = textBlock.DesiredSize.Width + 10; //small pad
-							double height3 = textBlock.DesiredSize.Height;
+							double width = textBlock.DesiredSize.Width + 10; //small pad
+							double height = textBlock.DesiredSize.Height;
 							RichTextElement richTextElement =
 								sceneElement.ViewModel.CreateSceneNode(sceneElement,
 																		typeof(RichTextDocumentNode),
 																		-1) as RichTextElement;
-							list.Add(richTextElement);
+							createdElements.Add(richTextElement);
 							if (richTextElement != null) {
-								Rect stretchedBounds3 =
-									Telranix.Core.BitmapHelper.GetStretchedBounds(rect3,
+								Rect stretchedBounds =
+									Telranix.Core.BitmapHelper.GetStretchedBounds(rect,
 																					new Rect(0,
 																					 0,
-																					 width3,
-																					 height3),
+																					 width,
+																					 height),
 																					Stretch.Uniform);
-								richTextElement.Width = stretchedBounds3.Width;
-								richTextElement.Height = stretchedBounds3.Height;
-								richTextElement.TranslateX = stretchedBounds3.X;
-								richTextElement.TranslateY = stretchedBounds3.Y;
+								richTextElement.Width = stretchedBounds.Width;
+								richTextElement.Height = stretchedBounds.Height;
+								richTextElement.TranslateX = stretchedBounds.X;
+								richTextElement.TranslateY = stretchedBounds.Y;
 								// The title field is added before the body field, so it comes
 								// first.
 								if (addTitle) {
@@ -275,8 +275,8 @@ namespace BRAVATRO.Shell.AldeTro.ViewModels {
 					}
 				}
 				// The last created node becomes the primary selection.
-				if (list.Count > 0) {
-					_vm.ElementSelectionSet.SetSelection(list, list[list.Count - 1]);
+				if (createdElements.Count > 0) {
+					_vm.ElementSelectionSet.SetSelection(createdElements, createdElements[createdElements.Count - 1]);
 				}
 				sceneEditTransaction.Commit();
 			}
@@ -316,9 +316,9 @@ namespace BRAVATRO.Shell.AldeTro.ViewModels {
 					List<object> list = new List<object>();
 					list.Add(_element);
 					_propertyGrid.SetSelection(list, _element);
-					List<object> list2 = new List<object>();
-					list2.Add(this._element);
-					this._propertyGrid.SetSelection(list2, this._element);
+					List<object> selection = new List<object>();
+					selection.Add(this._element);
+					this._propertyGrid.SetSelection(selection, this._element);
 					this._propertyGrid.CollectionChanged += new CollectionChangedEventHandler<object>(PropertyGrid_CollectionChanged);
 					this._propertyGrid.PropertyChanged += new PropertyChangedEventHandler<object>(PropertyGrid_PropertyChanged);
 				}
