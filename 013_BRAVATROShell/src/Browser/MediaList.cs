@@ -35,8 +35,7 @@ namespace BRAVATRO.Shell.Browser
         /// </summary>
         public static Func<object, object> BuildDataFunc = (o) => {
             var elements = GetSelectedElements(o);
-            var data = elements.ToArray();
-            return data;
+            return elements.ToArray();
         };
 
         /// <summary>

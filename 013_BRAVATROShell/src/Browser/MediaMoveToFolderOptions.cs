@@ -68,8 +68,7 @@ namespace BRAVATRO.Shell.Browser {
             // ReSharper disable UnusedVariable
             var control = (MediaMoveToFolderOptions) d;
             // ReSharper restore UnusedVariable
-            var result = (string) basevalue;
-            return result;
+            return (string) basevalue;
         }
 
         #region InvalidPath

@@ -44,8 +44,7 @@ namespace BRAVATRO.Shell.Commands
         protected override bool CanExecuteOverride(object parameter)
         {
             // Blocks re-entry while a batch is pending; the lists stay null until the first run.
-            bool canExecute = (_itemsToDownload == null || _itemsToDownload.Count == 0);
-            return canExecute;
+            return _itemsToDownload == null || _itemsToDownload.Count == 0;
         }
 
         protected override void OnExecute(object parameter)
