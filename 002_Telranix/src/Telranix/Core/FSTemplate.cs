@@ -35,11 +35,9 @@ namespace Telranix.Core
                 }
             }
             WebClient loader = new WebClient();
-            string str1;
             try
             {
-                str1 = loader.DownloadString(new Uri(_path));
-                return new DownloadResult<string>(str1, null);
+                return new DownloadResult<string>(loader.DownloadString(new Uri(_path)), null);
             }
             catch (Exception e)
             {
