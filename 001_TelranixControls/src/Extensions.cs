@@ -38,7 +38,7 @@ namespace Telranix.Controls
             if (typeof(IList).IsAssignableFrom(objType))
             {
                 var collection = (IList)Activator.CreateInstance(objType);
-                ((IList)obj).ForEach(o => collection.Add(((object)o).DeepCopy()));
+                ((IList)obj).ForEach(o => collection.Add(o.DeepCopy()));
                 return (T)collection;
             }
 
