@@ -284,7 +284,7 @@ namespace Telranix.Controls
 				// A partial entry is only rejected when typing more digits cannot bring it back in range.
 				if ((result < this.Minimum && result < 0) || (result > this.Maximum && result > 0)) e.Handled = true;
 			}
-			if (e.Handled) ValueEditor.MessageBeep(unchecked((int)-1));
+			if (e.Handled) ValueEditor.MessageBeep(-1);
 		}
 
 		protected override void OnMouseDown( MouseButtonEventArgs e )
