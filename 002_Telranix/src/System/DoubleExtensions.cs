@@ -16,8 +16,8 @@ namespace System
             // The tolerance grows with the sizes of the values, and the +10 keeps a floor near
             // zero. For example, 1.0 against 1.0 gives eps = 12 × 1.11e-16 ≈ 1.33e-15.
             double eps = (Math.Abs(value1) + Math.Abs(value2) + 10.0) * 1.1102230246251568E-16;
-            double num = value1 - value2;
-            return -eps < num && eps > num;
+            double difference = value1 - value2;
+            return -eps < difference && eps > difference;
         }
 
         public static double Abs(this double value)
