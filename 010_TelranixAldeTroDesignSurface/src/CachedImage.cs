@@ -110,12 +110,12 @@ namespace Telranix.AldeTro.DesignSurface
 			bool result = false;
 			if (hash.Length == this.Hash.Length)
 			{
-				int num = 0;
-				while (num < hash.Length && hash[num] == this.Hash[num])
+				int index = 0;
+				while (index < hash.Length && hash[index] == this.Hash[index])
 				{
-					num++;
+					index++;
 				}
-				if (num == hash.Length)
+				if (index == hash.Length)
 				{
 					result = true;
 				}
