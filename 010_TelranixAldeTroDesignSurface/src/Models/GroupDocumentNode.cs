@@ -12,8 +12,7 @@ namespace Telranix.AldeTro.DesignSurface.Models
 
 		internal override UIElement ApplyProperties(UIElement element)
 		{
-			UIElement result = base.ApplyProperties(element);
-			return result;
+			return base.ApplyProperties(element);
 		}
 	}
 }
