@@ -15,8 +15,7 @@ namespace Telranix.Core
                 s_assemblyToShortNameDict.Add(assembly, asmName);
             }
             String uriString = @"pack://application:,,,/" + asmName + ";component/" + relativeFile;
-            Uri uri = new Uri(uriString);
-            return uri;
+            return new Uri(uriString);
         }
 
         private static Dictionary<System.Reflection.Assembly, string> s_assemblyToShortNameDict = new Dictionary<System.Reflection.Assembly, string>();
