@@ -404,11 +404,11 @@ namespace Telranix.AldeTro.CloudData {
                         // 400x200 the factor is 0.25, which gives 100, and the same value is used
                         // for both sides of the PhotoSize. A zero width or height divides to
                         // infinity, and the result is not a valid size.
-                        int index2 = (int)Math.Round(width * Math.Min(100.0 / width, 100.0 / height));
-                        photoSizes.Add(new PhotoSize(index2, index2, rootUri + "_t" + ext));
+                        int scaledSize = (int)Math.Round(width * Math.Min(100.0 / width, 100.0 / height));
+                        photoSizes.Add(new PhotoSize(scaledSize, scaledSize, rootUri + "_t" + ext));
                         // The same scaling with a 240-pixel bound. For 400x200 it gives 240.
-                        index2 = (int)Math.Round(width * Math.Min(240.0 / width, 240.0 / height));
-                        photoSizes.Add(new PhotoSize(index2, index2, rootUri + "_m" + ext));
+                        scaledSize = (int)Math.Round(width * Math.Min(240.0 / width, 240.0 / height));
+                        photoSizes.Add(new PhotoSize(scaledSize, scaledSize, rootUri + "_m" + ext));
                         photoSizes.Add(new PhotoSize(width, height, rootUri + ext));
 
                         callback(this, new FileSystemResultEventArgs<T>(null, false, userState, new FSPhoto(photoSizes) as T));
@@ -462,10 +462,10 @@ namespace Telranix.AldeTro.CloudData {
                         int height = image.Height;
 
                         photoSizes.Add(new PhotoSize(75, 75, rootUri + "_s" + ext));
-                        int index2 = (int)Math.Round(width * Math.Min(100.0 / width, 100.0 / height));
-                        photoSizes.Add(new PhotoSize(index2, index2, rootUri + "_t" + ext));
-                        index2 = (int)Math.Round(width * Math.Min(240.0 / width, 240.0 / height));
-                        photoSizes.Add(new PhotoSize(index2, index2, rootUri + "_m" + ext));
+                        int scaledSize = (int)Math.Round(width * Math.Min(100.0 / width, 100.0 / height));
+                        photoSizes.Add(new PhotoSize(scaledSize, scaledSize, rootUri + "_t" + ext));
+                        scaledSize = (int)Math.Round(width * Math.Min(240.0 / width, 240.0 / height));
+                        photoSizes.Add(new PhotoSize(scaledSize, scaledSize, rootUri + "_m" + ext));
                         photoSizes.Add(new PhotoSize(width, height, rootUri + ext));
 
                         return new FileSystemResult<T>(null, new FSPhoto(photoSizes) as T);
