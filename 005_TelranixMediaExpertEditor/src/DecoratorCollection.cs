@@ -93,7 +93,7 @@ namespace Telranix.MediaExpert.Editor
 			if (_group != null)
 				item.DecoratedElement = _group.DecoratedElement;
 			// First item: can be inserted before a group. In this case, the top group must be notified, 
-			// and the new item will remplace the old original first child (fix bug #72930 - maybe #44 of the 2009 list?)
+			// and the new item will remplace the old original first child
 			item.SetParent(_group, parentItem);
 			// The item must be in the list before UpdateFirstDecorator runs, because that call
 			// reads Children[0].

@@ -184,7 +184,6 @@ namespace Telranix.MediaExpert.Editor.Helpers
 
         public static Point PointToScreen(FrameworkElement frameworkElement, Point p)
         {
-            // B#54338
             // Calcul of p sometimes wrong, on blurring inkDisplay, the tableHost search causes a deactivate/activate mess of the window.
             p = frameworkElement.PointToScreen(p);
 

@@ -240,7 +240,6 @@ namespace Telranix.MediaExpert.Editor.Helpers
 
             using (var thumb = new MemoryStream())
             {
-                // B#67103
                 // We have to do this when the picturemode is full but the user didn't click on post processing page. The thumbnail will be black otherwise.
                 if (bitmapSource == null)
                     bitmapSource = BitmapSourceHelper.Rasterize(document, null, document.DpiX, document.DpiY);
