@@ -57,8 +57,8 @@ namespace Telranix.MediaExpert.Editor
 				current != null;
 				current = VisualTreeHelper.GetParent(current))
 			{
-				int num = VisualTreeHelper.GetChildrenCount(current);
-				for (int i = 0; i < num; ++i)
+				int childCount = VisualTreeHelper.GetChildrenCount(current);
+				for (int i = 0; i < childCount; ++i)
 				{
 					var layer = VisualTreeHelper.GetChild(current, i) as AdornerDecorator;
 					if (layer != null)
