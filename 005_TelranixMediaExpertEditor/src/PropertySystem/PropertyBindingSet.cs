@@ -187,22 +187,21 @@ namespace Telranix.MediaExpert.Editor.PropertySystem
             for (var i = 0; i < count; ++i)
             {
                 var obj = source._collection[i];
-                var freezable = obj;
-                if (freezable != null)
+                if (obj != null)
                 {
                     switch (cloneType)
                     {
                         case CloneCommonType.Clone:
-                            obj = freezable.Clone() as PropertyBinding;
+                            obj = obj.Clone() as PropertyBinding;
                             break;
                         case CloneCommonType.CloneCurrentValue:
-                            obj = freezable.CloneCurrentValue() as PropertyBinding;
+                            obj = obj.CloneCurrentValue() as PropertyBinding;
                             break;
                         case CloneCommonType.GetAsFrozen:
-                            obj = freezable.GetAsFrozen() as PropertyBinding;
+                            obj = obj.GetAsFrozen() as PropertyBinding;
                             break;
                         case CloneCommonType.GetCurrentValueAsFrozen:
-                            obj = freezable.GetCurrentValueAsFrozen() as PropertyBinding;
+                            obj = obj.GetCurrentValueAsFrozen() as PropertyBinding;
                             break;
                     }
                     if (obj == null)
@@ -295,24 +294,23 @@ namespace Telranix.MediaExpert.Editor.PropertySystem
 
         protected override bool FreezeCore(bool isChecking)
         {
-            var flag = base.FreezeCore(isChecking);
+            var canFreeze = base.FreezeCore(isChecking);
             // Stops at the first item that cannot be frozen; when isChecking is true Freeze only
             // tests, otherwise it freezes each item in turn.
-            for (int i = _collection.Count, j = 0; j < i && flag != false; ++j)
+            for (int i = _collection.Count, j = 0; j < i && canFreeze != false; ++j)
             {
                 var obj = _collection[j];
-                var freezable = obj;
-                if (freezable != null)
+                if (obj != null)
                 {
-                    flag &= Freeze(freezable, isChecking);
+                    canFreeze &= Freeze(obj, isChecking);
                 }
                 else
                 {
                     // Only reached for null entries, which Add never stores.
-                    flag &= (obj.Dispatcher == null);
+                    canFreeze &= (obj.Dispatcher == null);
                 }
             }
-            return flag;
+            return canFreeze;
         }
 
         protected override void GetAsFrozenCore(Freezable source)
@@ -385,8 +383,8 @@ namespace Telranix.MediaExpert.Editor.PropertySystem
                 do
                 {
                     assumed = handler;
-                    EventHandler value2 = (EventHandler) Delegate.Combine(assumed, value);
-                    handler = Interlocked.CompareExchange(ref _clearing, value2, assumed);
+                    EventHandler newHandler = (EventHandler) Delegate.Combine(assumed, value);
+                    handler = Interlocked.CompareExchange(ref _clearing, newHandler, assumed);
                 } while (handler != assumed);
             }
             remove
@@ -396,8 +394,8 @@ namespace Telranix.MediaExpert.Editor.PropertySystem
                 do
                 {
                     assumed = handler;
-                    EventHandler value2 = (EventHandler) Delegate.Remove(assumed, value);
-                    handler = Interlocked.CompareExchange(ref _clearing, value2, assumed);
+                    EventHandler newHandler = (EventHandler) Delegate.Remove(assumed, value);
+                    handler = Interlocked.CompareExchange(ref _clearing, newHandler, assumed);
                 } while (handler != assumed);
             }
         }
@@ -411,9 +409,9 @@ namespace Telranix.MediaExpert.Editor.PropertySystem
                 do
                 {
                     assumed = handler;
-                    var value2 =
+                    var newHandler =
                         (NotifyCollectionChangedEventHandler) Delegate.Combine(assumed, value);
-                    handler = Interlocked.CompareExchange(ref _collectionChanged, value2, assumed);
+                    handler = Interlocked.CompareExchange(ref _collectionChanged, newHandler, assumed);
                 } while (handler != assumed);
             }
             remove
@@ -423,9 +421,9 @@ namespace Telranix.MediaExpert.Editor.PropertySystem
                 do
                 {
                     assumed = handler;
-                    var value2 =
+                    var newHandler =
                         (NotifyCollectionChangedEventHandler) Delegate.Remove(assumed, value);
-                    handler = Interlocked.CompareExchange(ref _collectionChanged, value2, assumed);
+                    handler = Interlocked.CompareExchange(ref _collectionChanged, newHandler, assumed);
                 } while (handler != assumed);
             }
         }
