@@ -235,8 +235,8 @@ namespace Telranix.MediaExpert.Editor.ToolsCanvas
 
                 // The reference colour only moves on when a point is accepted, so painting stops
                 // spreading into areas that differ too much from the last accepted colour.
-                bool flag = BitmapSourceHelper.CheckColorTolerance(pixelColorAtPosition, _lastPixelColor.Value, displacementTolerance);
-                if (!flag)
+                bool isWithinTolerance = BitmapSourceHelper.CheckColorTolerance(pixelColorAtPosition, _lastPixelColor.Value, displacementTolerance);
+                if (!isWithinTolerance)
                 {
                     return;
                 }
