@@ -61,8 +61,7 @@ namespace Telranix.MediaExpert.Editor
             }
 
             FrameworkElementHelper.EnsureArrangeInfinity(content);
-            var bitmap = BitmapSourceHelper.Rasterize(content, geometry, 96, 96);
-            return bitmap;
+            return BitmapSourceHelper.Rasterize(content, geometry, 96, 96);
         }
 
         public Geometry GetUnifiedGeometry()
@@ -106,8 +105,7 @@ namespace Telranix.MediaExpert.Editor
 
             // Global mode tests every pixel against the sampled colour wherever it is. Any other
             // mode selects only pixels connected to the clicked point.
-            var output = floodMode == FloodMode.Global ? GetSelectionFromToleratedPixelsWithGlobalMethod(sourceColor, pixels, tol, bitmapWidth, bitmapHeight) : GetSelectionFromToleratedPixelsWithLinearFloodFillMethod(position, sourceColor, pixels, tol, bitmapWidth, bitmapHeight);
-            return output;
+            return floodMode == FloodMode.Global ? GetSelectionFromToleratedPixelsWithGlobalMethod(sourceColor, pixels, tol, bitmapWidth, bitmapHeight) : GetSelectionFromToleratedPixelsWithLinearFloodFillMethod(position, sourceColor, pixels, tol, bitmapWidth, bitmapHeight);
         }
 
         /// <summary>

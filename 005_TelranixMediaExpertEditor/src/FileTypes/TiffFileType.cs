@@ -23,8 +23,7 @@ namespace Telranix.MediaExpert.Editor.FileTypes
 
         private static TiffBitmapEncoder CreateEncoder(TiffFileTypeSaveSettings settings)
         {
-            var encoder = new TiffBitmapEncoder {Compression = settings.Compression};
-            return encoder;
+            return new TiffBitmapEncoder {Compression = settings.Compression};
         }
 
         /// <summary>
