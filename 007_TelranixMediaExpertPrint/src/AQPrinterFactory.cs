@@ -1523,7 +1523,7 @@ namespace Telranix.MediaExpert.Print
         /// </summary>
         public static double PointsToPixels(double points)
         {
-            return points * 96 / 72;
+            return points * MonitorDpi / 72;
         }
 
         /// <summary>
