@@ -1,9 +1,13 @@
 using System;
+using System.Collections;
+using System.ComponentModel;
+using System.Data.Objects.DataClasses;
 using System.Data.SqlServerCe;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using Telranix.MediaExpert.Browser;
+using Telranix.MediaExpert.Browser.Helpers;
 using Telranix.MediaExpert.Browser.Indexing;
 using Telranix.MediaExpert.Browser.Scripts;
 using Xunit;
@@ -166,6 +170,29 @@ namespace BRAVATRO.Tests
             cache.Remove("7");
             Assert.False(cache.Exists("7"));
             Assert.False(File.Exists(path));
+        }
+
+        private sealed class Entity : EntityObject { }
+
+        /// <summary>A query whose binding list is a plain BindingList, which reports deletions as EF's lists do.</summary>
+        private sealed class BoundQuery : EnumerableQuery<Entity>, IListSource
+        {
+            private readonly BindingList<Entity> _list;
+            public BoundQuery(BindingList<Entity> list) : base(list) { _list = list; }
+            public bool ContainsListCollection { get { return false; } }
+            public IList GetList() { return _list; }
+        }
+
+        [Fact]
+        public void ObservableEntityCollection_MirrorsAnItemRemovedFromTheList()
+        {
+            Entity first = new Entity(), second = new Entity();
+            var list = new BindingList<Entity> { first, second };
+            var mirror = new ObservableEntityCollection<Entity>(new BoundQuery(list));
+
+            list.RemoveAt(0);
+
+            Assert.Equal(new[] { second }, mirror.ToArray());
         }
 
         [Fact]

@@ -59,10 +59,10 @@ namespace Telranix.MediaExpert.Browser.Helpers
                     base.SetItem(e.NewIndex, (T)_bindingList[e.NewIndex]);
                     break;
                 case ListChangedType.ItemDeleted:
-                    // Deletions without a valid old index leave this collection unchanged.
-                    if (e.OldIndex >= 0)
+                    // A deletion notice carries the removed index in NewIndex; OldIndex is -1.
+                    if (e.NewIndex >= 0)
                     {
-                        base.RemoveItem(e.OldIndex);
+                        base.RemoveItem(e.NewIndex);
                     }
                     break;
                 case ListChangedType.ItemMoved:
