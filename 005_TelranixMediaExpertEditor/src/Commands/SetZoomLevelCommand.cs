@@ -27,7 +27,7 @@ namespace Telranix.MediaExpert.Editor.Commands
                 return;
 
 			EditorContext.IsScaleToFit = false;
-			EditorContext.ScaleCenter = val / 100D;
+			EditorContext.ScaleFactor = val / 100D;
         }
 
 		#endregion Behavior
