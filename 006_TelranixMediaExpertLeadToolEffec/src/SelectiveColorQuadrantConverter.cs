@@ -19,22 +19,22 @@ namespace Telranix.MediaExpert.LeadToolEffects
         	switch (selectiveQuadrant)
             {
                 case SelectiveColorQuadrant.Red:
-                    return Resources.AdjustMagentas;
-
-                case SelectiveColorQuadrant.Green:
                     return Resources.AdjustReds;
 
-                case SelectiveColorQuadrant.Blue:
-                    return Resources.AdjustYellows;
-
-                case SelectiveColorQuadrant.Cyan:
+                case SelectiveColorQuadrant.Green:
                     return Resources.AdjustGreens;
 
-                case SelectiveColorQuadrant.Magenta:
+                case SelectiveColorQuadrant.Blue:
+                    return Resources.AdjustBlues;
+
+                case SelectiveColorQuadrant.Cyan:
                     return Resources.AdjustCyans;
 
+                case SelectiveColorQuadrant.Magenta:
+                    return Resources.AdjustMagentas;
+
                 case SelectiveColorQuadrant.Yellow:
-                    return Resources.AdjustBlues;
+                    return Resources.AdjustYellows;
 
                 case SelectiveColorQuadrant.White:
                     return Resources.AdjustWhites;
