@@ -441,6 +441,13 @@ namespace Telranix.AldeTro.CloudData {
                         return;
                     }
                 }
+                else if (path.StartsWith(BlankTemplates, StringComparison.OrdinalIgnoreCase)) {
+                    var paperKind = AllPaperKinds.FirstOrDefault(i => i.Id == assetId);
+                    if (paperKind != null) {
+                        callback(this, new FileSystemResultEventArgs<T>(null, false, userState, new FSPaperKind(new DbPaperKind(paperKind, false)) as T));
+                        return;
+                    }
+                }
             }
             callback(this, new FileSystemResultEventArgs<T>(new FileNotFoundException(path), false, userState));
         }
@@ -494,9 +501,9 @@ namespace Telranix.AldeTro.CloudData {
                 else if (path.StartsWith(BlankTemplates)) {
                     var paperKind = AllPaperKinds.FirstOrDefault(i => i.Id == assetId);
                     if (paperKind != null) {
-                        // GetFileSystemEntriesAsync lists both ".pkl" and ".pkp" entries, but the
-                        // extension is discarded by GetFileNameWithoutExtension. Orientation is
-                        // not carried here, and false is always passed.
+                        // GetFileSystemEntriesAsync lists both ".pkl" and ".pkp" entries, and both
+                        // give the same paper kind: the caller picks the orientation. false is
+                        // ignoreName, so the name is kept.
                         return new FileSystemResult<T>(null, new FSPaperKind(new DbPaperKind(paperKind, false)) as T);
                     }
                 }
@@ -805,13 +812,16 @@ namespace Telranix.AldeTro.CloudData {
             }
 
             // Only the first entry of the archive is read. Any other entries are ignored.
-            byte[] bytes = new byte[entry.Size];
-            // ZipInputStream.Read may return fewer bytes than requested, so the tail of the buffer
-            // can stay zero. entry.Size is -1 when the zip entry does not record its size, and new
-            // byte[-1] throws.
-            s2.Read(bytes, (int)entry.Offset, (int)entry.Size);
+            // Reads until the entry ends, as a read may return less and entry.Size is -1 when the
+            // entry does not record its size.
+            var bytes = new MemoryStream();
+            var buffer = new byte[4096];
+            int count;
+            while ((count = s2.Read(buffer, 0, buffer.Length)) > 0) {
+                bytes.Write(buffer, 0, count);
+            }
             s2.Close();
-            return bytes;
+            return bytes.ToArray();
         }
         #endregion Download and Load
 
