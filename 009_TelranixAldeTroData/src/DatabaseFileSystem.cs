@@ -536,6 +536,15 @@ namespace Telranix.AldeTro.Data
                             return;
                         }
                     }
+                    else if (path.StartsWith(BlankTemplates, StringComparison.OrdinalIgnoreCase))
+                    {
+                        var template = _ctx.PaperKinds.FirstOrDefault(i => i.Id == assetId);
+                        if (template != null)
+                        {
+                            callback(this, new FileSystemResultEventArgs<T>(null, false, userState, new FSPaperKind(new DbPaperKind(template, false)) as T));
+                            return;
+                        }
+                    }
             }
             // Any path that reaches this point is reported as not found through the callback. That
             // includes a missing record, a path with no separator, and sections not handled above.
