@@ -181,9 +181,9 @@ namespace Telranix.AldeTro.DesignSurface.Tools.Behaviors
                             // brush rectangle spans 0..1.
                             _dragStartPosition = _initialRootToBrushMatrix.Transform(pointerPosition);
                             _dragCurrentPosition = _dragStartPosition;
-                            _constrainAspectRatio = ShouldConstrainAspectRatio;
                             _scaleAroundCenter = IsAltDown;
                             _activeHandle = cropHit;
+                            _constrainAspectRatio = ShouldConstrainAspectRatio;
                             // Must follow the assignment of _activeHandle, because the anchor is
                             // chosen from it.
                             UpdateCenter();
