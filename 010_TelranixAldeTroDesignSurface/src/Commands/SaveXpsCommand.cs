@@ -58,7 +58,7 @@ namespace Telranix.AldeTro.DesignSurface.Commands
                         if (_showSaveFileDialog)
                         {
                             var dialog = new SaveFileDialog();
-                            dialog.Filter = StringTable.Filter_Pdf;
+                            dialog.Filter = StringTable.Filter_Xps;
                             if (dialog.ShowDialog().Value)
                             {
                                 path = dialog.FileName;
