@@ -217,7 +217,7 @@ namespace BRAVATRO.Shell.AldeTro.Converters
 
                         sb.AppendLine(string.Format("{0};{1};{2};{3};{4}", kv.Key, imageIds.ToString(), clipartIds.ToString(), textIds.ToString(), paperKindIds.ToString()));
                     }
-                    File.WriteAllText(@"C:\Users\jdoe.EXAMPLE\template_links.csv", sb.ToString());
+                    File.WriteAllText(Path.Combine(_destFolder, "template_links.csv"), sb.ToString());
                 }
 
                 
@@ -298,9 +298,17 @@ namespace BRAVATRO.Shell.AldeTro.Converters
                                 ConvertAsync(FileManager, input, true, callback, templateId);
                             }
                         }
+                        else
+                        {
+                            callback(null);
+                        }
 
                     });
 
+                }
+                else
+                {
+                    callback(null);
                 }
             });
 
@@ -538,7 +546,7 @@ namespace BRAVATRO.Shell.AldeTro.Converters
                                     {
                                         var p = d.Elements().First().ToString();
                                         p = p.Replace("<PathGeometry", "<PathGeometry xmlns=\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\"");
-                                        ((PathDocumentNode)graph).Clip = XamlReader.Parse(p) as PathGeometry;
+                                        graph.Clip = XamlReader.Parse(p) as PathGeometry;
                                     }
                                     else if (d.Name.LocalName.EndsWith(".Effects"))
                                     {
@@ -823,11 +831,11 @@ namespace BRAVATRO.Shell.AldeTro.Converters
                                     }
                                     else if (a.Name.LocalName == "PathGeometry")
                                     {
-                                        ((PathDocumentNode)graph).PathGeometry = Geometry.Parse(a.Value) as PathGeometry;
+                                        ((PathDocumentNode)graph).PathGeometry = PathGeometry.CreateFromGeometry(Geometry.Parse(a.Value));
                                     }
                                     else if (a.Name.LocalName == "Clip")
                                     {
-                                        graph.Clip = Geometry.Parse(a.Value) as PathGeometry;
+                                        graph.Clip = PathGeometry.CreateFromGeometry(Geometry.Parse(a.Value));
                                     }
                                 }
 
