@@ -68,6 +68,7 @@ namespace BRAVATRO.Tests
                 {
                     downloader._cacheFileName = Path.Combine(_folder, "data.zip");
                     Assert.Equal("template", downloader.DownloadString(new Uri(root + "modeles/card")).Result);
+                    Assert.Equal("template", Encoding.UTF8.GetString(downloader.DownloadData(new Uri(root + "modeles/card")).Result));
                 }
             }
             finally
