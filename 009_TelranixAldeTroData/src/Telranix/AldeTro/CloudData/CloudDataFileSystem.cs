@@ -815,11 +815,7 @@ namespace Telranix.AldeTro.CloudData {
             // Reads until the entry ends, as a read may return less and entry.Size is -1 when the
             // entry does not record its size.
             var bytes = new MemoryStream();
-            var buffer = new byte[4096];
-            int count;
-            while ((count = s2.Read(buffer, 0, buffer.Length)) > 0) {
-                bytes.Write(buffer, 0, count);
-            }
+            s2.CopyTo(bytes);
             s2.Close();
             return bytes.ToArray();
         }
